@@ -1,0 +1,24 @@
+using Obratia.Soa.Media.Mxf;
+
+namespace Obratia.Soa.Media.Aaf
+{
+    /// <summary>
+    /// Universal labels for an operational pattern and for interchange extension metadata sets,
+    /// kept beside the standard labels in the Mxf namespace.
+    /// </summary>
+    public struct AUID
+    {
+        //
+        // Optimized for Cross Platform Interchange
+        //
+
+        public static readonly UL MXF_OPERATIONAL_PATTERN_AVID = new UL(0x06, 0x0e, 0x2b, 0x34, 0x04, 0x01, 0x01, 0x03, 0x0e, 0x04, 0x02, 0x01, 0x10, 0x00, 0x00, 0x00);
+
+        //
+        // Interchange Extensions
+        //
+
+        public static readonly UL MXF_TAGGED_VALUE_METADATA_SET = new UL(0x06, 0x0e, 0x2b, 0x34, 0x02, 0x53, 0x01, 0x01, 0x0d, 0x01, 0x01, 0x01, 0x01, 0x01, 0x3f, 0x00);
+        public static readonly UL MXF_PROPERTY_DEFINITION_METADATA_SET = new UL(0x06, 0x0e, 0x2b, 0x34, 0x02, 0x53, 0x01, 0x01, 0x0d, 0x01, 0x01, 0x01, 0x02, 0x02, 0x00, 0x00);
+    }
+}

@@ -1,0 +1,277 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+
+namespace Obratia.Soa.Media.Mxf
+{
+    public class OperationalPattern1AReader : Reader
+    {
+        public OperationalPattern1AReader() { }
+
+        public IEnumerable<Track> GetMaterialPackageTracks()
+        {
+            MaterialPackage materialPackage = Header.HeaderMetadata[UL.MXF_MATERIAL_PACKAGE_METADATA_SET] as MaterialPackage;
+            UUIDBatchItem uuidTracks = materialPackage.GetTracks();
+
+            return Header.HeaderMetadata.GetMetadataSetsFromInstanceUIDs<Track>(uuidTracks);
+        }
+
+        public IEnumerable<Track> GetSourcePackageTracks()
+        {
+            SourcePackage sourcePackage = Header.HeaderMetadata[UL.MXF_SOURCE_PACKAGE_METADATA_SET] as SourcePackage;
+            UUIDBatchItem uuidTracks = sourcePackage.GetTracks();
+
+            return Header.HeaderMetadata.GetMetadataSetsFromInstanceUIDs<Track>(uuidTracks);
+        }
+
+        public IEnumerable<FileDescriptor> GetSourcePackageFileDescriptors()
+        {
+            SourcePackage sourcePackage = Header.HeaderMetadata[UL.MXF_SOURCE_PACKAGE_METADATA_SET] as SourcePackage;
+            UUID uuidDescriptor = sourcePackage.GetDescriptorUID();
+            FileDescriptor fileDescriptor = Header.HeaderMetadata.GetMetadataSetFromInstanceUID<FileDescriptor>(uuidDescriptor);
+
+            if (fileDescriptor is MultipleDescriptor)
+            {
+                MultipleDescriptor multipleDescriptor = fileDescriptor as MultipleDescriptor;
+                UUIDBatchItem uuidSubDescriptors = multipleDescriptor.GetSubDescriptors();
+
+                return Header.HeaderMetadata.GetMetadataSetsFromInstanceUIDs<FileDescriptor>(uuidSubDescriptors);
+            }
+            else
+                return new FileDescriptor[]{fileDescriptor};
+        }
+
+        DeltaEntryArrayItem CreateDeltaEntryArrayItem(System.IO.Stream stream)
+        {
+            DeltaEntryArrayItem deltaEntryArray = this.IndexTable.AddDeltaEntryArrayItem();
+
+            long genericContainerOffset = this.genericContainerOffset;
+            stream.Seek(genericContainerOffset, SeekOrigin.Begin);
+
+            do
+            {
+                long nextElementOffset = stream.Position;
+                UL uleElementKey = new UL();
+                uleElementKey.Read(stream);
+
+                // Find element length.
+                long length = KLV.ReadLength(stream);
+                stream.Seek(length, SeekOrigin.Current);
+
+                if (uleElementKey == UL.MXF_GC_D10_PICTURE_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_DV_FRAME_COMPOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_VC3_FRAME_PICTURE_ELEMENT_VANTAGE ||
+                    uleElementKey == UL.MXF_GC_MPEG2_FRAME_PICTURE_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_UNCOMPRESSED_FRAME_PICTURE_ELEMENT)
+                    this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
+
+                uleElementKey[14] = 0xFF;
+                if (uleElementKey == UL.MXF_GC_BWF_FRAME_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_8CHANNEL_AES3_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_AES_FRAME_SOUND_ELEMENT)
+                    this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
+
+                uleElementKey[16] = 0xFF;
+                if (uleElementKey == UL.MXF_GC_ANC_FRAME_ELEMENT)
+                    this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
+            } while (stream.Position <= genericContainerOffset + this.IndexTable.GetEditUnitByteCount());
+
+            return deltaEntryArray;
+        }
+
+        public int GetPictureDeltaEntryIndex(System.IO.Stream stream)
+        {
+            DeltaEntryArrayItem deltaEntryArray = this.IndexTable.GetDeltaEntryArrayItem();
+            if (deltaEntryArray == null || deltaEntryArray.Count == 0)
+                deltaEntryArray = CreateDeltaEntryArrayItem(stream);
+
+            for (int i = 0; i < deltaEntryArray.Count; ++i)
+            {
+                DeltaEntry deltaEntry = deltaEntryArray[i];
+                long deltaEntryOffset = deltaEntry.Delta + this.genericContainerOffset;
+                if (deltaEntry.Slice > 0)
+                    deltaEntryOffset += this.IndexTable.GetIndexEntryArrayItem()[0].SliceOffset[deltaEntry.Slice - 1];
+
+                stream.Seek(deltaEntryOffset, SeekOrigin.Begin);
+                UL uleElementKey = new UL();
+                uleElementKey.Read(stream);
+
+                if (uleElementKey == UL.MXF_GC_D10_PICTURE_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_DV_FRAME_COMPOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_VC3_FRAME_PICTURE_ELEMENT_VANTAGE ||
+                    uleElementKey == UL.MXF_GC_MPEG2_FRAME_PICTURE_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_UNCOMPRESSED_FRAME_PICTURE_ELEMENT)
+                    return i;
+            }
+
+            return 0;
+        }
+
+        public int GetSoundDeltaEntryIndex(System.IO.Stream stream)
+        {
+            DeltaEntryArrayItem deltaEntryArray = this.IndexTable.GetDeltaEntryArrayItem();
+            if (deltaEntryArray == null || deltaEntryArray.Count == 0)
+                deltaEntryArray = CreateDeltaEntryArrayItem(stream);
+
+            for (int i = 0; i < deltaEntryArray.Count; ++i)
+            {
+                DeltaEntry deltaEntry = deltaEntryArray[i];
+                long deltaEntryOffset = deltaEntry.Delta + this.genericContainerOffset;
+                if (deltaEntry.Slice > 0)
+                    deltaEntryOffset += this.IndexTable.GetIndexEntryArrayItem()[0].SliceOffset[deltaEntry.Slice - 1];
+
+                stream.Seek(deltaEntryOffset, SeekOrigin.Begin);
+                UL uleElementKey = new UL();
+                uleElementKey.Read(stream);
+
+                uleElementKey[14] = 0;
+                if (uleElementKey == UL.MXF_GC_BWF_FRAME_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_8CHANNEL_AES3_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_AES_FRAME_SOUND_ELEMENT)
+                    return i;
+
+                uleElementKey[14] = 1;
+                if (uleElementKey == UL.MXF_GC_BWF_FRAME_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_8CHANNEL_AES3_SOUND_ELEMENT ||
+                    uleElementKey == UL.MXF_GC_AES_FRAME_SOUND_ELEMENT)
+                    return i;
+            }
+
+            return 0;
+        }
+
+        public int GetDataDeltaEntryIndex(System.IO.Stream stream)
+        {
+            DeltaEntryArrayItem deltaEntryArray = this.IndexTable.GetDeltaEntryArrayItem();
+            if (deltaEntryArray == null || deltaEntryArray.Count == 0)
+                deltaEntryArray = CreateDeltaEntryArrayItem(stream);
+
+            for (int i = 0; i < deltaEntryArray.Count; ++i)
+            {
+                DeltaEntry deltaEntry = deltaEntryArray[i];
+                long deltaEntryOffset = deltaEntry.Delta + this.genericContainerOffset;
+                if (deltaEntry.Slice > 0)
+                    deltaEntryOffset += this.IndexTable.GetIndexEntryArrayItem()[0].SliceOffset[deltaEntry.Slice - 1];
+
+                stream.Seek(deltaEntryOffset, SeekOrigin.Begin);
+                UL uleElementKey = new UL();
+                uleElementKey.Read(stream);
+
+                uleElementKey[16] = 0xFF;
+                if (uleElementKey == UL.MXF_GC_ANC_FRAME_ELEMENT)
+                    return i;
+            }
+
+            return 0;
+        }
+
+        IndexTable IndexTable
+        {
+            get
+            {
+                IndexTable indexTable = Header.IndexTable[UL.MXF_INDEX_TABLE_SEGMENT] as IndexTable;
+                if (indexTable == null)
+                    indexTable = Footer.IndexTable[UL.MXF_INDEX_TABLE_SEGMENT] as IndexTable;
+                return indexTable;
+            }
+        }
+
+        public long GetDataOffset(System.IO.Stream stream, int index, int deltaEntryIndex)
+        {
+            DeltaEntryArrayItem deltaEntry = this.IndexTable.GetDeltaEntryArrayItem();
+
+            long offset = 0;
+            int slice = 0;
+            if (deltaEntry.Count > 0)
+            {
+                DeltaEntry item = deltaEntry[deltaEntryIndex];
+                offset = item.Delta;
+                slice = item.Slice;
+            }
+
+            uint editUnitByteCount = this.IndexTable.GetEditUnitByteCount();
+            if (editUnitByteCount == 0)
+            {
+                IndexEntryArrayItem itemIndex = this.IndexTable.GetIndexEntryArrayItem();
+                long dataOffset = offset + genericContainerOffset + itemIndex[index].StreamOffset;
+                if (slice > 0)
+                    dataOffset += itemIndex[index].SliceOffset[slice - 1];
+                return dataOffset;
+            }
+
+            return offset + genericContainerOffset + index * editUnitByteCount;
+        }
+
+        public long GetDataLength(System.IO.Stream stream, int index, int deltaEntryIndex)
+        {
+            long offset = GetDataOffset(stream, index, deltaEntryIndex);
+
+            if (offset == 0)
+                return 0;
+
+            stream.Seek(offset, SeekOrigin.Begin);
+
+            UL uleElementKey = new UL();
+            uleElementKey.Read(stream);
+
+            return KLV.ReadLength(stream);
+        }
+
+        public int LoadData(System.IO.Stream stream, int index, int deltaEntryIndex, byte[] buffer)
+        {
+            long offset = GetDataOffset(stream, index, deltaEntryIndex);
+
+            if (offset == 0)
+                return 0;
+
+            stream.Seek(offset, SeekOrigin.Begin);
+
+            UL uleElementKey = new UL();
+            uleElementKey.Read(stream);
+
+            EssenceElement element = new EssenceElement(uleElementKey);
+
+            return element.Read(stream, buffer);
+        }
+
+        public EssenceElement GetEssenceElement(System.IO.Stream stream, int index, int deltaEntryIndex)
+        {
+            long offset = GetDataOffset(stream, index, deltaEntryIndex);
+
+            if (offset == 0)
+                return null;
+
+            stream.Seek(offset, SeekOrigin.Begin);
+
+            UL uleElementKey = new UL();
+            uleElementKey.Read(stream);
+
+            EssenceElement element = new EssenceElement(uleElementKey);
+
+            element.Read(stream);
+
+            return element;
+        }
+
+        public override double GetFrameRate()
+        {
+            GenericPictureEssenceDescriptor descriptor = this.GetSourcePackageFileDescriptors().OfType<GenericPictureEssenceDescriptor>().FirstOrDefault();
+
+            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID()).FirstOrDefault();
+
+            Rational rational = track.GetEditRate();
+            return Math.Round((double)rational.Numerator / (double)rational.Denominator, 3);
+        }
+
+        public override long GetDuration()
+        {
+            GenericPictureEssenceDescriptor descriptor = this.GetSourcePackageFileDescriptors().OfType<GenericPictureEssenceDescriptor>().FirstOrDefault();
+
+            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID()).FirstOrDefault();
+            Sequence sequence = GetTrackSequence(track);
+
+            return sequence.GetDuration();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Obratia.Soa.Schema.Pipeline;
+
+namespace Obratia.Soa.Application.Pipeline.Vocabulary
+{
+    /// <summary>
+    /// Adds no members of its own; the type alone marks a log step.
+    /// </summary>
+    public class LogClip :ClipBase
+    {
+        public LogClip()
+        {
+        }
+    }
+}

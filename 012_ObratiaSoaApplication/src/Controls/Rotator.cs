@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Obratia.Soa.Application.Controls
+{
+  /// <summary>
+  /// Turning direction reported by a rotator.
+  /// </summary>
+  public enum RotateDirection
+  {
+    Clockwise,
+    CounterClockwise,
+  }
+
+  public delegate void RotatedRoutedEventHandler(object sender, RotatedEventArgs args);
+}

@@ -1,0 +1,8 @@
+namespace Obratia.Soa.Vocabulary {
+    /// <summary>
+    /// The Order value is used for sorting.
+    /// </summary>
+    public interface IOrderable {
+        int Order { get; }
+    }
+}

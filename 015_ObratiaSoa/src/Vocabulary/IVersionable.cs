@@ -1,0 +1,10 @@
+namespace Obratia.Soa.Vocabulary {
+    using System;
+
+    /// <summary>
+    /// Exposes a ComponentVersion, not System.Version.
+    /// </summary>
+    public interface IVersionable {
+        ComponentVersion Version { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Obratia.Soa.Vocabulary.Tokens
+{
+    public class Framerate : Token
+    {
+        public Framerate() : this(null) { }
+
+        public Framerate( ITokenFormatProvider formatProvider )
+            : base( formatProvider )
+        {
+        }
+    }
+}
