@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Obratia.Soa.Application.Pipeline.Adorners;
-using Obratia.Soa.Application.Pipeline.Naviagation;
 
 namespace Obratia.Soa.Application.Pipeline.Decorators
 {

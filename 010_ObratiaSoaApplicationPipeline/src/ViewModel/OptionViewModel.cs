@@ -13,6 +13,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             /// The parent is stored as given and may be null; nothing here adds this option to it
             /// or checks membership.
             /// </summary>
+            public OptionViewModel(TValue value, string friendlyName)
+            : this(value, friendlyName, null)
+        {
+        }
+
             public OptionViewModel(TValue value, string friendlyName, IEnumerable parent)
         {
             this.value = value;

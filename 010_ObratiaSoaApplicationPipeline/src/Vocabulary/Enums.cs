@@ -6,7 +6,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
     public enum PlayOutMode
     {
         Loop,
-        LoopOnce,
+        StopAfterLoop,
         Normal
     }
 

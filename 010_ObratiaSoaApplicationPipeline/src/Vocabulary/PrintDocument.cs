@@ -17,7 +17,8 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
         {
             Insert,
             Assemble,
-            Crash
+            Crash,
+            Iframe
         }
 
         PrintTypes printType;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using NorsaRex.WCF.Configuration;
@@ -20,7 +21,7 @@ namespace Obratia.Soa.Application.Pipeline.Wcf
             if(string.IsNullOrEmpty(configFilePath))
             {
                 // GetExecutingAssembly is the assembly holding this base class, not a derived
-                // client's. C:\App\PipelineCore.dll gives C:\App\PipelineCore.dll.config.
+                // client's. C:\App\PipelineControl.exe gives C:\App\PipelineControl.dll.config.
                 var assemblyLocation = Assembly.GetExecutingAssembly().Location;
                 var context = Path.GetDirectoryName(assemblyLocation);
                 var shortName = Path.GetFileNameWithoutExtension(assemblyLocation);
@@ -87,6 +88,29 @@ namespace Obratia.Soa.Application.Pipeline.Wcf
                 this.InnerChannel.Open(timeout);
             }
             this.channelFactory.Open(timeout);
+        }
+
+        /// <summary>
+        /// The asynchronous forms run OnOpen and OnClose on a pool thread.
+        /// </summary>
+        protected override IAsyncResult OnBeginOpen(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return new Action<TimeSpan>(OnOpen).BeginInvoke(timeout, callback, state);
+        }
+
+        protected override void OnEndOpen(IAsyncResult result)
+        {
+            ((Action<TimeSpan>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
+        }
+
+        protected override IAsyncResult OnBeginClose(TimeSpan timeout, AsyncCallback callback, object state)
+        {
+            return new Action<TimeSpan>(OnClose).BeginInvoke(timeout, callback, state);
+        }
+
+        protected override void OnEndClose(IAsyncResult result)
+        {
+            ((Action<TimeSpan>)((AsyncResult)result).AsyncDelegate).EndInvoke(result);
         }
 
         /// <summary>

@@ -94,4 +94,45 @@ namespace WPFExtensions.Collections.ObjectModel
         }
         #endregion Methods
     }
+
+    /// <summary>
+    /// An ObservableCollection whose listeners are called through the dispatcher of the thread
+    /// that subscribed, so it can be filled from a worker thread.
+    /// </summary>
+    public class DispatchedObservableCollection<T> : ObservableCollection<T>
+    {
+        #region RecordData
+        private DispatchEvent collectionChanged = new DispatchEvent();
+        private DispatchEvent propertyChanged = new DispatchEvent();
+        #endregion RecordData
+
+        #region EventManager
+        public override event NotifyCollectionChangedEventHandler CollectionChanged
+        {
+            add { collectionChanged.Add(value); }
+            remove { collectionChanged.Remove(value); }
+        }
+        protected override event PropertyChangedEventHandler PropertyChanged
+        {
+            add { propertyChanged.Add(value); }
+            remove { propertyChanged.Remove(value); }
+        }
+        #endregion EventManager
+
+        #region Methods
+        public void AddRange(IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                Add(item);
+        }
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs args)
+        {
+            collectionChanged.Fire(this, args);
+        }
+        protected override void OnPropertyChanged(PropertyChangedEventArgs args)
+        {
+            propertyChanged.Fire(this, args);
+        }
+        #endregion Methods
+    }
 }
