@@ -262,7 +262,7 @@ namespace Obratia.Soa.Application.Pipeline
                     // asked.
                     if (value != -1)
                     {
-                        var result = MessageBox.Show(this.MainWindow, Resources.NetworkThrottlingMessage, Resources.NetworkThrottlingCaption, MessageBoxButton.YesNo, MessageBoxImage.Hand);
+                        var result = MessageBox.Show(this.MainWindow, Properties.Resources.NetworkThrottlingMessage, Properties.Resources.NetworkThrottlingCaption, MessageBoxButton.YesNo, MessageBoxImage.Hand);
 
                         if (result == MessageBoxResult.Yes)
                         {
@@ -284,13 +284,13 @@ namespace Obratia.Soa.Application.Pipeline
     	    Trace.WriteLineIf(PipelineControl.TraceVerbose, "Disabling system idle and display idle timers...");
             // Continuous keeps these flags in force until they are changed, which happens in
             // OnExit.
-            Kernel32.SetThreadExecutionState(ExecutionState.Continuous | ExecutionState.AwayModeRequired | ExecutionState.SystemRequired | ExecutionState.DisplayRequired);
+            Kernel32.SetThreadExecutionState(Obratia.Soa.Interop.ExecutionState.Continuous | Obratia.Soa.Interop.ExecutionState.AwayMode | Obratia.Soa.Interop.ExecutionState.SystemRequired | Obratia.Soa.Interop.ExecutionState.DisplayRequired);
         }
 
         private void EnableDisplayAndSystemIdleTimers()
         {
             Trace.WriteLineIf(PipelineControl.TraceVerbose, "Re-enabling system idle and display idle timers...");
-            Kernel32.SetThreadExecutionState(ExecutionState.Continuous);
+            Kernel32.SetThreadExecutionState(Obratia.Soa.Interop.ExecutionState.Continuous);
         }
 
         #region Authentication Support

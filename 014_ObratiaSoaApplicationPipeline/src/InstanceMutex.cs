@@ -23,7 +23,7 @@ namespace Obratia.Soa.Application.Pipeline
             {
                 if (host != null)
                 {
-                    host.Dispose();
+                    ((IDisposable)host).Dispose();
                 }
             }
         }

@@ -4,9 +4,6 @@ namespace Obratia.Soa.Application.Pipeline.Devices {
 
   using Obratia.Soa.Media;
   using Obratia.Soa.Pipeline;
-  using Obratia.Soa.Pipeline.Devices;
-  using Obratia.Soa.Pipeline.Threading;
-  using Obratia.Soa.Pipeline.View;
 
   /// <summary>
   /// Station command enumeration which defines different types of station commands.

@@ -361,5 +361,27 @@ namespace Obratia.Soa.Application.Pipeline.Properties {
                 this["UpdateLocation"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::System.Collections.Specialized.StringCollection RecentFiles {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["RecentFiles"]));
+            }
+            set {
+                this["RecentFiles"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::System.Collections.Specialized.StringCollection RecentVideoWalls {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["RecentVideoWalls"]));
+            }
+            set {
+                this["RecentVideoWalls"] = value;
+            }
+        }
     }
 }
