@@ -186,7 +186,7 @@ namespace Obratia.Soa.Calendar
                     errorOccurred = false;
 
                     var now = DateTime.Now;
-                    OnPollingStatus(new PollingStatusEventArgs(PollingStatus.Polling, "Succesfully queried the calendar server. Pipeline will retry at " + now.Add(TimeSpan.FromMilliseconds(pollTime)).ToString("HH:mm:ss.fff")));
+                    OnPollingStatus(new PollingStatusEventArgs(PollingStatus.PollingSuccessful, "Succesfully queried the calendar server. Pipeline will retry at " + now.Add(TimeSpan.FromMilliseconds(pollTime)).ToString("HH:mm:ss.fff")));
 				}
 				catch (WebException webException)
 				{
@@ -196,7 +196,7 @@ namespace Obratia.Soa.Calendar
 				    errorOccurred = true;
                     
                     var now = DateTime.Now;
-				    OnPollingStatus(new PollingStatusEventArgs(PollingStatus.Busy, "Failed to query the calendar server. Pipeline will retry at " + now.Add(TimeSpan.FromMilliseconds(pollTime)).ToString("HH:mm:ss.fff")));
+				    OnPollingStatus(new PollingStatusEventArgs(PollingStatus.PollingFailed, "Failed to query the calendar server. Pipeline will retry at " + now.Add(TimeSpan.FromMilliseconds(pollTime)).ToString("HH:mm:ss.fff")));
 				}
 				catch (Exception)
 				{

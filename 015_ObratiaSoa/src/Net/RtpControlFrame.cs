@@ -7,7 +7,7 @@ namespace Obratia.Soa.Net {
 	public class RtpControlFrame : RtpApplicationFrame {
 
 		public RtpControlFrame(RtpProfile profile, ushort sequence)
-			: base(profile, sequence) { }
+			: base(profile) { SequenceNumber = sequence; }
 
 		/// Overridden to return the media type of the <c>RtpProfile</c> 
 		/// object passed to the constructor.

@@ -134,7 +134,7 @@ namespace Obratia.Soa.Net
 			headers.Add(name, string.Format(format, value));
 		}
 
-  		public void AddRequestHeader(string name, string format, object[] values)
+  		public void AddRequestHeader(string name, string format, params object[] values)
 		{
 			headers.Add(name, string.Format(format, values));
 		}
