@@ -4,7 +4,6 @@ namespace Obratia.Soa.Application.Pipeline.Controls
   using System.Windows;
   using System.Windows.Controls;
 
-  using Obratia.Soa.Pipeline.View;
 
 
   /// <summary>

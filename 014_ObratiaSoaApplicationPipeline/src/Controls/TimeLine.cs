@@ -3,11 +3,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls {
   using System.Windows;
   using System.Windows.Controls;
 
-  using Obratia.Soa.Pipeline.View;
   using Obratia.Soa.Pipeline;
-  using Obratia.Soa.Pipeline.Media;
   using Obratia.Soa.Media;
-  using Obratia.Soa.ComponentModel;
 
   /// <summary>
   /// Time interval enumeration.

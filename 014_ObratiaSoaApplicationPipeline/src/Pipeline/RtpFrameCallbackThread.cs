@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Obratia.Soa.Serialization;
 using Obratia.Soa.Net;
 using Obratia.Soa.Interop;
 
