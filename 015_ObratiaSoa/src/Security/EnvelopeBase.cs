@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
@@ -11,7 +12,7 @@ namespace Obratia.Soa.Security {
 	/// <summary>
 	///	Base class for signable serializable management documents.
 	/// </summary>
-	public abstract class EnvelopeBase {
+	public abstract class EnvelopeBase : Signable {
 
 		public EnvelopeBase() { }
 
@@ -36,6 +37,13 @@ namespace Obratia.Soa.Security {
 			// The bytes are UTF-8 regardless of the encoding the StringWriter reports, so signers
 			// and verifiers agree on one encoding.
 			return Encoding.UTF8.GetBytes(streamWriter.ToString());
+		}
+
+		/// <summary>
+		/// The signed digest covers the bytes of GetBytes.
+		/// </summary>
+		public override void Hash(HashAlgorithm algorithm) {
+			Hash(algorithm, GetBytes());
 		}
 
 	}

@@ -52,7 +52,7 @@ namespace Obratia.Soa.Vocabulary
 
 		/// <summary>
 		/// Not serialized; it is a boolean view over Mode, and setting it to false always writes
-		/// NotRequired, never any other WorkflowOptions value.
+		/// Optional, never any other WorkflowOptions value.
 		/// </summary>
 		[XmlIgnore]
 		public bool Required
@@ -63,7 +63,7 @@ namespace Obratia.Soa.Vocabulary
 			}
 			set
 			{
-				Mode = value ? WorkflowOptions.Required : WorkflowOptions.NotRequired;
+				Mode = value ? WorkflowOptions.Required : WorkflowOptions.Optional;
 			}
 		}
 	}

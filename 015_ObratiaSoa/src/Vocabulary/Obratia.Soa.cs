@@ -3,7 +3,7 @@ namespace Obratia.Soa.Vocabulary {
     
     [System.SerializableAttribute()]
     [System.Runtime.Serialization.DataContractAttribute(Namespace="http://Obratia.Vantage.Sdk/2010/07")]
-    public class Parameter : Obratia.Soa.Vocabulary.Property, Obratia.Soa.ISoaBindablePropertyMap {
+    public class Parameter : Obratia.Soa.Vocabulary.Property, Obratia.Soa.Vocabulary.ISoaBindablePropertyMap {
         
         private Parameter.PropertyDescriptor descriptor;
         

@@ -7,7 +7,7 @@ using System.ComponentModel;
 using Obratia.Soa.Vocabulary.Tokens;
 using System.Xml.Schema;
 
-namespace Obratia.Soa.Vocabulary
+namespace Obratia.Soa.Vocabulary.Tokens
 {
     /// <summary>
     /// Licensable ordered list of tokens, with change notification raised for the whole list.
