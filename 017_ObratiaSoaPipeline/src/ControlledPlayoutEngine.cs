@@ -181,7 +181,7 @@ namespace Obratia.Soa.Pipeline
                 this.ClipPlaying = null;
                 this.SetCurrentAndNextQueueingClips(jumpToClip, nextClip);
 
-                TimeCode time = direction == Direction.Forward ? this.currentClip.Start.Clone() : this.currentClip.End.Clone() - 1;
+                TimeCode time = direction == Direction.Foward ? this.currentClip.Start.Clone() : this.currentClip.End.Clone() - 1;
 
                 UpdateTimeAndSyncPlayoutThread(time);
 
@@ -307,7 +307,7 @@ namespace Obratia.Soa.Pipeline
                     {
                         DirectionChangedEngineEventArgs args = new DirectionChangedEngineEventArgs(this.State, this.Operation);
                         args.ClipNowPlaying = ClipPlaying;
-                        args.Direction = isReversePlayout ? Direction.Reverse : Direction.Forward;
+                        args.Direction = isReversePlayout ? Direction.Reverse : Direction.Foward;
                         this.OnSessionEvent(args);
 
                         time.TotalFrames = (int)this.position;
@@ -514,7 +514,7 @@ namespace Obratia.Soa.Pipeline
                             time = timeTemp;
 
                             ClipsToQueueEngineEventArgs args = new ClipsToQueueEngineEventArgs();
-                            args.Direction = isReversePlayout ? Direction.Reverse : Direction.Forward;
+                            args.Direction = isReversePlayout ? Direction.Reverse : Direction.Foward;
                             this.OnSessionEvent(args);
                             this.nextClip = args.Next;
 
@@ -1091,7 +1091,7 @@ namespace Obratia.Soa.Pipeline
             video.HeaderExtension.RemoveAllExtensions();
             this.client.InsertTimeCode(video);
 
-            status = DeviceStatus.Create(DeviceClass.MixerVTR);
+            status = DeviceStatus.Create((int)DeviceClass.MixerVTR);
             status.Local = local;
             status.Stop = (this.speed == 0);
             status.Play = (this.speed == 0 ? false : true);

@@ -4,6 +4,8 @@ using System.IO;
 
 namespace Obratia.Soa.Pipeline
 {
+  public partial class DirectAttachedStorage
+  {
     /** <summary>DAS reader stream</summary>
      * 
      * <remarks>
@@ -30,11 +32,19 @@ namespace Obratia.Soa.Pipeline
         /// The corresponding container reader instance
         /// </param>
         public DasReaderStream(Reader reader)
+            : this(reader, reader.Clip.Path)
+        {
+        }
+
+        /// <summary>
+        /// Constructor for a given file.
+        /// </summary>
+        public DasReaderStream(Reader reader, string path)
             : base(reader)
         {
             // SequentialScan tells Windows the file is read front to back, which favours cache
             // read-ahead. Seeking still works but gains nothing from the hint.
-            stream = new FileStream(reader.Clip.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 8192, FileOptions.SequentialScan);
+            stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 8192, FileOptions.SequentialScan);
             // The reader is told only after the file has opened. If the constructor throws, no
             // open or close notification is sent.
             OnReaderOpen();
@@ -225,4 +235,5 @@ namespace Obratia.Soa.Pipeline
             }
         }
     }
+  }
 }

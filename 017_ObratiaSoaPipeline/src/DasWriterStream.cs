@@ -7,6 +7,8 @@ using System.Diagnostics;
 
 namespace Obratia.Soa.Pipeline
 {
+  public partial class DirectAttachedStorage
+  {
     /** <summary>The DAS Writer Stream implementation</summary>
      * 
      * <remarks>
@@ -128,7 +130,7 @@ namespace Obratia.Soa.Pipeline
         /// using the specified destination file
         /// </remarks>
         public DasWriterStream(Writer writer, string path)
-            : base(writer)
+            : base(writer, path)
         {
             // Same as the other constructor, but writes to the given path instead of the clip's
             // path.
@@ -368,4 +370,5 @@ namespace Obratia.Soa.Pipeline
             }
         }
     }
+  }
 }

@@ -3,7 +3,6 @@ using System;
 using Obratia.Soa.Media;
 using Obratia.Soa.Media.Mxf;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.DirectAttachedStorage;
 using Obratia.Soa.IO;
 using System.IO;
 using System.Threading;
@@ -196,6 +195,37 @@ namespace Obratia.Soa.Pipeline
 
             FileInfoUpdater fileInfoUpdater = new FileInfoUpdater(clip.Path, lastWriteTime);
             fileInfoUpdater.Start();
+        }
+    }
+    /// <summary>
+    /// Class for closed Mxf Generic Container asset writers
+    /// </summary>
+    public class MxfClosedGenericContainerWriter : MxfGenericContainerWriter
+    {
+        /// <summary>
+        /// Create a new instance for the specified MxfGenericContainer and Clip
+        /// </summary>
+        public MxfClosedGenericContainerWriter(MxfGenericContainer container, GenericContainerWriter writer, Clip clip, TimeCode start, int duration)
+            : base(container, writer, clip, start, duration)
+        {
+        }
+
+        /// <summary>
+        /// Write the footer with the written duration, then the header again, now pointing at the
+        /// footer.
+        /// </summary>
+        public override void EndMedia()
+        {
+            if (stream == null)
+                return;
+
+            writer.Duration = duration;
+            writer.WriteFooterPartition(stream);
+
+            stream.Seek(0, SeekOrigin.Begin);
+            writer.WriteHeaderPartition(stream);
+
+            Close();
         }
     }
 }

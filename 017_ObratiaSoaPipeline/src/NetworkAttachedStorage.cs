@@ -275,16 +275,15 @@ namespace Obratia.Soa.Pipeline
             /// commits buffered data and signals the transfer thread
             /// </summary>
             /// <param name="position"> update position </param>
-            public override bool Commit(long position)
+            public override void Commit(long position)
             {
                 // Only a successful commit wakes the transfer thread. On an IOException the thread
                 // is woken before the wrapped exception is raised.
                 try
                 {
-                    if (base.Commit(position))
+                    if (CommitChunks(position))
                     {
                         transferEvent.Set();
-                        return true;
                     }
                 }
                 catch (IOException ex)
@@ -292,8 +291,6 @@ namespace Obratia.Soa.Pipeline
                     transferEvent.Set();
                     throw new Exception("Could not write to temporary buffer location", ex);
                 }
-
-                return false;
             }
         };
 

@@ -255,7 +255,7 @@ namespace Obratia.Soa.Pipeline
 							{
 								Clip clip = clips[i];
 
-								if (clip.State == ClipState.Idle || clip.State == ClipState.Opened || clip.State == ClipState.Opening)
+								if (clip.State == ClipState.Waiting || clip.State == ClipState.Opened || clip.State == ClipState.Opening)
 								{
 									continue;
 								}
