@@ -180,6 +180,8 @@ namespace Obratia.Soa.Pipeline
                 offset += n;
                 count -= n;
             }
+            // Data before offset must be in the file for a second handle to read it.
+            stream.Flush();
         }
 
         public override void Flush()

@@ -727,7 +727,7 @@ namespace Obratia.Soa.Pipeline
         {
             // Everything after this depends on the SDP document it fetches. It throws a
             // WebException on any status other than OK.
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.Describe, uri, client);
+            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.DESCRIBE, uri, client);
 
             request.AddRequestHeader("Accept", "application/sdp");
 
@@ -739,7 +739,7 @@ namespace Obratia.Soa.Pipeline
 
         protected IPEndPoint Setup(Uri uri, String transport, String mode, int port)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.Setup, uri, client);
+            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.SETUP, uri, client);
 
             // The RTP port and the next port up are offered for RTP and RTCP. With port 5000 this
             // gives client_port=5000-5001.
@@ -775,7 +775,7 @@ namespace Obratia.Soa.Pipeline
 
         protected void Play(String range)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.Play, uri, client);
+            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.PLAY, uri, client);
  
             request.AddRequestHeader("Range", range);
 
@@ -786,7 +786,7 @@ namespace Obratia.Soa.Pipeline
 
         protected void Record(String range)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.Record, uri, client);
+            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.RECORD, uri, client);
  
             request.AddRequestHeader("Range", range);
 
@@ -803,7 +803,7 @@ namespace Obratia.Soa.Pipeline
         /// </summary>
         protected Byte [] GetParameter(Byte [] content, String type)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.GetParameter, uri, client);
+            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.GET_PARAMETER, uri, client);
             System.IO.Stream    stream;
             
             request.ContentType         = type; 
@@ -845,7 +845,7 @@ namespace Obratia.Soa.Pipeline
         {
             try
             {
-                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.Teardown, uri, client);
+                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.TEARDOWN, uri, client);
 
                 this.SendRequest(request);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Xml.Linq;
-using Obratia.Soa.Scheduling;
 using Obratia.Soa.Net;
 using Obratia.Soa.Media;
 using Obratia.Soa.Vocabulary;

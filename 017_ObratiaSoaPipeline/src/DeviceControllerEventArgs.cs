@@ -1,4 +1,3 @@
-using Obratia.Soa.Scheduling;
 
 namespace Obratia.Soa.Pipeline
 {

@@ -1,8 +1,6 @@
 using System.Linq;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.MediaModel;
-using Obratia.Soa.Pipeline.StorageModel;
 using Obratia.Soa.Vocabulary;
 
 namespace Obratia.Soa.Pipeline

@@ -1,5 +1,4 @@
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.StorageModel;
 using Obratia.Soa.Media;
 
 namespace Obratia.Soa.Pipeline

@@ -84,6 +84,17 @@ namespace Obratia.Soa.Pipeline
       }
     }
 
+    /// <summary>
+    /// In-band quantization tables, present when the quantizer is 128 or more.
+    /// </summary>
+    public byte[] Quantization
+    {
+      get
+      {
+        return quantizatization;
+      }
+    }
+
     public byte Width
     {
       get

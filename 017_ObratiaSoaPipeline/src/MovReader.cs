@@ -669,7 +669,7 @@ namespace Obratia.Soa.Pipeline
 
 					// Construct the pipeline atom.
 					Parser parser = new Parser();
-					VancAtom atom = new VancAtom(ByteOrder.Little);
+					VancAtom atom = new VancAtom(ByteOrder.LittleEndian);
 
 					if (Format.Value == 0x63373038u) // 'c708'
 					{
@@ -1187,7 +1187,7 @@ namespace Obratia.Soa.Pipeline
 
 		protected void ReadMetadata()
 		{
-			metadata = new Metadata();
+			this.metadata = new Metadata();
 			Mp4.Metadata metadata = reader.Movie.Metadata;
 
 			if (metadata == null)
@@ -1212,7 +1212,7 @@ namespace Obratia.Soa.Pipeline
 			long position = stream.Position;
 			int moovCount = 0;
 
-            Obratia.Soa.IO.BinaryReader reader = new Obratia.Soa.IO.BinaryReader(stream, ByteOrder.Big);
+            Obratia.Soa.IO.BinaryReader reader = new Obratia.Soa.IO.BinaryReader(stream, ByteOrder.BigEndian);
             while (moovCount < 2)
             {
                 long start = stream.Position;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.MediaModel;
 using Obratia.Soa.Vocabulary;
 
 namespace Obratia.Soa.Pipeline

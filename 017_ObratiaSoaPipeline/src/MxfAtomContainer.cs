@@ -10,7 +10,6 @@ using Obratia.Soa.Media.Mxf;
 using Obratia.Soa.Net;
 using Obratia.Soa.Vocabulary;
 
-using Obratia.Soa.Pipeline.StorageModel;
 
 namespace Obratia.Soa.Pipeline
 {

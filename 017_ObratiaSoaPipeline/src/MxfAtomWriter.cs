@@ -2,7 +2,6 @@ using System;
 using Obratia.Soa.Net;
 using Obratia.Soa.Media;
 using Obratia.Soa.Media.Mxf;
-using Obratia.Soa.Media.Streams;
 using System.IO;
 
 namespace Obratia.Soa.Pipeline

@@ -5,7 +5,6 @@ using Obratia.Soa.Media;
 using Obratia.Soa.Net;
 using Obratia.Soa.Media.Mxf;
 using Obratia.Soa.IO;
-using Obratia.Soa.Pipeline.DirectAttachedStorage;
 using System.IO;
 using Mxf = Obratia.Soa.Media.Mxf;
 
@@ -479,7 +478,7 @@ namespace Obratia.Soa.Pipeline
            /// <param name="frame"></param>
            public override void ReadFrame(RtpFrame frame)
            {
-               if (frame.MediaType != SdpMediaType.video)
+               if (frame.MediaType != SdpMediaType.Video)
                    throw new ArgumentException("Expecting video frame.");
 
                if (track == null)
@@ -624,12 +623,12 @@ namespace Obratia.Soa.Pipeline
                        return;
                    }
 
-                   Obratia.Soa.IO.BinaryReader br = new Obratia.Soa.IO.BinaryReader(new MemoryStream(element.Value), ByteOrder.LE);
+                   Obratia.Soa.IO.BinaryReader br = new Obratia.Soa.IO.BinaryReader(new MemoryStream(element.Value), ByteOrder.LittleEndian);
                    Parser parser = new Parser();
 
                    ushort segments = br.ReadUInt16();
 
-                   VancAtom vanc = new VancAtom(ByteOrder.BE);
+                   VancAtom vanc = new VancAtom(ByteOrder.BigEndian);
 
                    for (int i = 0; i < segments; i++)
                    {
@@ -780,7 +779,7 @@ namespace Obratia.Soa.Pipeline
             /// <param name="frame"></param>
             public override void ReadFrame(RtpFrame frame)
             {
-                if (frame.MediaType != SdpMediaType.application)
+                if (frame.MediaType != SdpMediaType.Application)
                     throw new ArgumentException("Expecting application frame.");
 
                 if (track == null)
@@ -1012,7 +1011,7 @@ namespace Obratia.Soa.Pipeline
             /// <param name="frame"></param>
             public override void ReadFrame(RtpFrame frame)
             {
-                if (frame.MediaType != SdpMediaType.audio)
+                if (frame.MediaType != SdpMediaType.Audio)
                     throw new ArgumentException("Expecting audio frame.");
 
                 if (tracks == null)

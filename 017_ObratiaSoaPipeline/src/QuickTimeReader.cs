@@ -5,7 +5,6 @@ using System.Text;
 
 using Obratia.Soa.Media;
 using Obratia.Soa.Media.QuickTime;
-using Obratia.Soa.Text;
 using Obratia.Soa.Net;
 
 namespace Obratia.Soa.Pipeline

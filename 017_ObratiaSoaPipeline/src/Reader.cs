@@ -2,10 +2,6 @@ using System;
 using System.IO;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.MediaModel;
-using Obratia.Soa.Pipeline.StorageModel;
-using Obratia.Soa.Pipeline.AsynchronousWorkModel;
-using Obratia.Soa.Fox;
 
 namespace Obratia.Soa.Pipeline
 {
@@ -231,8 +227,10 @@ namespace Obratia.Soa.Pipeline
             }
 
             Presentation presentation = Clip.Engine.Presentation;
-            audio.Buffer = new byte[presentation.SampleSize * presentation.Channels * audio.Samples];
-            video.Buffer = new byte[presentation.FrameSize];
+            // The frames keep their own buffers: audio is silence, video is filled from the file.
+            audio.Length = presentation.SampleSize * presentation.Channels * audio.Samples;
+            Array.Clear(audio.Buffer, 0, audio.Length);
+            video.Length = presentation.FrameSize;
             // Each call consumes exactly one frame size from the file.
             fileStream.Read(video.Buffer, 0, presentation.FrameSize);
             if (this.time != null)

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.ServiceModel.Syndication;
-using Presentation;
 using Obratia.Soa.Media;
 using Obratia.Soa.Vocabulary;
 using Obratia.Soa.Net;
-using Obratia.Soa.Media.Provider;
 using Obratia.Soa.Media.Tifo;
 
 namespace Obratia.Soa.Pipeline

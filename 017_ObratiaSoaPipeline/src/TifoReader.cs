@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
-using Presentation;
 using Obratia.Soa.Media.Tifo;
 using Obratia.Soa.Media;
-using Obratia.Soa.Media.Provider;
 using Obratia.Soa.Net;
 using AudioTrack = Obratia.Soa.Media.Tifo.AudioTrack;
 

@@ -1,10 +1,7 @@
 using System;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.MediaModel;
-using Obratia.Soa.Pipeline.AsynchronousWorkModel;
 
-using Obratia.Soa.Fox;
 
 namespace Obratia.Soa.Pipeline
 {
