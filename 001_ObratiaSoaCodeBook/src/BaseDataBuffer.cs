@@ -1,0 +1,9 @@
+namespace Obratia.Soa.CodeBook
+{
+	/// <summary>
+	/// A buffer of the CodeBook SDK, returned by RequestBufferDelegate.
+	/// </summary>
+	public class BaseDataBuffer
+	{
+	}
+}
