@@ -8,9 +8,8 @@ namespace Obratia.Soa.Application.Pipeline.Contracts
     using Obratia.Soa.Application.Pipeline.Vocabulary;
 
     /// <summary>
-    /// Marks this interface as a MEF contract so add-ins can be discovered by this type.
+    /// The MEF contract: each add-in exports itself as [Export(typeof(IPipelineControlPlugin))].
     /// </summary>
-    [ContractType]
     public interface IPipelineControlPlugin : IDisposable
     {
         string Name { get; }

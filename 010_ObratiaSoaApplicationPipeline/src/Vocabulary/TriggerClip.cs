@@ -1,4 +1,3 @@
-using Obratia.Soa.Schema.Pipeline;
 
 namespace Obratia.Soa.Application.Pipeline.Vocabulary
 {

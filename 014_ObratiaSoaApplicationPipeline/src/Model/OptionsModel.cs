@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Remoting.Messaging;
-using Obratia.Soa.Utility;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
 using System.ComponentModel;
 using Obratia.Soa.Application.Pipeline.Properties;

@@ -5,9 +5,6 @@ namespace Obratia.Soa.Application.Pipeline.Pipeline
 
   using Obratia.Soa.ComponentModel;
   using Obratia.Soa.Pipeline;
-  using Obratia.Soa.Pipeline.Contracts;
-  using Obratia.Soa.Pipeline.Devices;
-  using Obratia.Soa.Pipeline.Dts;
 
   /// <summary>
   /// Update check completed handler.

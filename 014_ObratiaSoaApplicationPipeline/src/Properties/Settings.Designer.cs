@@ -256,7 +256,7 @@ namespace Obratia.Soa.Application.Pipeline.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        [global::System.Configuration.DefaultSettingValueAttribute("127.0.0.1")]
         public string StaticPipelineList {
             get {
                 return ((string)(this["StaticPipelineList"]));

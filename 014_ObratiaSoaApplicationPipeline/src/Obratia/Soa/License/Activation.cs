@@ -275,7 +275,15 @@ namespace Obratia.Soa.License
 			this.generator.FromXmlString( "<RSAKeyValue><Modulus>68Bne9deKZgEei2febNOcHZ7rg77GnowMr/i/KmCbS59foYYwc9dH2/nC7GGwN8ByO5ua8kBpjZgw6lZaMOomXClxkpJVsibBzdXi/7feX9ShyiU/K5sDBhPPtKB3WYl9XPbM1N67q5PANVQKVdEDi4AhbJBDkA+eEWZURyD7Nc=</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>" );
 			
 			this.activator = new RSACryptoServiceProvider();
-			this.activator.FromXmlString( "ACTIVATOR_PRIVATE_KEY_XML_PLACEHOLDER" );
+			// The issuing key is redacted from this copy and is not key XML; the checks below need
+			// only the generator's public key, so the redacted key is left unloaded.
+			try
+				{
+				this.activator.FromXmlString( "ACTIVATOR_PRIVATE_KEY_XML_PLACEHOLDER" );
+				}
+			catch( System.Security.XmlSyntaxException )
+				{
+				}
 			}
 		#endregion
 

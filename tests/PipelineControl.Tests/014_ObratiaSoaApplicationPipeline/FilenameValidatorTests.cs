@@ -1,0 +1,35 @@
+using Obratia.Soa.Application.Pipeline.Pipeline;
+using Xunit;
+
+namespace PipelineControl.Tests.Pipeline
+{
+    public class FilenameValidatorTests
+    {
+        /// <summary>
+        /// The rules a clip title or label file name must pass before it becomes a file name.
+        /// </summary>
+        [Theory]
+        [InlineData("Clip 001", true, false, false, false)]
+        [InlineData("", false, false, true, false)]
+        [InlineData("News/Sport", false, true, false, false)]
+        [InlineData("Tape:1", false, true, false, false)]
+        public void TitlesAreCheckedAsFileNames(string name, bool valid, bool invalidChars, bool empty, bool tooLong)
+        {
+            var validator = new FilenameValidator();
+
+            Assert.Equal(valid, validator.Validate(name));
+            Assert.Equal(invalidChars, validator.HasInvalidChars);
+            Assert.Equal(empty, validator.IsNullOrEmpty);
+            Assert.Equal(tooLong, validator.IsPastMaxLength);
+        }
+
+        [Fact]
+        public void NamePastMaxLengthIsRefused()
+        {
+            var validator = new FilenameValidator();
+
+            Assert.False(validator.Validate(new string('a', FilenameValidator.MaxLength + 1)));
+            Assert.True(validator.IsPastMaxLength);
+        }
+    }
+}
