@@ -81,8 +81,10 @@ namespace Obratia.Soa.Vocabulary
             throw new UnsupportedValueConversionException(type.FullName);
         }
 
+        [XmlIgnore]
         public abstract Type ValueType { get; set; }
 
+        [XmlIgnore]
         public abstract string ValueTypeString { get; }
 
         [DataMember]
