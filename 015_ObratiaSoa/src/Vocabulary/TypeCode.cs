@@ -158,6 +158,13 @@ namespace Obratia.Soa.Vocabulary {
         [XmlEnumAttribute("priority")]
         [BrowsableAttribute(false)]
         [NameAttribute("Priority")]
-        Priority
+        Priority,
+
+        /// <summary>
+        /// Offered by the label editor beside String; no CLR type goes with it.
+        /// </summary>
+        [EnumMemberAttribute()]
+        [XmlEnumAttribute("content")]
+        Content_Value
     }
 }
