@@ -60,7 +60,6 @@ namespace Obratia.Soa.Net
         {
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.PacketInformation, true);
             socket.Bind(new IPEndPoint(IPAddress.Any, port));
 
             foreach (IPAddress address in Interfaces)
@@ -155,11 +154,9 @@ namespace Obratia.Soa.Net
                 {
                     if (socket.Poll(1000000, SelectMode.SelectRead))
                     {
-                        SocketFlags flags = SocketFlags.None;
                         EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
-                        IPPacketInformation information;
-                        int count = socket.ReceiveMessageFrom(buffer, 0, buffer.Length, ref flags, ref remote, out information);
-                        ProcessPacket(buffer, count, information.Interface);
+                        int count = socket.ReceiveFrom(buffer, ref remote);
+                        ProcessPacket(buffer, count);
                     }
 
                     Expire();
@@ -171,23 +168,17 @@ namespace Obratia.Soa.Net
                     }
                 }
             }
-            catch (SocketException)
+            catch (Exception x)
             {
-            }
-            catch (ObjectDisposedException)
-            {
-            }
-            catch (NullReferenceException)
-            {
-                // The socket was dropped by Dispose.
+                // Dispose closes the socket, which ends the loop here.
+                System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose, x, "MulticastDnsNetServiceBrowser.Receive");
             }
         }
 
         /// <summary>
-        /// Handles one received DNS packet; interfaceIndex is the index of the interface it came
-        /// in on.
+        /// Handles one received DNS packet.
         /// </summary>
-        protected void ProcessPacket(byte[] buffer, int length, int interfaceIndex)
+        protected void ProcessPacket(byte[] buffer, int length)
         {
             MulticastDNSPacket packet = new MulticastDNSPacket(buffer, length);
             string key = this.Type + "." + this.Domain;
@@ -215,7 +206,7 @@ namespace Obratia.Soa.Net
 
                     if (service == null)
                     {
-                        service = new MulticastDnsNetService(this, full.Substring(0, full.Length - key.Length - 1), this.Type, this.Domain, null, -1, null, interfaceIndex);
+                        service = new MulticastDnsNetService(this, full.Substring(0, full.Length - key.Length - 1), this.Type, this.Domain, null, -1, null, -1);
                         Update(service, packet, full);
 
                         lock (services)

@@ -13,7 +13,7 @@ namespace PipelineControl.Tests.Soa
         private class Browser : MulticastDnsNetServiceBrowser
         {
             public Browser() : base(NetService.ServiceTypeRtsp, 0, new[] { IPAddress.Loopback }) { }
-            public void Receive(byte[] packet) { ProcessPacket(packet, packet.Length, 1); }
+            public void Receive(byte[] packet) { ProcessPacket(packet, packet.Length); }
         }
 
         private static void Name(BinaryWriter writer, string name)
