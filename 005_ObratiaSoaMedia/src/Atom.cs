@@ -64,7 +64,14 @@ namespace Obratia.Soa.Media
 			VerticalChroma,
 			VerticalLuma,
 			HorizontalChroma,
-			HorizontalLuma
+			HorizontalLuma,
+			// the names the pipeline's readers give the space (fields, 8 or 10-bit words)
+			Both,
+			Odd,
+			Vanc_8Bit,
+			Vanc_10Bit,
+			Hanc_8Bit,
+			Hanc_10Bit
 		}
 		
 		private class Space
@@ -272,7 +279,7 @@ namespace Obratia.Soa.Media
 		public byte[] Write(uint signature)
 		{
 			// The signature selects the byte order. Any other value keeps the native order.
-			ByteOrder order = ByteOrder.Native;
+			ByteOrder order = ByteOrder.NativeOrder;
 			if (signature == Atom.Signature)
 			{
 				order = ByteOrder.LittleEndian;
@@ -322,7 +329,7 @@ namespace Obratia.Soa.Media
 			// The first word is read in platform order only to detect which byte order the buffer
 			// uses.
 			uint signature = BitConverter.ToUInt32(buffer, 0);
-			ByteOrder order = ByteOrder.Native;
+			ByteOrder order = ByteOrder.NativeOrder;
 			if (signature == Atom.Signature)
 			{
 				order = ByteOrder.LittleEndian;

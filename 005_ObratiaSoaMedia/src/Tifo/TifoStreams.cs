@@ -347,8 +347,8 @@ namespace Obratia.Soa.Media.Tifo
         {
             // Type and format are written here, not in the base, because the reader consumes them
             // before choosing the track class.
-            writer.Write((uint)TifoMediaType.Video);
-            writer.Write(this.Format);
+            writer.WriteFour((uint)TifoMediaType.Video);
+            writer.WriteFour(this.Format);
             writer.Write(width);
             writer.Write(height);
             writer.Write(horizontal);
@@ -410,8 +410,8 @@ namespace Obratia.Soa.Media.Tifo
 
         public override void Write(BinaryWriter writer)
         {
-            writer.Write((uint)TifoMediaType.Audio);
-            writer.Write(this.Format);
+            writer.WriteFour((uint)TifoMediaType.Audio);
+            writer.WriteFour(this.Format);
             writer.Write(channels);
             writer.Write(bits);
             writer.Write(bytes);
