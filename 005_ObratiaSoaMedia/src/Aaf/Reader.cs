@@ -113,11 +113,11 @@ namespace Obratia.Soa.Media.Aaf
             return sequence.GetDuration();            
 		}
 		
-		public Obratia.Soa.TimeCode GetStartingTimeCode()
+		public Obratia.Soa.Media.TimeCode GetStartingTimeCode()
 		{
 			TimecodeComponent timecodeComponent = header.HeaderMetadata[UL.MXF_TIMECODE_COMPONENT_METADATA_SET] as TimecodeComponent;
 			// The starting timecode is narrowed to int to fill TotalFrames.
-			return new Soa.TimeCode(GetFrameRate(), timecodeComponent.GetDropFrame()) { TotalFrames = (int)timecodeComponent.GetStartingTimecode() };
+			return new Soa.Media.TimeCode(GetFrameRate(), timecodeComponent.GetDropFrame()) { TotalFrames = (int)timecodeComponent.GetStartingTimecode() };
 		}
 
 		public IEnumerable<Track> GetMaterialPackageTracks()

@@ -1,10 +1,6 @@
 using System;
 
-using org.w3.soap.encoding;
-using org.w3.soap.xsd;
 
-using Obratia.Soa.Container.Av;
-using Obratia.Soa.Container.Mxf;
 
 namespace Obratia.Soa.Media.Mxf
 {

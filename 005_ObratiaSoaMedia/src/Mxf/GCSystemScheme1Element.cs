@@ -7,7 +7,7 @@ namespace Obratia.Soa.Media.Mxf
     {
         public GCSystemScheme1Element(UL key) : base(key) { }
 
-        public void AddTimecode(Timecode value)
+        public void AddTimecode(TimeCode value)
         {
             TimecodeArrayItem item = GetItem(0x0101) as TimecodeArrayItem;
             if (item == null)

@@ -59,5 +59,15 @@ namespace Obratia.Soa.Media.Mxf
 		ContentStorage	storage)
 		{
 		}
+
+		/// <summary>
+		/// Left empty as well: with no tape source package there are no tape tracks.
+		/// </summary>
+		protected override void
+		AddTapeSourcePackageTracks(
+		Segment	header,
+		SourcePackage	source)
+		{
+		}
 	}
 }

@@ -110,14 +110,14 @@ namespace Obratia.Soa.Media.Mxf
             majorVersion = reader.ReadUInt16();
             minorVersion = reader.ReadUInt16();
             alignmentGrid = reader.ReadUInt32();
-            System.Diagnostics.Trace.WriteLineIf(Obratia.Soa.Media.Mxf.Namespace.TraceVerbose, String.Format("Major: {0}, Minor: {1}, KAG Size: {2}", majorVersion, minorVersion, alignmentGrid), "Partition.Read");
+            System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose, String.Format("Major: {0}, Minor: {1}, KAG Size: {2}", majorVersion, minorVersion, alignmentGrid), "Partition.Read");
             thisPartition = reader.ReadInt64();
             previousPartition = reader.ReadInt64();
             footerPartition = reader.ReadInt64();
-            System.Diagnostics.Trace.WriteLineIf(Obratia.Soa.Media.Mxf.Namespace.TraceVerbose, String.Format("This: {0}, Previous: {1}, Footer: {2}", thisPartition, previousPartition, footerPartition), "Partition.Read");
+            System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose, String.Format("This: {0}, Previous: {1}, Footer: {2}", thisPartition, previousPartition, footerPartition), "Partition.Read");
             headerByteCount = reader.ReadInt64();
             indexByteCount = reader.ReadInt64();
-            System.Diagnostics.Trace.WriteLineIf(Obratia.Soa.Media.Mxf.Namespace.TraceVerbose, String.Format("Header Byte Count: {0}, Index Byte Count: {1}", headerByteCount, indexByteCount), "Partition.Read");
+            System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose, String.Format("Header Byte Count: {0}, Index Byte Count: {1}", headerByteCount, indexByteCount), "Partition.Read");
             indexSID = reader.ReadUInt32();
             bodyOffset = reader.ReadInt64();
             bodySID = reader.ReadUInt32();

@@ -7,7 +7,6 @@ namespace Obratia.Soa.Media.Mxf
     using System.Runtime.InteropServices;
 
 
-    using Obratia.Soa.Core;
 
     /// <summary>
     /// Primer pack that associates local tags with UL labels.

@@ -22,7 +22,7 @@ namespace Obratia.Soa.Media.Mxf
             {
             }
 
-            public void AddTimecode(Timecode value)
+            public void AddTimecode(TimeCode value)
             {
                 // Timecodes are kept in tag 0x0101, which reads back as the frame count; both
                 // calls must agree on the tag for values to round-trip.
