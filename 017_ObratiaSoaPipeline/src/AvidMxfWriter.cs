@@ -59,53 +59,53 @@ namespace Obratia.Soa.Pipeline
 			switch(clip.Engine.Presentation.VideoFormat)
 			{
 				// Dv/Dvc
-				case VideoFormat.Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dvc; break;
-                case VideoFormat.Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dvc; break;
+				case VideoFormat.Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DV25; break;
+                case VideoFormat.Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DV25; break;
 
                 // DVCPro
-                case VideoFormat.DvcProNtsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dv25; break;
-                case VideoFormat.DvcProPal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dv25; break;
+                case VideoFormat.DvcProNtsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO25; break;
+                case VideoFormat.DvcProPal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO25; break;
 
                 // DVCPro50
-                case VideoFormat.DvcPro50Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dv50; break;
-                case VideoFormat.DvcPro50Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Dv50; break;
+                case VideoFormat.DvcPro50Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO50; break;
+                case VideoFormat.DvcPro50Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO50; break;
 
                 // DVCProHd
-                case VideoFormat.DvcProHd1080i50: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DvcProHd; break;
-                case VideoFormat.DvcProHd1080i60: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DvcProHd; break;
-                case VideoFormat.DvcProHd720p60: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DvcProHd; break;
-                case VideoFormat.DvcProHd720p50: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DvcProHd; break;
+                case VideoFormat.DvcProHd1080i50: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO100; break;
+                case VideoFormat.DvcProHd1080i60: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO100; break;
+                case VideoFormat.DvcProHd720p60: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO100; break;
+                case VideoFormat.DvcProHd720p50: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DVCPRO100; break;
 
                 // Imx
-                case VideoFormat.Imx30Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx30; break;
-                case VideoFormat.Imx30Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx30; break;
-                case VideoFormat.Imx40Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx40; break;
-                case VideoFormat.Imx40Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx40; break;
-                case VideoFormat.Imx50Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx50; break;
-                case VideoFormat.Imx50Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.Imx50; break;
+                case VideoFormat.Imx30Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX30; break;
+                case VideoFormat.Imx30Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX30; break;
+                case VideoFormat.Imx40Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX40; break;
+                case VideoFormat.Imx40Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX40; break;
+                case VideoFormat.Imx50Ntsc: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX50; break;
+                case VideoFormat.Imx50Pal: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.IMX50; break;
 
                 // Dnx and 10 Bit
-                case VideoFormat.DnxHd: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DnxHd; toolkit.Attributes.Format.DnxBitRate = 220; toolkit.Attributes.Format.DnxComponentBits = 8; break;
-                case VideoFormat.DnxHdSq: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DnxHd; toolkit.Attributes.Format.DnxBitRate = 145; toolkit.Attributes.Format.DnxComponentBits = 8; break;
-                case VideoFormat.DnxHdPr: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DnxHd; toolkit.Attributes.Format.DnxBitRate = 220; toolkit.Attributes.Format.DnxComponentBits = 10; break;
-                case VideoFormat.Dnx: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.DnxHd; toolkit.Attributes.Format.DnxBitRate = 36; toolkit.Attributes.Format.DnxComponentBits = 8; break;
+                case VideoFormat.DnxHd: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.AvidHDDNxHD; toolkit.Attributes.Format.DnxBitRate = 220; toolkit.Attributes.Format.DnxComponentBits = 8; break;
+                case VideoFormat.DnxHdSq: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.AvidHDDNxHD; toolkit.Attributes.Format.DnxBitRate = 145; toolkit.Attributes.Format.DnxComponentBits = 8; break;
+                case VideoFormat.DnxHdPr: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.AvidHDDNxHD; toolkit.Attributes.Format.DnxBitRate = 220; toolkit.Attributes.Format.DnxComponentBits = 10; break;
+                case VideoFormat.Dnx: toolkit.Attributes.Format.CompressionType = MediaToolkit.VideoCompressionType.AvidHDDNxHD; toolkit.Attributes.Format.DnxBitRate = 36; toolkit.Attributes.Format.DnxComponentBits = 8; break;
 			}
 
-            if (toolkit.Attributes.Format.CompressionType == MediaToolkit.VideoCompressionType.None)
+            if (toolkit.Attributes.Format.CompressionType == MediaToolkit.VideoCompressionType.Unknown)
 				throw new ApplicationException("Compression type not supported by AMT");
 
 			toolkit.Attributes.Width = clip.Engine.Presentation.Width;
 
 			switch(clip.Engine.Presentation.VerticalResolution)
 			{
-				case VerticalResolution.i480: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Ntsc; toolkit.Attributes.Height = 240; break;
-				case VerticalResolution.i486: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Ntsc; toolkit.Attributes.Height = 243; break;
-				case VerticalResolution.i576: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Ntsc; toolkit.Attributes.Height = 288; break;
+				case VerticalResolution.i480: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.i525; toolkit.Attributes.Height = 240; break;
+				case VerticalResolution.i486: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.i525; toolkit.Attributes.Height = 243; break;
+				case VerticalResolution.i576: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.i625; toolkit.Attributes.Height = 288; break;
 
-				case VerticalResolution.p720: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Progressive720p; toolkit.Attributes.Height = 720; break;
+				case VerticalResolution.p720: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.p720; toolkit.Attributes.Height = 720; break;
 
-				case VerticalResolution.i1080: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Interleaved1080i; toolkit.Attributes.Height = 540; break;
-				case VerticalResolution.p1080: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.Progressive1080p; toolkit.Attributes.Height = 1080; break;
+				case VerticalResolution.i1080: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.i1080; toolkit.Attributes.Height = 540; break;
+				case VerticalResolution.p1080: toolkit.Attributes.Format.SignalStandard = MediaToolkit.SignalStandardType.p1080; toolkit.Attributes.Height = 1080; break;
 			}
 
 			toolkit.Attributes.FrameRate = clip.Engine.Presentation.FrameRate;
@@ -113,7 +113,7 @@ namespace Obratia.Soa.Pipeline
 			toolkit.Attributes.AudioTracks = clip.Engine.Presentation.Channels;
 			toolkit.Attributes.AudioBits = clip.Engine.Presentation.BitsPerSample;
 			toolkit.Attributes.AudioBitRate = clip.Engine.Presentation.SampleRate;
-			toolkit.Attributes.AudioCompressionType = MediaToolkit.AudioCompressionType.Pcm;
+			toolkit.Attributes.AudioCompressionType = MediaToolkit.AudioCompressionType.PCM;
 
 			toolkit.Attributes.TimeCode= start;
 			toolkit.Attributes.Format.DropFrame = Start.DropFrame;

@@ -449,7 +449,7 @@ namespace Obratia.Soa.Pipeline
           {
             try
             {
-              if(!File.Exists(path) && !Directory.Exists(path))
+              if(!System.IO.File.Exists(path) && !Directory.Exists(path))
               {
                 counterUsed = count;
                 return path;
@@ -467,7 +467,7 @@ namespace Obratia.Soa.Pipeline
           }
           else
           {
-            if(!containsCounter || (!File.Exists(path) && !Directory.Exists(path)))
+            if(!containsCounter || (!System.IO.File.Exists(path) && !Directory.Exists(path)))
               return path;
           }
           // A uint counter wraps to 0 after its maximum instead of throwing.
@@ -482,7 +482,7 @@ namespace Obratia.Soa.Pipeline
         {
           name = System.IO.Path.ChangeExtension(name, this.Extension);
           string path = System.IO.Path.Combine(directory, name);
-          if(!File.Exists(path) && !Directory.Exists(path))
+          if(!System.IO.File.Exists(path) && !Directory.Exists(path))
             return path;
           name = string.Format("{0}-{1}", clip.Name, i);
         }

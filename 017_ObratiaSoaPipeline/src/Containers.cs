@@ -414,7 +414,7 @@ namespace Obratia.Soa.Pipeline
 				throw new NullReferenceException("Current stream is null");
 				
 			stream.OpenTarget();
-			stream.Writer.OnWriterOpen();
+			stream.Writer.OnWriterOpen(stream);
 				
 			Trace.WriteLineIf(Namespace.TraceVerbose, 
 				String.Format("starting transfer to '{0}')", stream.Target.Name),  
@@ -460,7 +460,7 @@ namespace Obratia.Soa.Pipeline
 			{
 				// Always runs, so the writer is told the stream is closed and the temporary file
 				// is deleted even after an error.
-				stream.Writer.OnWriterClose();
+				stream.Writer.OnWriterClose(stream);
 				stream.Dispose();
 			}
 		}
@@ -524,7 +524,7 @@ namespace Obratia.Soa.Pipeline
 					source.Close();
 					
 					if (source is FileStream) 
-						File.Delete((source as FileStream).Name);
+						System.IO.File.Delete((source as FileStream).Name);
 					
 					source = null;
 				}

@@ -201,7 +201,7 @@ namespace Obratia.Soa.Pipeline
         public WriterStream GetWriterStream(Writer writer)
         {
             SetClipPath(writer.Clip);
-            return GetWriterStream(writer, writer.Clip.Path, EssenceType.All);
+            return GetWriterStream(writer, writer.Clip.Path, Obratia.Soa.Pipeline.StorageModel.EssenceType.All);
         }
     }
 }

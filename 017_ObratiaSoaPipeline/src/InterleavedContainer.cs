@@ -38,7 +38,7 @@ namespace Obratia.Soa.Pipeline
 			// that path.
 			SetClipPath(writer.Clip);
 			// An interleaved container writes every essence type into one stream per clip.
-			return GetWriterStream(writer, writer.Clip.Path, EssenceType.All);
+			return GetWriterStream(writer, writer.Clip.Path, Obratia.Soa.Pipeline.StorageModel.EssenceType.All);
 		}
 		#endregion
 	}

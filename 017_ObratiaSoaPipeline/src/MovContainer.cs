@@ -258,14 +258,14 @@ namespace Obratia.Soa.Pipeline
 			// The writer style picks the writer class. Only the Open writer receives
 			// timecodeCoherence, and it rewrites the movie only when storage is DAS or SAN.
 			if (style == MovWriter.Open)
-				return new OpenMovWriter(this, clip, start, duration, insertCaptionTrack, timecodeCoherence, enableTimeCodeTrack) {WillRewriteMovie = StorageModel == StorageModel.DAS || StorageModel == StorageModel.SAN};
+				return new OpenMovWriter(this, clip, start, duration, insertCaptionTrack, timecodeCoherence, enableTimeCodeTrack) {WillRewriteMovie = StorageModel == Obratia.Soa.Pipeline.StorageModel.DAS || StorageModel == Obratia.Soa.Pipeline.StorageModel.SAN};
 			else if (style == MovWriter.Segmented)
 				return new SegmentedMovWriter(this, clip, start, duration, insertCaptionTrack, enableTimeCodeTrack);
 			else if (style == MovWriter.Closed)
 			{
 				// A Closed file cannot be produced on NAS storage, so the request fails with
 				// NotSupportedException instead of returning a writer.
-				if (StorageModel == StorageModel.NAS)
+				if (StorageModel == Obratia.Soa.Pipeline.StorageModel.NAS)
 					throw new NotSupportedException("Cannot create closed file with NAS storage model");
 				return new ClosedMovWriter(this, clip, start, duration, insertCaptionTrack, enableTimeCodeTrack);
 			}

@@ -82,7 +82,7 @@ namespace Obratia.Soa.Pipeline
                     get
                     {
 						Mp4.Apple.PixelAspectRatio pasp = description.Extensions.Find(
-							e => e.Type == BoxType.Pasp) as Mp4.Apple.PixelAspectRatio;
+							e => e.Type == BoxType.pasp) as Mp4.Apple.PixelAspectRatio;
 
 						UInt32 vSpacing = (pasp == null) ? 1u : pasp.HorizontalSpacing;
 						UInt32 hSpacing = (pasp == null) ? 1u : pasp.VerticalSpacing;
@@ -129,7 +129,7 @@ namespace Obratia.Soa.Pipeline
                     get
                     {
 						Mp4.Apple.FieldInfo fiel = description.Extensions.Find(
-							e => e.Type == BoxType.Fiel) as Mp4.Apple.FieldInfo;
+							e => e.Type == BoxType.fiel) as Mp4.Apple.FieldInfo;
 
                         switch (description.Height)
                         {
@@ -299,7 +299,7 @@ namespace Obratia.Soa.Pipeline
 						}
 
 						Mp4.Apple.AudioDecompressionParams ddesc = description.Extensions.Find(
-							e => e.Type == BoxType.Wave) as Mp4.Apple.AudioDecompressionParams;
+							e => e.Type == BoxType.wave) as Mp4.Apple.AudioDecompressionParams;
 
 						try
 						{
@@ -377,7 +377,7 @@ namespace Obratia.Soa.Pipeline
                         }
                         else
                         {
-                            size = description.BitsPerSample / 8;
+                            size = (int)description.BitsPerSample / 8;
                         }
 
                         return size;
@@ -1222,10 +1222,10 @@ namespace Obratia.Soa.Pipeline
                 if (size == 0)
                     break;
 
-                if (type == BoxType.Mdat)
+                if (type == BoxType.mdat)
                     ++moovCount;
 
-                if (type == BoxType.Moov)
+                if (type == BoxType.moov)
                     break;
 
                 SkipBox.Skip(start, size, type, reader);

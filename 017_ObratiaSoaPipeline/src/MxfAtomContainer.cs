@@ -709,7 +709,7 @@ namespace Obratia.Soa.Pipeline
             // from clip.Path; a format that returns null earlier leaves the path untouched.
             SetClipPath(clip);
 
-            pictureWriter.Name = Path.GetFileNameWithoutExtension(
+            pictureWriter.Name = System.IO.Path.GetFileNameWithoutExtension(
                 clip.Path
             );
 
@@ -834,10 +834,10 @@ namespace Obratia.Soa.Pipeline
         {
             // The data file sits beside the clip, with "D" added to the base name. For example, a
             // clip at dir/clip.mxf gives dir/clipD.mxf.
-            string name = Path.GetFileNameWithoutExtension(clip.Path);
+            string name = System.IO.Path.GetFileNameWithoutExtension(clip.Path);
             name = name + "D";
-            var directory = Path.GetDirectoryName(clip.Path);
-            directory = Path.Combine(directory, name);
+            var directory = System.IO.Path.GetDirectoryName(clip.Path);
+            directory = System.IO.Path.Combine(directory, name);
             directory = directory + "." + Extension;
 
             return directory;
@@ -845,12 +845,12 @@ namespace Obratia.Soa.Pipeline
 
         public string GetAudioPath(Clip clip, int channel)
         {
-            string name = Path.GetFileNameWithoutExtension(clip.Path);
+            string name = System.IO.Path.GetFileNameWithoutExtension(clip.Path);
             // The audio file name adds the channel number as two digits. For example, channel 3 of
             // dir/clip.mxf gives dir/clip03.mxf; numbers from 100 up use three digits.
             name = string.Format("{0}{1:D2}", name, channel);
-            var directory = Path.GetDirectoryName(clip.Path);
-            directory = Path.Combine(directory, name);
+            var directory = System.IO.Path.GetDirectoryName(clip.Path);
+            directory = System.IO.Path.Combine(directory, name);
             directory = directory + "." + Extension;
 
             return directory;
@@ -860,7 +860,7 @@ namespace Obratia.Soa.Pipeline
         {
             return GetWriterStream(
                 writer, GetVideoPath(writer.Clip),
-                EssenceType.Video
+                Obratia.Soa.Pipeline.StorageModel.EssenceType.Video
             );
         }
 
@@ -868,7 +868,7 @@ namespace Obratia.Soa.Pipeline
         {
             return GetWriterStream(
                 writer, GetAncillaryDataPath(writer.Clip),
-                EssenceType.Data
+                Obratia.Soa.Pipeline.StorageModel.EssenceType.Data
             );
         }
 
@@ -876,7 +876,7 @@ namespace Obratia.Soa.Pipeline
         {
             return GetWriterStream(
                 writer, GetAudioPath(writer.Clip, channel),
-                EssenceType.Audio
+                Obratia.Soa.Pipeline.StorageModel.EssenceType.Audio
             );
         }
     }

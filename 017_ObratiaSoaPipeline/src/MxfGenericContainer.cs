@@ -211,9 +211,9 @@ namespace Obratia.Soa.Pipeline
         /// SetContainer reads it back by that same GUID. Changing an attribute GUID therefore
         /// orphans previously saved values.
         /// </summary>
-        public override Container GetContainer()
+        public override Obratia.Soa.Vocabulary.Container GetContainer()
         {
-            Container container = base.GetContainer();
+            Obratia.Soa.Vocabulary.Container container = base.GetContainer();
             container.Description = "SMPTE 379M OP-1a Generic Container";
 
             Guid identifier = PropertyIdentifierAttribute.FromType(GetType(), "Style");
@@ -244,7 +244,7 @@ namespace Obratia.Soa.Pipeline
         /// containers keep the defaults: Open style and zero for the VANC/VBI sizes. The casts
         /// assume each stored value has the type it was added with.
         /// </summary>
-        public override void SetContainer(Container container)
+        public override void SetContainer(Obratia.Soa.Vocabulary.Container container)
         {
             base.SetContainer(container);
 

@@ -158,7 +158,7 @@ namespace Obratia.Soa.Pipeline
         public override void ReadIndex()
         {
             if (container == null)
-                stream = new DasReaderStream(this, this.Clip.Path);
+                stream = new DirectAttachedStorage.DasReaderStream(this, this.Clip.Path);
             else
                 stream = container.GetReaderStream(this);
 

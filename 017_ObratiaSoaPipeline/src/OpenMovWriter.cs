@@ -2,6 +2,7 @@ using System;
 using Obratia.Soa;
 using Obratia.Soa.Media;
 using Obratia.Soa.Media.Mp4;
+using Mp4 = Obratia.Soa.Media.Mp4;
 using Obratia.Soa.Net;
 
 namespace Obratia.Soa.Pipeline

@@ -125,25 +125,25 @@ namespace Obratia.Soa.Pipeline
         public WriterStream GetVidCacheControlWriterStream(Writer writer)
         {
             return GetWriterStream(writer, System.IO.Path.ChangeExtension(
-                GetVideoPath(writer.Clip), "vcc"), StorageModel.EssenceType.Video);
+                GetVideoPath(writer.Clip), "vcc"), Obratia.Soa.Pipeline.StorageModel.EssenceType.Video);
         }
 
         public WriterStream GetVidCacheWriterStream(Writer writer)
         {
             return GetWriterStream(writer, System.IO.Path.ChangeExtension(
-                GetVideoPath(writer.Clip), "vid"), StorageModel.EssenceType.Video);
+                GetVideoPath(writer.Clip), "vid"), Obratia.Soa.Pipeline.StorageModel.EssenceType.Video);
         }
 
         public WriterStream GetVidCacheFrameIndexWriterStream(Writer writer)
         {
             return GetWriterStream(writer, System.IO.Path.ChangeExtension(
-                GetVideoPath(writer.Clip), "vfi"), StorageModel.EssenceType.Video);
+                GetVideoPath(writer.Clip), "vfi"), Obratia.Soa.Pipeline.StorageModel.EssenceType.Video);
         }
 
         public WriterStream GetVidCachePacketIndexWriterStream(Writer writer)
         {
             return GetWriterStream(writer, System.IO.Path.ChangeExtension(
-                GetVideoPath(writer.Clip), "vpi"), StorageModel.EssenceType.Video);
+                GetVideoPath(writer.Clip), "vpi"), Obratia.Soa.Pipeline.StorageModel.EssenceType.Video);
         }
     }
 }

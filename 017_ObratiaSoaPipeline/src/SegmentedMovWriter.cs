@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Obratia.Soa;
 using Obratia.Soa.Media;
 using Obratia.Soa.Media.Mp4;
+using Mp4 = Obratia.Soa.Media.Mp4;
 using Obratia.Soa.Net;
 
 namespace Obratia.Soa.Pipeline

@@ -50,9 +50,9 @@ namespace Obratia.Soa.Pipeline
 			}
 		}
 
-		public override Container GetContainer()
+		public override Obratia.Soa.Vocabulary.Container GetContainer()
 		{
-			Container container = base.GetContainer();
+			Obratia.Soa.Vocabulary.Container container = base.GetContainer();
 
 			container.Description = "Obratia Intermediate Format";
 
@@ -60,7 +60,7 @@ namespace Obratia.Soa.Pipeline
 			// property.
 			Guid versionId = PropertyIdentifierAttribute.FromType(this.GetType(), "Version");
 
-			Parameter version = container.AddParameter(versionId, typeof (uint));
+			Obratia.Soa.Vocabulary.Parameter version = container.AddParameter(versionId, typeof (uint));
 
 			version.Name = "Version";
 			version.Value = Version;
@@ -68,13 +68,13 @@ namespace Obratia.Soa.Pipeline
 			return container;
 		}
 
-		public override void SetContainer(Container container)
+		public override void SetContainer(Obratia.Soa.Vocabulary.Container container)
 		{
 			base.SetContainer(container);
 
 			Guid versionId = PropertyIdentifierAttribute.FromType(this.GetType(), "Version");
 
-			Parameter version = container[versionId];
+			Obratia.Soa.Vocabulary.Parameter version = container[versionId];
 
 			if (version != null)
 			{
@@ -161,7 +161,7 @@ namespace Obratia.Soa.Pipeline
 		/// <summary>
 		/// Every profile is sized by the presentation frame size, so a zero size gives no profile.
 		/// </summary>
-		public override RtpProfile GetVideoProfile(Presentation.Presentation presentation)
+		public override RtpProfile GetVideoProfile(Presentation presentation)
 		{
 			int frameSize = presentation.FrameSize;
 			if (frameSize == 0)

@@ -216,7 +216,7 @@ namespace Obratia.Soa.Pipeline
 
 						// Copies straight into the existing buffer, which must already be at least
 						// frame.Length bytes.
-						Buffer.BlockCopy(frame.Buffer, 0, video.Buffer, 0, video.Length);
+						System.Buffer.BlockCopy(frame.Buffer, 0, video.Buffer, 0, video.Length);
 
 						// track current channel
 						channelPosition = 0;

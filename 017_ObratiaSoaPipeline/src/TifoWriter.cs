@@ -196,20 +196,20 @@ namespace Obratia.Soa.Pipeline
 				{
 					case Media.VideoFormat.DvNtsc:
 						format = Media.VideoFormat.DvNtscAvid;
-						order = Tifo.VideoTrack.FieldOrder.Bottom;
+						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.DvcProNtsc:
 						format = Media.VideoFormat.DvcProNtscAvid;
-						order = Tifo.VideoTrack.FieldOrder.Bottom;
+						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.DvPal:
 						format = Media.VideoFormat.DvPalAvid;
-						order = Tifo.VideoTrack.FieldOrder.Bottom;
+						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.DvcProPal:
 						// DVCPRO PAL is stored with the DvPal format, unlike the other DV cases.
 						format = Media.VideoFormat.DvPal;
-						order = Tifo.VideoTrack.FieldOrder.Bottom;
+						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.Mpeg2:
 					case Media.VideoFormat.Imx30Ntsc:
@@ -218,7 +218,7 @@ namespace Obratia.Soa.Pipeline
 					case Media.VideoFormat.Imx40Pal:
 					case Media.VideoFormat.Imx50Ntsc:
 					case Media.VideoFormat.Imx50Pal:
-						order = Tifo.VideoTrack.FieldOrder.Top;
+						order = Tifo.VideoTrack.FieldOrder.UpperFieldFirst;
 						break;
 					default:
 						// A resolution not listed leaves the order at zero.
@@ -232,11 +232,11 @@ namespace Obratia.Soa.Pipeline
 								break;
 							case VerticalResolution.i480:
 							case VerticalResolution.i486:
-								order = Tifo.VideoTrack.FieldOrder.Bottom;
+								order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 								break;
 							case VerticalResolution.i1080:
 							case VerticalResolution.i576:
-								order = Tifo.VideoTrack.FieldOrder.Top;
+								order = Tifo.VideoTrack.FieldOrder.UpperFieldFirst;
 								break;
 						}
 
@@ -274,17 +274,17 @@ namespace Obratia.Soa.Pipeline
 
 				// frame type
 
-				Tifo.VideoFrame.Type type = Tifo.VideoFrame.Type.Key;
+				Tifo.VideoFrame.Type type = Tifo.VideoFrame.Type.I;
 
 				if (video is Mpeg2LongGopVideoFrame)
 				{
 					switch ((video as Mpeg2LongGopVideoFrame).PictureType)
 					{
 						case MpegPictureType.P:
-							type = Tifo.VideoFrame.Type.Forward;
+							type = Tifo.VideoFrame.Type.P;
 							break;
 						case MpegPictureType.B:
-							type = Tifo.VideoFrame.Type.BiDirectional;
+							type = Tifo.VideoFrame.Type.B;
 							break;
 					}
 				}
@@ -294,7 +294,7 @@ namespace Obratia.Soa.Pipeline
 				// at zero.
 				if (frames == 0)
 				{
-					if (type == Tifo.VideoFrame.Type.BiDirectional || type == Tifo.VideoFrame.Type.Forward)
+					if (type == Tifo.VideoFrame.Type.B || type == Tifo.VideoFrame.Type.P)
 					{
 						return;
 					}
@@ -378,28 +378,28 @@ namespace Obratia.Soa.Pipeline
 					{
 						case Media.AudioFormat.Pcm24LittleEndian:
 							type = Tifo.TifoAudioFormat.Pcm24LittleEndian;
-							if (presentation.AudioTracks[track].Format == SessionOptions.ChannelFormat.DolbyE)
+							if (presentation.AudioTracks[track].Format == Media.AudioFormat.DolbyE)
 							{
 								type = Tifo.TifoAudioFormat.Pcm24LittleEndianDolbyE;
 							}
 							break;
 						case Media.AudioFormat.Pcm24BigEndian:
 							type = Tifo.TifoAudioFormat.Pcm24BigEndian;
-							if (presentation.AudioTracks[track].Format == SessionOptions.ChannelFormat.DolbyE)
+							if (presentation.AudioTracks[track].Format == Media.AudioFormat.DolbyE)
 							{
 								type = Tifo.TifoAudioFormat.Pcm24BigEndianDolbyE;
 							}
 							break;
 						case Media.AudioFormat.Pcm16LittleEndian:
 							type = Tifo.TifoAudioFormat.Pcm16LittleEndian;
-							if (presentation.AudioTracks[track].Format == SessionOptions.ChannelFormat.DolbyE)
+							if (presentation.AudioTracks[track].Format == Media.AudioFormat.DolbyE)
 							{
 								type = Tifo.TifoAudioFormat.Pcm16LittleEndianDolbyE;
 							}
 							break;
 						case Media.AudioFormat.Pcm16BigEndian:
 							type = Tifo.TifoAudioFormat.Pcm16BigEndian;
-							if (presentation.AudioTracks[track].Format == SessionOptions.ChannelFormat.DolbyE)
+							if (presentation.AudioTracks[track].Format == Media.AudioFormat.DolbyE)
 							{
 								type = Tifo.TifoAudioFormat.Pcm16BigEndianDolbyE;
 							}

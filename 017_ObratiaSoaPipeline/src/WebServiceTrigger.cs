@@ -115,7 +115,7 @@ namespace Obratia.Soa.Pipeline
         /// <summary>
         /// Returns API documentation
         /// </summary>
-        public Stream Documentation()
+        public System.IO.Stream Documentation()
         {
             WebOperationContext.Current.OutgoingResponse.ContentType = "text/html";
             return new MemoryStream(Encoding.UTF8.GetBytes(Resources.TriggerEngine));
