@@ -311,7 +311,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
             }
         }
 
-		Field<ClipState> state = new Field<ClipState>(ClipState.Empty);
+		Field<ClipState> state = new Field<ClipState>(ClipState.Waiting);
         [XmlElement(Namespace = "urn:obratia.net:soa:core")]
 		public Field<ClipState> State
 		{

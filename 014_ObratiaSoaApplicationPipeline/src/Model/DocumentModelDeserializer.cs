@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Obratia.Soa.Pipeline;
 using Obratia.Soa.Vocabulary;
-using Obratia.Soa.Application.Utilities;
-using Obratia.Soa.Application.Pipeline.Views;
 using Obratia.Soa.Application.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.Model

@@ -29,7 +29,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			// This runs before TimeBase is set because it only needs the options and presentation,
 			// not the document settings.
 			CreateNewWorkingClip (null);
-			Document.TimeBase = TimeBase.TimeCode;
+			Document.TimeBase = TimeBase.Device;
 		}
 
 		public LogDocumentModel(LogDocument document, MainModel mainModel) :
@@ -105,7 +105,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			foreach (ClipBase clipBase in this.Document.Clips.Where(c => tapeName == null || tapeName.Equals(c.Tape)))
 			{
 				// Clears run state from any earlier pass so each clip is queued fresh.
-				clipBase.State = new Field<ClipState>(ClipState.NoOp);
+				clipBase.State = new Field<ClipState>(ClipState.Waiting);
 				clipBase.LastError = null;
 
 				if (string.IsNullOrEmpty(clipBase.Tape))

@@ -5,7 +5,6 @@ using Obratia.Soa.Media;
 using Obratia.Soa.Net;
 using Obratia.Soa.Pipeline;
 using Obratia.Soa.Vocabulary;
-using Obratia.Soa.Application.Pipeline.Views.Utils;
 
 namespace Obratia.Soa.Application.Pipeline.Model
 {

@@ -65,7 +65,7 @@ namespace Obratia.Soa.Application.Pipeline.Model {
 
             foreach (var c in Document.Clips) {
                 // Initialize capture state
-                c.State = new Field<ClipState>(ClipState.Undefined);
+                c.State = new Field<ClipState>(ClipState.Waiting);
                 c.LastError = null;
 
                 // A clip that crosses midnight has an end frame count below its start, so one

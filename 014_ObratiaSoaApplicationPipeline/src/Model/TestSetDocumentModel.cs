@@ -16,6 +16,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
     using Obratia.Soa.Vocabulary;
     using Media = Obratia.Soa.Media;
     using Pipeline = Obratia.Soa.Pipeline;
+    using Container = Obratia.Soa.Pipeline.Container;
 
     public class TestSetDocumentModel
         : DocumentModel<TestSetDocument>,
@@ -115,7 +116,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
         /// <param name="e"></param>
         protected override void OnEngineStateChanged(object sender, Pipeline.EngineEventArgs e)
         {
-            if (e.State == Pipeline.EngineState.Ready)
+            if (e.State == Pipeline.EngineState.Idle)
             {
                 // The start is queued on the UI dispatcher with a five second pause, which gives
                 // the engine time to settle between clips; that pause blocks the UI thread while
@@ -167,7 +168,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
             Pipeline.Clip clip = new Pipeline.Clip(CaptureEngine, new TimeCode(test.Video.FrameRate, false), Document.Frames)
             {
                 Name = TestClipName,
-                Path = Path.Combine(Document.Path, TestClipName),
+                Path = System.IO.Path.Combine(Document.Path, TestClipName),
                 Metadata = new Metadata(),
             };
             // Extensions is added after a dot, so a non-null empty value leaves the path ending in
@@ -191,16 +192,14 @@ namespace Obratia.Soa.Application.Pipeline.Model
                 // code empty, and the request is sent anyway.
                 switch (Presentation.VerticalResolution)
                 {
-                    case Pipeline.VerticalResolution.SD480:
-                    case Pipeline.VerticalResolution.SD480NonSquarePixel:
-                    case Pipeline.VerticalResolution.SD576:
-                        code = "df00";
+                    case Pipeline.VerticalResolution.i480:
+                    case Pipeline.VerticalResolution.i486:
+                    case Pipeline.VerticalResolution.i576:
+                        // The engines keep an SD frame's width apart from its lines: 720 wide
+                        // takes the second code.
+                        code = Presentation.HorizontalResolution == Pipeline.HorizontalResolution.C720 || Presentation.HorizontalResolution == Pipeline.HorizontalResolution.A720 ? "df01" : "df00";
                         break;
-                    case Pipeline.VerticalResolution.SD720x480:
-                    case Pipeline.VerticalResolution.SD720x576:
-                        code = "df01";
-                        break;
-                    case Pipeline.VerticalResolution.HD1080:
+                    case Pipeline.VerticalResolution.i1080:
                         if (Presentation.FrameRate == 25.0)
                         {
                             code = "df12";
@@ -214,7 +213,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
                             code = "df14";
                         }
                         break;
-                    case Pipeline.VerticalResolution.HD1080psf:
+                    case Pipeline.VerticalResolution.p1080:
                         if (Presentation.FrameRate < 24.0)
                         {
                             code = "df15";
@@ -236,7 +235,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
                             code = "df19";
                         }
                         break;
-                    case Pipeline.VerticalResolution.HD720:
+                    case Pipeline.VerticalResolution.p720:
                         if (Presentation.FrameRate < 24.0)
                         {
                             code = "df02";
@@ -501,11 +500,10 @@ namespace Obratia.Soa.Application.Pipeline.Model
                     // PAL formats - but not 60i/60p
                     if (isPAL && !Document.UseSigGen)
                     {
-                        if (video.HorizontalResolution == Pipeline.HorizontalResolution.HD720_Progressive_60 ||
-                            video.HorizontalResolution == Pipeline.HorizontalResolution.HD720_Progressive_60_1001 ||
-                            video.HorizontalResolution == Pipeline.HorizontalResolution.HD1080_Interlace_60 ||
-                            video.HorizontalResolution == Pipeline.HorizontalResolution.HD720_Progressive_59_94 ||
-                            video.HorizontalResolution == Pipeline.HorizontalResolution.HD720_Progressive_60_Ref1080)
+                        // The engines give the rate apart from the resolution: 60i is 1080 lines
+                        // at 29.97 or 30 frames, 60p is 720 lines at 59.94 or 60.
+                        if ((video.VerticalResolution == Pipeline.VerticalResolution.i1080 && video.FrameRate > 25.0) ||
+                            (video.VerticalResolution == Pipeline.VerticalResolution.p720 && video.FrameRate > 50.0))
                         {
                             match = false;
                         }

@@ -60,7 +60,7 @@ namespace Obratia.Soa.Application.Pipeline.Model {
         #region Methods
         /// <summary>
         /// Handle engine state change and set ClipState for all capture clips to
-        /// 'Done' (from 'Undefined') when the engine state changes to 'Idle'.
+        /// 'Closed' (from 'Waiting') when the engine state changes to 'Idle'.
         /// </summary>
         /// <param name="sender">The object that sent the event.</param>
         /// <param name="e">The event arguments.</param>
@@ -72,8 +72,8 @@ namespace Obratia.Soa.Application.Pipeline.Model {
                 var d = Application.Current.Dispatcher;
                 d.BeginInvoke(new ThreadStart(() => {
                     foreach(var c in Document.Clips) {
-                        if(c.State.Value == ClipState.Undefined)
-                            c.State = new Field<ClipState>(ClipState.Done);
+                        if(c.State.Value == ClipState.Waiting)
+                            c.State = new Field<ClipState>(ClipState.Closed);
                     }
                 }));
             }
