@@ -9,7 +9,7 @@ namespace Obratia.Soa.Application.Controls
   public enum RotateDirection
   {
     Clockwise,
-    CounterClockwise,
+    Counterclockwise,
   }
 
   public delegate void RotatedRoutedEventHandler(object sender, RotatedEventArgs args);
