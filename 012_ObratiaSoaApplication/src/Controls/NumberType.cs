@@ -11,5 +11,6 @@ namespace Obratia.Soa.Application.Controls
   {
     Integer,
     Decimal,
+    Float = Decimal,
   }
 }

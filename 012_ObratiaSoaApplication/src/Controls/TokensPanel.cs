@@ -5,6 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Markup;
 using Obratia.Soa.Vocabulary.Tokens;
+using Obratia.Soa.Application.Pipeline.Controls;
 
 namespace Obratia.Soa.Application.Controls
 {
