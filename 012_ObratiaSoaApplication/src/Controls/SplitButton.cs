@@ -52,6 +52,12 @@ namespace Obratia.Soa.Application.Controls
             {
                 button.Click += OnButtonClick;
             }
+
+            // Items declared in XAML leave the collection before its first item.
+            if (Items.CurrentItem == null)
+            {
+                Items.MoveCurrentToFirst();
+            }
         }
 
         protected override DependencyObject GetContainerForItemOverride()
