@@ -66,13 +66,15 @@ namespace Obratia.Soa.Media.Mxf
                     uleElementKey == UL.MXF_GC_UNCOMPRESSED_FRAME_PICTURE_ELEMENT)
                     this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
 
-                uleElementKey[14] = 0xFF;
+                // Count and element number are set to the labels' own bytes (0x01, 0x00), so any count
+                // and number match.
+                uleElementKey[14] = 0x01;
                 if (uleElementKey == UL.MXF_GC_BWF_FRAME_SOUND_ELEMENT ||
                     uleElementKey == UL.MXF_GC_8CHANNEL_AES3_SOUND_ELEMENT ||
                     uleElementKey == UL.MXF_GC_AES_FRAME_SOUND_ELEMENT)
                     this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
 
-                uleElementKey[16] = 0xFF;
+                uleElementKey[16] = 0x00;
                 if (uleElementKey == UL.MXF_GC_ANC_FRAME_ELEMENT)
                     this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
             } while (stream.Position <= genericContainerOffset + this.IndexTable.GetEditUnitByteCount());
@@ -158,7 +160,8 @@ namespace Obratia.Soa.Media.Mxf
                 UL uleElementKey = new UL();
                 uleElementKey.Read(stream);
 
-                uleElementKey[16] = 0xFF;
+                // Element number set to the label's own (0x00), so any element number matches.
+                uleElementKey[16] = 0x00;
                 if (uleElementKey == UL.MXF_GC_ANC_FRAME_ELEMENT)
                     return i;
             }

@@ -31,19 +31,23 @@ namespace PipelineControl.Tests.Media
             writer.Sound.AudioFormat = AudioFormat.Int16Little;
             writer.Sound.ChannelCoding.Add(UL.UNCOMPRESSED_SOUND_CODING_UNDEFINED_SOURCE);
             writer.Sound.ChannelCoding.Add(UL.UNCOMPRESSED_SOUND_CODING_UNDEFINED_SOURCE);
+            writer.Data = new AncDataItem(writer);
+            writer.Data.FrameSize = 100;
             TimeCode start = new TimeCode(25, false) { TotalFrames = 90000 };
             writer.StartingTimeCode = start;
             writer.Duration = Frames;
 
             // 1920 stereo 16-bit samples per frame at 25/1; sample s of channel c is s * 2 + c.
             byte[] sound = new byte[1920 * 4];
+            // An ancillary data frame with no packets: two skipped words, then a count of 0.
+            byte[] data = new byte[12];
             for (int s = 0; s < 1920 * 2; s++)
                 BitConverter.GetBytes((short)s).CopyTo(sound, s * 2);
 
             MemoryStream stream = new MemoryStream();
             writer.WriteHeaderPartition(stream);
             for (int frame = 0; frame < Frames; frame++)
-                writer.WriteContentPackage(stream, start + frame, Picture(frame, DvPictureItem.DV_25_625), DvPictureItem.DV_25_625, sound, sound.Length, null, 0);
+                writer.WriteContentPackage(stream, start + frame, Picture(frame, DvPictureItem.DV_25_625), DvPictureItem.DV_25_625, sound, sound.Length, data, data.Length);
             long footer = stream.Position;
             writer.WriteFooterPartition(stream);
 
@@ -58,17 +62,19 @@ namespace PipelineControl.Tests.Media
             Assert.Equal(90000, reader.GetStartingTimeCode().TotalFrames);
             Assert.Equal(UL.IEC_DV_25_625_PICTURE_CODING, reader.GetSourcePackageFileDescriptors().OfType<CDCIEssenceDescriptor>().Single().GetPictureEssenceCoding());
 
-            // Delta entries: system item, picture, then one element per sound channel.
+            // Delta entries: system item, data, picture, then one element per sound channel.
             int picture = reader.GetPictureDeltaEntryIndex(stream);
             int channels = reader.GetSoundDeltaEntryIndex(stream);
-            Assert.Equal(1, picture);
-            Assert.Equal(2, channels);
+            Assert.Equal(1, reader.GetDataDeltaEntryIndex(stream));
+            Assert.Equal(2, picture);
+            Assert.Equal(3, channels);
             for (int frame = 0; frame < Frames; frame++)
             {
                 Assert.Equal(Picture(frame, DvPictureItem.DV_25_625), reader.GetEssenceElement(stream, frame, picture).Value);
                 byte[] right = reader.GetEssenceElement(stream, frame, channels + 1).Value;
                 Assert.Equal(1920 * 2, right.Length);
                 Assert.Equal(7 * 2 + 1, BitConverter.ToInt16(right, 7 * 2));
+                Assert.Equal(new byte[2], reader.GetEssenceElement(stream, frame, 1).Value);
             }
 
             // The footer follows the last edit unit of the constant-size index.
