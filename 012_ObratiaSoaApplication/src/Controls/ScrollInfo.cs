@@ -114,7 +114,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         /// <summary>
         /// Verify that control is in scrolling mode (it has a ScrollOwner)
         /// </summary>
-        private bool IsScrolling
+        internal bool IsScrolling
         {
             get { return (this.scrollOwner != null); }
         }
