@@ -7,8 +7,6 @@ using Obratia.Soa.Media.Mp4;
 using Obratia.Soa.Media.Mp4.Avid;
 using Obratia.Soa.Media.Mp4.Apple;
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.Nodes;
-using Obratia.Soa.Pipeline.Vocabulary;
 
 namespace Obratia.Soa.Application.Pipeline.Converters
 {
