@@ -5,7 +5,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
         /// <summary>
         /// The command and parameter are fixed once built, and a null parameter is stored as given.
         /// </summary>
-        public PlaybackEngineAndDeckCommandArgs(DocumentModel.PlaybackEngineAndDeckCommand command, object parameter)
+        public PlaybackEngineAndDeckCommandArgs(DocumentModel.PlaybackEngineAndDeckCommand command, object parameter = null)
         {
             Command = command;
             Parameter = parameter;
