@@ -268,11 +268,11 @@ namespace Obratia.Soa.Pipeline
             // Each stream is opened and then wrapped by its format writer. The control and both
             // index paths are registered with the clip.
             vidCacheStream = container.GetVidCacheWriterStream(this);
-            EventWriterStream = vidCacheControlStream;
 
             vidCacheWriter = new VideoCacheWriter(vidCacheStream);
 
             vidCacheControlStream = container.GetVidCacheControlWriterStream(this);
+            EventWriterStream = vidCacheControlStream;
             clip.AddMediaFilePath(vidCacheControlStream.Path);
 
             vidCacheControlWriter = new VideoCacheControlWriter(vidCacheControlStream);

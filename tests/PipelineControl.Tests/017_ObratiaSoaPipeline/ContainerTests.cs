@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using OperationalPatternAtomReader = Obratia.Soa.Media.Mxf.OperationalPatternAtomReader;
+using Obratia.Soa.Net;
+using Obratia.Soa.Media;
+using Obratia.Soa.Pipeline;
+using Xunit;
+
+namespace PipelineControl.Tests.Pipeline
+{
+    public class ContainerTests
+    {
+        static readonly Presentation Raw240 = ClipFiles.Presentation(VideoFormat.Raw, HorizontalResolution.S320, VerticalResolution.p240, 25);
+
+        // Each MOV writer style on SAN storage (the ring buffer): 30 frames at 10:00:00:00, read
+        // back from the middle by time code.
+        [Theory]
+        [InlineData("open")]
+        [InlineData("closed")]
+        [InlineData("segmented")]
+        public void MovClipWrittenByEachStyleReadsBackFramesByTimeCode(string style)
+        {
+            MovContainer container = new MovContainer();
+            container.Style = style == "open" ? MovWriter.Open : style == "closed" ? MovWriter.Closed : MovWriter.Segmented;
+            using (ClipFiles files = new ClipFiles(container, Raw240))
+            {
+                TimeCode start = TimeCode.Parse("10:00:00:00@25");
+                Clip clip = files.Write("clip", start, 30);
+                Assert.Empty(files.Errors);
+                Assert.Equal(ClipState.Closed, clip.State);
+
+                Clip part = new Clip(files.Engine, start + 10, 5) { Path = clip.Path };
+                int[][] read = files.Read(part, 5);
+                Assert.Empty(files.Errors);
+                Assert.Equal(new[] { 10, 11, 12, 13, 14 }, read[0]);
+                Assert.Equal(new[] { 10, 11, 12, 13, 14 }, read[1]);
+            }
+        }
+    
+        // MXF OP-1a (SMPTE 379M generic container, DV 25 PAL with AES3 sound) on SAN storage,
+        // open (header written once) and closed (footer, then the header rewritten).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void MxfGenericContainerClipReadsBackFramesByTimeCode(bool closed)
+        {
+            MxfGenericContainer container = new MxfGenericContainer();
+            container.Style = closed ? MxfGenericContainerWriter.Closed : MxfGenericContainerWriter.Open;
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.DVC25_25_PAL, HorizontalResolution.C720, VerticalResolution.i576, 25);
+            using (ClipFiles files = new ClipFiles(container, presentation))
+            {
+                TimeCode start = TimeCode.Parse("10:00:00:00@25");
+                Clip clip = files.Write("clip", start, 20);
+                Assert.Empty(files.Errors);
+                Assert.Equal(ClipState.Closed, clip.State);
+
+                Clip part = new Clip(files.Engine, start + 5, 3) { Path = clip.Path };
+                int[][] read = files.Read(part, 3);
+                Assert.Empty(files.Errors);
+                Assert.Equal(new[] { 5, 6, 7 }, read[0]);
+                Assert.Equal(new[] { 5, 6, 7 }, read[1]);
+            }
+        }
+    
+        // Avid OP-Atom (one MXF file per essence) on SAN storage: the video file holds each frame
+        // at the offset its index gives, and every audio channel has its own file.
+        [Fact]
+        public void MxfAtomContainerClipWritesOneFilePerEssence()
+        {
+            MxfAtomContainer container = new MxfAtomContainer();
+            container.StorageModel = StorageModel.SAN;
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.IEC_DV25_625_50, HorizontalResolution.C720, VerticalResolution.i576, 25);
+            using (ClipFiles files = new ClipFiles(container, presentation))
+            {
+                Clip clip = files.Write("clip", TimeCode.Parse("10:00:00:00@25"), 10);
+                Assert.Empty(files.Errors);
+                Assert.Equal(ClipState.Closed, clip.State);
+                Assert.Equal(1 + presentation.Channels, clip.MediaFilePaths.Count);
+
+                using (FileStream stream = File.OpenRead(clip.Path))
+                {
+                    OperationalPatternAtomReader reader = new OperationalPatternAtomReader();
+                    reader.ReadHeaderPartition(stream);
+                    reader.ReadBodyPartition(stream);
+                    Assert.Equal(10, reader.GetTrackSequence(reader.GetMaterialPackageTrack()).GetDuration());
+                    Assert.Equal(144000u, reader.GetDataLength());
+                    stream.Position = reader.GetDataOffset(stream, 7);
+                    Assert.Equal(7, stream.ReadByte());
+                }
+            }
+        }
+    
+        // Tifo on SAN storage (DV 25 NTSC stored under the Avid DV code), read back in order.
+        [Fact]
+        public void TifoClipReadsBackFramesInOrder()
+        {
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.DvNtsc, HorizontalResolution.C720, VerticalResolution.i480, 29.97);
+            using (ClipFiles files = new ClipFiles(new TifoContainer(), presentation))
+            {
+                TimeCode start = TimeCode.Parse("01:00:00;00");
+                Clip clip = files.Write("clip", start, 12);
+                Assert.Empty(files.Errors);
+                Assert.Equal(ClipState.Closed, clip.State);
+
+                // The container gives no reader; the reader comes from the file's extension and
+                // reads the frames in file order.
+                Reader reader = Reader.CreateReaderFromClip(clip);
+                reader.ReadIndex();
+                reader.BeginMedia(start);
+                int[][] read = files.Read(reader, start, 3);
+                Assert.Equal(new[] { 0, 1, 2 }, read[0]);
+                Assert.Equal(new[] { 0, 1, 2 }, read[1]);
+            }
+        }
+
+        // SV3 (Motion JPEG A): the frame index file points at each frame's length in the cache file, and
+        // the control file's header counts the frames.
+        [Fact]
+        public void Sv3ClipIndexesEachFrameInTheCacheFile()
+        {
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.MotionJpegA, HorizontalResolution.C720, VerticalResolution.i486, 29.97);
+            presentation.AudioFormat = AudioFormat.Sowt;
+            using (ClipFiles files = new ClipFiles(new SV3Container(), presentation))
+            {
+                Clip clip = files.Write("clip", TimeCode.Parse("01:00:00;00"), 4);
+                Assert.Empty(files.Errors);
+                Assert.Equal(ClipState.Closed, clip.State);
+
+                byte[] control = File.ReadAllBytes(Path.ChangeExtension(clip.Path, "vcc"));
+                Assert.Equal(4, control[16] << 24 | control[17] << 16 | control[18] << 8 | control[19]);
+                byte[] index = File.ReadAllBytes(Path.ChangeExtension(clip.Path, "vfi"));
+                byte[] cache = File.ReadAllBytes(Path.ChangeExtension(clip.Path, "vid"));
+                Assert.Equal(8 + 4 * 8, index.Length);
+                for (int frame = 0; frame < 4; frame++)
+                    Assert.Equal(frame, cache[System.Net.IPAddress.NetworkToHostOrder(BitConverter.ToInt64(index, 8 + 8 * frame)) + 4]);
+            }
+        }
+
+        // Raw essence on SAN storage: the video frames one after another, read back in order by
+        // the essence reader, with silent audio.
+        [Fact]
+        public void EssenceClipReadsBackVideoFramesInOrder()
+        {
+            EssenceContainer container = new EssenceContainer();
+            container.StorageModel = StorageModel.SAN;
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.DVPAL, HorizontalResolution.C720, VerticalResolution.i576, 25);
+            using (ClipFiles files = new ClipFiles(container, presentation))
+            {
+                TimeCode start = TimeCode.Parse("10:00:00:00@25");
+                Clip clip = files.Write("clip", start, 5);
+                Assert.Empty(files.Errors);
+                Assert.Equal(5 * 144000, new FileInfo(clip.Path).Length);
+
+                Reader reader = Reader.CreateReaderFromClip(clip);
+                Assert.Equal(5, reader.Duration);
+                reader.ReadIndex();
+                reader.BeginMedia(start);
+                PcmAudioFrame audio = (PcmAudioFrame)RtpFrame.Acquire(container.GetAudioProfile(presentation));
+                audio.Samples = 1920;
+                for (int frame = 0; frame < 5; frame++)
+                {
+                    RtpVideoFrame video = (RtpVideoFrame)RtpFrame.Acquire(container.GetVideoProfile(presentation));
+                    reader.ReadMedia(start + frame, video, audio, null);
+                    Assert.Equal(frame, video.Buffer[0]);
+                    Assert.Equal(0, audio.Buffer[0]);
+                }
+                reader.EndMedia();
+            }
+        }
+    }
+}
