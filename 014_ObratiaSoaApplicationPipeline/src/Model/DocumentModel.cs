@@ -151,7 +151,11 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		/// </summary>
 		public bool IsDropFrameSuggested
 		{
-			get { return Math.Abs(presentation.FrameRate * 1001 - Math.Round(presentation.FrameRate) * 1000) < 1; }
+			get
+			{
+				double rate = presentation.FrameRate;
+				return Math.Round(rate) % 30 == 0 && Math.Abs(rate * 1001 - Math.Round(rate) * 1000) < 1;
+			}
 		}
 
 		/// <summary>

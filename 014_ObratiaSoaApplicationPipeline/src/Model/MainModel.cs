@@ -33,7 +33,16 @@ namespace Obratia.Soa.Application.Pipeline.Model
 
 			LoadLicense();
 			ComposePlugins();
-			UpdateLinkLocalRoute();
+
+			// Routes set by hand last until the machine restarts, so the chosen one is set again.
+			try
+			{
+				UpdateLinkLocalRoute();
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLineIf(PipelineControl.TraceWarning, "The link-local route could not be set: " + ex.Message);
+			}
 		}
 
 		#region Program-wide models
