@@ -1,0 +1,154 @@
+// Stand-in for the Pipeline capture/playout device, written from the client code (017 DeviceCommand,
+// DeviceMessage, DeviceStatus, LogEngine/PrintEngine controllers): not a rebuilt device. This file is
+// the VTR on the device's RS-422 port: a tape whose time code moves as the deck plays, cues, stops and
+// ejects, driven by Sony 9-pin commands and reported as a 9-pin status message.
+using System;
+using System.Diagnostics;
+
+namespace PipelineDevice
+{
+    public class Deck
+    {
+        private enum Mode { Stop, Play, Record, FastForward, Rewind, Jog, Variable, Shuttle, Cueing, Eject }
+
+        /// <summary>Cueing takes this long, whatever the distance.</summary>
+        private static readonly TimeSpan CueTime = TimeSpan.FromMilliseconds(500);
+
+        private readonly Format format;
+        private readonly Stopwatch clock = Stopwatch.StartNew();
+        private TimeSpan mark;
+        private double position, speed;
+        private Mode mode;
+        private bool cued;
+        private int cue;
+
+        /// <summary>A tape in, playing from the given frame count.</summary>
+        public Deck(Format format, int start)
+        {
+            this.format = format;
+            position = start;
+            Set(Mode.Play, 1);
+        }
+
+        /// <summary>The tape's time code now, as a frame count from midnight.</summary>
+        public int Position
+        {
+            get { lock (this) { Update(); return (int)Math.Floor(position); } }
+        }
+
+        public bool TapeOut
+        {
+            get { lock (this) return mode == Mode.Eject; }
+        }
+
+        private void Update()
+        {
+            TimeSpan now = clock.Elapsed;
+            if (mode == Mode.Cueing)
+            {
+                if (now - mark < CueTime)
+                    return;
+                position = cue;
+                mode = Mode.Stop;
+                cued = true;
+            }
+            else
+                position = Math.Max(0, position + speed * (now - mark).Ticks / format.Period.Ticks);
+            mark = now;
+        }
+
+        private void Set(Mode next, double rate)
+        {
+            Update();
+            mode = next;
+            speed = rate;
+            cued = false;
+        }
+
+        /// <summary>Speed of a jog, variable or shuttle command: 10^(N/32 - 2) times play speed.</summary>
+        private static double Speed(byte[] command)
+        {
+            double n = command.Length > 2 ? command[2] : 0;
+            if (command.Length > 3)
+                n += command[3] / 256.0;
+            return Math.Pow(10, n / 32 - 2);
+        }
+
+        private static int Bcd(byte value)
+        {
+            return (value >> 4) * 10 + (value & 15);
+        }
+
+        /// <summary>
+        /// Acts on one 9-pin command (no checksum) and gives the deck's reply, ACK (10 01). Transport
+        /// commands move the tape (none while it is out); the others (presets, edit modes) are acknowledged only.
+        /// </summary>
+        public byte[] Execute(byte[] command)
+        {
+            lock (this)
+            {
+                int type = command[0] >> 4, id = command.Length > 1 ? command[1] : -1;
+                if (type == 2 && mode != Mode.Eject)
+                {
+                    switch (id)
+                    {
+                        case 0x00: Set(Mode.Stop, 0); break;
+                        case 0x01: Set(Mode.Play, 1); break;
+                        case 0x02: Set(Mode.Record, 1); break;
+                        case 0x0F: Set(Mode.Eject, 0); break;
+                        case 0x10: Set(Mode.FastForward, 30); break;
+                        case 0x20: Set(Mode.Rewind, -30); break;
+                        case 0x11: Set(Mode.Jog, Speed(command)); break;
+                        case 0x21: Set(Mode.Jog, -Speed(command)); break;
+                        case 0x12: Set(Mode.Variable, Speed(command)); break;
+                        case 0x22: Set(Mode.Variable, -Speed(command)); break;
+                        case 0x13: Set(Mode.Shuttle, Speed(command)); break;
+                        case 0x23: Set(Mode.Shuttle, -Speed(command)); break;
+                        case 0x31:
+                            int frames = Bcd(command[2]);
+                            if (format.Modulus >= 40)
+                                frames *= 2;
+                            Set(Mode.Cueing, 0);
+                            cue = format.FromDigits(Bcd(command[5]), Bcd(command[4]), Bcd(command[3]), frames);
+                            break;
+                    }
+                }
+                return new byte[] { 0x10, 0x01 };
+            }
+        }
+
+        /// <summary>Puts a tape in again after an eject, stopped at its start.</summary>
+        public void Load(int start)
+        {
+            lock (this)
+            {
+                position = start;
+                Set(Mode.Stop, 0);
+            }
+        }
+
+        /// <summary>
+        /// The status sense reply 7B 20 with eleven data bytes, the bits DeviceStatus reads: data0
+        /// TapeOut 0x20; data1 Play, Record, FF, Rewind, Eject, Stop; data2 Cued, Reverse, Variable,
+        /// Jog, Shuttle, ServoLock; data4 Cueing; data10 NTSC 0x01.
+        /// </summary>
+        public byte[] Status()
+        {
+            lock (this)
+            {
+                Update();
+                byte[] s = new byte[13];
+                s[0] = 0x7B;
+                s[1] = 0x20;
+                s[2] = (byte)(mode == Mode.Eject ? 0x20 : 0);
+                s[3] = (byte)(mode == Mode.Play ? 0x01 : mode == Mode.Record ? 0x03 : mode == Mode.FastForward ? 0x04 :
+                    mode == Mode.Rewind ? 0x08 : mode == Mode.Eject ? 0x10 : mode == Mode.Stop ? 0x20 : 0);
+                s[4] = (byte)((cued ? 0x01 : 0) | (speed < 0 ? 0x04 : 0) | (mode == Mode.Variable ? 0x08 : 0) |
+                    (mode == Mode.Jog ? 0x10 : 0) | (mode == Mode.Shuttle ? 0x20 : 0) | (mode == Mode.Play || mode == Mode.Record ? 0x80 : 0));
+                s[6] = (byte)(mode == Mode.Cueing ? 0x01 : 0);
+                s[12] = (byte)(format.Modulus % 30 == 0 ? 0x01 : 0);
+                return s;
+            }
+        }
+    }
+}
