@@ -1,8 +1,6 @@
 using System.Linq;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
-using Obratia.Soa.Pipeline.MediaModel;
-using Obratia.Soa.Pipeline.StorageModel;
 using Obratia.Soa.Vocabulary;
 
 namespace Obratia.Soa.Pipeline
@@ -203,7 +201,7 @@ namespace Obratia.Soa.Pipeline
         public WriterStream GetWriterStream(Writer writer)
         {
             SetClipPath(writer.Clip);
-            return GetWriterStream(writer, writer.Clip.Path, EssenceType.All);
+            return GetWriterStream(writer, writer.Clip.Path, Obratia.Soa.Pipeline.StorageModel.EssenceType.All);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.StorageModel;
 using Obratia.Soa.Media;
 
 namespace Obratia.Soa.Pipeline
@@ -39,7 +38,7 @@ namespace Obratia.Soa.Pipeline
 			// that path.
 			SetClipPath(writer.Clip);
 			// An interleaved container writes every essence type into one stream per clip.
-			return GetWriterStream(writer, writer.Clip.Path, EssenceType.All);
+			return GetWriterStream(writer, writer.Clip.Path, Obratia.Soa.Pipeline.StorageModel.EssenceType.All);
 		}
 		#endregion
 	}

@@ -82,7 +82,7 @@ namespace Obratia.Soa.Pipeline
                     get
                     {
 						Mp4.Apple.PixelAspectRatio pasp = description.Extensions.Find(
-							e => e.Type == BoxType.Pasp) as Mp4.Apple.PixelAspectRatio;
+							e => e.Type == BoxType.pasp) as Mp4.Apple.PixelAspectRatio;
 
 						UInt32 vSpacing = (pasp == null) ? 1u : pasp.HorizontalSpacing;
 						UInt32 hSpacing = (pasp == null) ? 1u : pasp.VerticalSpacing;
@@ -129,7 +129,7 @@ namespace Obratia.Soa.Pipeline
                     get
                     {
 						Mp4.Apple.FieldInfo fiel = description.Extensions.Find(
-							e => e.Type == BoxType.Fiel) as Mp4.Apple.FieldInfo;
+							e => e.Type == BoxType.fiel) as Mp4.Apple.FieldInfo;
 
                         switch (description.Height)
                         {
@@ -299,7 +299,7 @@ namespace Obratia.Soa.Pipeline
 						}
 
 						Mp4.Apple.AudioDecompressionParams ddesc = description.Extensions.Find(
-							e => e.Type == BoxType.Wave) as Mp4.Apple.AudioDecompressionParams;
+							e => e.Type == BoxType.wave) as Mp4.Apple.AudioDecompressionParams;
 
 						try
 						{
@@ -377,7 +377,7 @@ namespace Obratia.Soa.Pipeline
                         }
                         else
                         {
-                            size = description.BitsPerSample / 8;
+                            size = (int)description.BitsPerSample / 8;
                         }
 
                         return size;
@@ -669,7 +669,7 @@ namespace Obratia.Soa.Pipeline
 
 					// Construct the pipeline atom.
 					Parser parser = new Parser();
-					VancAtom atom = new VancAtom(ByteOrder.Little);
+					VancAtom atom = new VancAtom(ByteOrder.LittleEndian);
 
 					if (Format.Value == 0x63373038u) // 'c708'
 					{
@@ -1187,7 +1187,7 @@ namespace Obratia.Soa.Pipeline
 
 		protected void ReadMetadata()
 		{
-			metadata = new Metadata();
+			this.metadata = new Metadata();
 			Mp4.Metadata metadata = reader.Movie.Metadata;
 
 			if (metadata == null)
@@ -1212,7 +1212,7 @@ namespace Obratia.Soa.Pipeline
 			long position = stream.Position;
 			int moovCount = 0;
 
-            Obratia.Soa.IO.BinaryReader reader = new Obratia.Soa.IO.BinaryReader(stream, ByteOrder.Big);
+            Obratia.Soa.IO.BinaryReader reader = new Obratia.Soa.IO.BinaryReader(stream, ByteOrder.BigEndian);
             while (moovCount < 2)
             {
                 long start = stream.Position;
@@ -1222,10 +1222,10 @@ namespace Obratia.Soa.Pipeline
                 if (size == 0)
                     break;
 
-                if (type == BoxType.Mdat)
+                if (type == BoxType.mdat)
                     ++moovCount;
 
-                if (type == BoxType.Moov)
+                if (type == BoxType.moov)
                     break;
 
                 SkipBox.Skip(start, size, type, reader);

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.ServiceModel.Syndication;
-using Presentation;
 using Obratia.Soa.Media;
 using Obratia.Soa.Vocabulary;
 using Obratia.Soa.Net;
-using Obratia.Soa.Media.Provider;
 using Obratia.Soa.Media.Tifo;
 
 namespace Obratia.Soa.Pipeline
@@ -52,9 +50,9 @@ namespace Obratia.Soa.Pipeline
 			}
 		}
 
-		public override Container GetContainer()
+		public override Obratia.Soa.Vocabulary.Container GetContainer()
 		{
-			Container container = base.GetContainer();
+			Obratia.Soa.Vocabulary.Container container = base.GetContainer();
 
 			container.Description = "Obratia Intermediate Format";
 
@@ -62,7 +60,7 @@ namespace Obratia.Soa.Pipeline
 			// property.
 			Guid versionId = PropertyIdentifierAttribute.FromType(this.GetType(), "Version");
 
-			Parameter version = container.AddParameter(versionId, typeof (uint));
+			Obratia.Soa.Vocabulary.Parameter version = container.AddParameter(versionId, typeof (uint));
 
 			version.Name = "Version";
 			version.Value = Version;
@@ -70,13 +68,13 @@ namespace Obratia.Soa.Pipeline
 			return container;
 		}
 
-		public override void SetContainer(Container container)
+		public override void SetContainer(Obratia.Soa.Vocabulary.Container container)
 		{
 			base.SetContainer(container);
 
 			Guid versionId = PropertyIdentifierAttribute.FromType(this.GetType(), "Version");
 
-			Parameter version = container[versionId];
+			Obratia.Soa.Vocabulary.Parameter version = container[versionId];
 
 			if (version != null)
 			{
@@ -163,7 +161,7 @@ namespace Obratia.Soa.Pipeline
 		/// <summary>
 		/// Every profile is sized by the presentation frame size, so a zero size gives no profile.
 		/// </summary>
-		public override RtpProfile GetVideoProfile(Presentation.Presentation presentation)
+		public override RtpProfile GetVideoProfile(Presentation presentation)
 		{
 			int frameSize = presentation.FrameSize;
 			if (frameSize == 0)

@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
-using Presentation;
 using Obratia.Soa.Media.Tifo;
 using Obratia.Soa.Media;
-using Obratia.Soa.Media.Provider;
 using Obratia.Soa.Net;
 using AudioTrack = Obratia.Soa.Media.Tifo.AudioTrack;
 
@@ -218,7 +216,7 @@ namespace Obratia.Soa.Pipeline
 
 						// Copies straight into the existing buffer, which must already be at least
 						// frame.Length bytes.
-						Buffer.BlockCopy(frame.Buffer, 0, video.Buffer, 0, video.Length);
+						System.Buffer.BlockCopy(frame.Buffer, 0, video.Buffer, 0, video.Length);
 
 						// track current channel
 						channelPosition = 0;
