@@ -11,12 +11,12 @@ namespace PipelineDevice
     {
         private enum Mode { Stop, Play, Record, FastForward, Rewind, Jog, Variable, Shuttle, Cueing, Eject }
 
-        /// <summary>Cueing takes this long, whatever the distance.</summary>
-        private static readonly TimeSpan CueTime = TimeSpan.FromMilliseconds(500);
+        /// <summary>Cueing takes this many frame periods, whatever the distance.</summary>
+        private const int CueFrames = 15;
 
         private readonly Format format;
         private readonly Stopwatch clock = Stopwatch.StartNew();
-        private TimeSpan mark;
+        private long mark;
         private double position, speed;
         private Mode mode;
         private bool cued;
@@ -30,10 +30,36 @@ namespace PipelineDevice
             Set(Mode.Play, 1);
         }
 
+        /// <summary>
+        /// The device's frame clock: the number of frame periods since it started. The tape moves
+        /// frame by frame on it, so that the frames sent for consecutive periods of a playing tape
+        /// carry consecutive time codes.
+        /// </summary>
+        public long Frame
+        {
+            get { return clock.Elapsed.Ticks / format.Period.Ticks; }
+        }
+
+        /// <summary>How long until the frame clock reaches the frame.</summary>
+        public TimeSpan Due(long frame)
+        {
+            return TimeSpan.FromTicks(frame * format.Period.Ticks) - clock.Elapsed;
+        }
+
         /// <summary>The tape's time code now, as a frame count from midnight.</summary>
         public int Position
         {
-            get { lock (this) { Update(); return (int)Math.Floor(position); } }
+            get { return PositionAt(Frame); }
+        }
+
+        /// <summary>The tape's time code at a frame of the frame clock (at the latest change if earlier).</summary>
+        public int PositionAt(long frame)
+        {
+            lock (this)
+            {
+                Update();
+                return (int)Math.Floor(Math.Max(0, position + speed * Math.Max(0, frame - mark)));
+            }
         }
 
         public bool TapeOut
@@ -41,25 +67,24 @@ namespace PipelineDevice
             get { lock (this) return mode == Mode.Eject; }
         }
 
+        /// <summary>Ends a cue whose time is up: the tape then stands cued at the cue point.</summary>
         private void Update()
         {
-            TimeSpan now = clock.Elapsed;
-            if (mode == Mode.Cueing)
+            if (mode == Mode.Cueing && Frame >= mark + CueFrames)
             {
-                if (now - mark < CueTime)
-                    return;
+                mark += CueFrames;
                 position = cue;
                 mode = Mode.Stop;
                 cued = true;
             }
-            else
-                position = Math.Max(0, position + speed * (now - mark).Ticks / format.Period.Ticks);
-            mark = now;
         }
 
         private void Set(Mode next, double rate)
         {
             Update();
+            long now = Frame;
+            position = Math.Max(0, position + speed * Math.Max(0, now - mark));
+            mark = now;
             mode = next;
             speed = rate;
             cued = false;

@@ -328,43 +328,42 @@ namespace PipelineDevice
         }
 
         /// <summary>
-        /// Frame count of the time base chosen in the Range of PLAY/RECORD for frame n: the tape's time
-        /// code (auto, device, reference, input); with timebase=clock the UTC time of day, or the given
-        /// now= onwards (all zeros: from 0); with timebase=channel1 the given local= onwards.
+        /// Frame count of the time base chosen in the Range of PLAY/RECORD, for the nth frame of the
+        /// session at a frame of the device's clock: the tape's time code (auto, device, reference,
+        /// input); with timebase=clock the UTC time of day, or the given now= (all zeros: 0), onwards;
+        /// with timebase=channel1 the given local= onwards.
         /// </summary>
-        private Func<long, long> TimeBase()
+        private Func<long, long, long> TimeBase()
         {
             string timebase = Parameter("timebase"), start = timebase == "channel1" ? Parameter("local") : Parameter("now");
             if (timebase != "clock" && timebase != "channel1")
-                return n => device.Deck.Position;
-            if (start == null)
-                return n => device.Format.FromTime(DateTime.UtcNow.TimeOfDay);
+                return (n, frame) => device.Deck.PositionAt(frame);
             DateTime time;
-            long first = DateTime.TryParseExact(start, "yyyyMMdd'T'HHmmss'Z'", null, System.Globalization.DateTimeStyles.None, out time) ?
-                device.Format.FromTime(time.TimeOfDay) : 0;
-            return n => first + n;
+            long first = start == null ? device.Format.FromTime(DateTime.UtcNow.TimeOfDay) :
+                DateTime.TryParseExact(start, "yyyyMMdd'T'HHmmss'Z'", null, System.Globalization.DateTimeStyles.None, out time) ? device.Format.FromTime(time.TimeOfDay) : 0;
+            return (n, frame) => first + n;
         }
 
         /// <summary>
-        /// One frame period after another: a PLAY session sends a video, an audio and an application
-        /// frame; a RECORD session sends each stream a control frame whose SSRC is the state: wait first,
-        /// then fill while the time code moves on by one, idle while it stands, sync where it jumps.
+        /// One frame period after another on the device's frame clock: a PLAY session sends a video,
+        /// an audio and an application frame; a RECORD session sends each stream a control frame whose
+        /// SSRC is the state: wait first, then fill while the time code moves on by one, idle while it
+        /// stands, sync where it jumps.
         /// </summary>
         private void Tick()
         {
-            Func<long, long> timebase = TimeBase();
-            Stopwatch clock = Stopwatch.StartNew();
-            long? last = null;
-            for (long n = 0; running; n++)
+            Func<long, long, long> timebase = TimeBase();
+            long first = device.Deck.Frame, last = -1;
+            for (long frame = first; running; frame++)
             {
-                TimeSpan due = TimeSpan.FromTicks(n * device.Format.Period.Ticks) - clock.Elapsed;
+                TimeSpan due = device.Deck.Due(frame);
                 if (due > TimeSpan.Zero)
                     Thread.Sleep(due);
                 if (device.Silent)
                     continue;
-                long time = timebase(n);
+                long n = frame - first, time = timebase(n, frame);
                 byte[] sony = device.TakeRelay() ?? device.Deck.Status();
-                string state = Mode == "PLAY" ? null : last == null ? "wait" : time == last + 1 ? "fill" : time == last ? "idle" : "sync";
+                string state = Mode == "PLAY" ? null : n == 0 ? "wait" : time == last + 1 ? "fill" : time == last ? "idle" : "sync";
                 last = time;
                 try
                 {
