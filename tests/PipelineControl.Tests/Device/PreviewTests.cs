@@ -25,10 +25,10 @@ namespace PipelineControl.Tests.Engines
                     Assert.True(Pipeline.Wait(() => engine.Time != null && sizes.Count >= 10), String.Join("\n", log) + " frames " + sizes.Count);
                     int tape = pipeline.Device.Deck.Position;
                     Assert.Equal(EngineOperation.Preview, engine.Operation);
-                    Assert.InRange(engine.Time.TotalFrames, tape - 10, tape);
-                    Assert.True(engine.Time.DropFrame);
+                    Assert.True(engine.Time.TotalFrames <= tape && engine.Time.TotalFrames > tape - 25, engine.Time + " " + tape);
+                    Assert.Equal(25, engine.Time.Modulus);
                     lock (sizes)
-                        Assert.All(sizes, size => Assert.Equal(120000, size));
+                        Assert.All(sizes, size => Assert.Equal(144000, size));
                 }
                 finally
                 {

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Obratia.Soa.IO;
+using Obratia.Soa.Media;
+using Obratia.Soa.Media.Mxf;
+using Obratia.Soa.Pipeline;
+using PipelineDevice;
+using Xunit;
+using BinaryReader = Obratia.Soa.IO.BinaryReader;
+using Mp4Reader = Obratia.Soa.Media.Mp4.Reader;
+using TifoReader = Obratia.Soa.Media.Tifo.Reader;
+
+namespace PipelineControl.Tests.Engines
+{
+    /// <summary>
+    /// A manual trigger of a trigger engine captures ten frames from the stand-in into each container;
+    /// the file is read back. The frame that the trigger starts on may already be past when the clip
+    /// opens, so the file holds the clip's last nine or ten frames: its start time code and frame count
+    /// add up to the clip's end.
+    /// </summary>
+    public class CaptureTests
+    {
+        private const int Frames = 10;
+
+        /// <summary>
+        /// Captures a clip with a manual trigger and gives it back once its writer has closed.
+        /// </summary>
+        internal static Clip Capture(Pipeline pipeline, Container container)
+        {
+            List<string> errors = new List<string>();
+            container.Path = pipeline.Folder;
+            TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = container };
+            engine.SessionError += (s, e) => { lock (errors) errors.Add(e.Exception.Message); };
+            ManualTrigger trigger = new ManualTrigger(engine);
+            engine.Triggers.Add(trigger);
+            engine.StartCapture();
+            try
+            {
+                Assert.True(Pipeline.Wait(() => engine.Time != null), String.Join("\n", errors));
+                trigger.Start("clip", Frames, 1);
+                Clip clip = trigger.Clip;
+                Assert.True(Pipeline.Wait(() => clip.State == ClipState.Closed || clip.State == ClipState.Failed), String.Join("\n", errors));
+                Assert.Equal(ClipState.Closed, clip.State);
+                return clip;
+            }
+            finally
+            {
+                engine.Stop();
+            }
+        }
+
+        private static void AssertFrames(Clip clip, long count, int start)
+        {
+            Assert.InRange(count, Frames - 1, Frames);
+            Assert.Equal(clip.Start.TotalFrames + Frames, start + count);
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesMxfOp1a()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, new MxfGenericContainer());
+                using (FileStream file = File.OpenRead(clip.Path))
+                {
+                    OperationalPattern1AReader reader = new OperationalPattern1AReader();
+                    reader.ReadHeaderPartition(file);
+                    Assert.Equal(UL.MXF_OPERATIONAL_PATTERN_1A_MULTITRACK, reader.Header.OperationalPattern);
+                    Assert.Equal(UL.IEC_DV_25_625_PICTURE_CODING, reader.GetSourcePackageFileDescriptors().OfType<CDCIEssenceDescriptor>().Single().GetPictureEssenceCoding());
+                    Assert.Equal(25.0, reader.GetFrameRate());
+                    AssertFrames(clip, reader.GetDuration(), reader.GetStartingTimeCode().TotalFrames);
+                }
+            }
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesMov()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, new MovContainer());
+                using (FileStream file = File.OpenRead(clip.Path))
+                {
+                    Obratia.Soa.Media.Mp4.Movie movie = new Mp4Reader().ReadMovie(file);
+                    Obratia.Soa.Media.Mp4.Media[] media = Enumerable.Range(0, movie.TrackCount).Select(i => movie.GetTrack(i).Media).ToArray();
+                    Obratia.Soa.Media.Mp4.Media video = media.Single(m => m.GetSampleDescription(0) is Obratia.Soa.Media.Mp4.ImageDescription);
+                    Assert.Equal("dvcp", ((Obratia.Soa.Media.Mp4.ImageDescription)video.GetSampleDescription(0)).DataFormat.ToString());
+                    Obratia.Soa.Media.Mp4.Media timeCode = media.Single(m => m.GetSampleDescription(0) is Obratia.Soa.Media.Mp4.Apple.TimeCodeDescription);
+                    byte[] sample = new byte[4];
+                    file.Position = timeCode.GetSampleOffset(0);
+                    file.Read(sample, 0, 4);
+                    AssertFrames(clip, video.SampleCount, sample[0] << 24 | sample[1] << 16 | sample[2] << 8 | sample[3]);
+                }
+            }
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesAvidOpAtomMxf()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, new MxfAtomContainer());
+                using (FileStream file = File.OpenRead(clip.Path))
+                {
+                    OperationalPatternAtomReader reader = new OperationalPatternAtomReader();
+                    reader.ReadHeaderPartition(file);
+                    Assert.Equal(UL.MXF_OPERATIONAL_PATTERN_ATOM_MULTIPLE_ESSENCE, reader.Header.OperationalPattern);
+                    Assert.Equal(144000u, reader.GetDataLength());
+                    Assert.Equal(25.0, reader.GetFrameRate());
+                    // The start is kept only as the file package clip's start position, which 005's
+                    // reader does not give back.
+                    Assert.InRange(reader.GetTrackSequence(reader.GetMaterialPackageTrack()).GetDuration(), Frames - 1, Frames);
+                }
+                Assert.Equal(2, Directory.GetFiles(pipeline.Folder, "clip0?.mxf").Length);
+            }
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesTifo()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, new TifoContainer());
+                using (FileStream file = File.OpenRead(clip.Path))
+                {
+                    TifoReader reader = new TifoReader(file);
+                    reader.BeginRead();
+                    Assert.Equal((uint)VideoFormat.DvPalAvid, reader.Tracks[0].Format);
+                    List<Obratia.Soa.Media.Tifo.VideoFrame> video = new List<Obratia.Soa.Media.Tifo.VideoFrame>();
+                    for (Obratia.Soa.Media.Tifo.Frame frame = reader.ReadFrame(false); frame != null; frame = reader.ReadFrame(false))
+                        if (frame is Obratia.Soa.Media.Tifo.VideoFrame)
+                            video.Add((Obratia.Soa.Media.Tifo.VideoFrame)frame);
+                    AssertFrames(clip, video.Count, video[0].TimeCode.TotalFrames);
+                }
+            }
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesSV3()
+        {
+            Format jpeg = new Format { Video = "jpeg", Width = 720, Height = 576, Clock = 25, Duration = 1, Modulus = 25, Drop = false };
+            using (Pipeline pipeline = new Pipeline(jpeg, VideoFormat.MotionJpegA))
+            {
+                Clip clip = Capture(pipeline, new SV3Container());
+                // The control file: size, rate, frame count, codec, audio, then the time code
+                // discontinuities (frame, hours, minutes, seconds, frames), the first at frame 0.
+                BinaryReader control = new BinaryReader(File.OpenRead(System.IO.Path.ChangeExtension(clip.Path, "vcc")), ByteOrder.BigEndian);
+                using (control)
+                {
+                    Assert.Equal(Obratia.Soa.Media.SV3.VidCacheControlHeader.Signature, control.ReadBytes(8));
+                    control.ReadBytes(8);
+                    uint count = control.ReadUInt32();
+                    Assert.Equal((uint)Obratia.Soa.Media.SV3.VideoCodec.MotionJPEG, control.ReadUInt32());
+                    control.ReadBytes(4 * 5);
+                    Assert.Equal(1, control.ReadInt32());
+                    Assert.Equal(0u, control.ReadUInt32());
+                    byte[] start = control.ReadBytes(4);
+                    AssertFrames(clip, count, pipeline.Device.Format.FromDigits(start[0], start[1], start[2], start[3]));
+                }
+                byte[] cache = File.ReadAllBytes(System.IO.Path.ChangeExtension(clip.Path, "vid"));
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, cache.Skip(16).Take(2));
+            }
+        }
+
+        [Fact]
+        public void ManualTriggerCapturesRawEssence()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, new Obratia.Soa.Pipeline.EssenceContainer());
+                byte[] essence = File.ReadAllBytes(clip.Path);
+                Assert.Equal(0, essence.Length % 144000);
+                for (int at = 0; at < essence.Length; at += 144000)
+                    Assert.Equal(new byte[] { 0x1F, 0x07, 0x00, 0xBF }, essence.Skip(at).Take(4));
+                Assert.InRange(essence.Length / 144000, Frames - 1, Frames);
+            }
+        }
+    }
+}
