@@ -20,7 +20,8 @@ namespace PipelineDevice
         private double position, speed;
         private Mode mode;
         private bool cued;
-        private int cue;
+        private int cue, jump = -1;
+        private long jumpAt;
 
         /// <summary>A tape in, playing from the given frame count.</summary>
         public Deck(Format format, int start)
@@ -57,7 +58,7 @@ namespace PipelineDevice
         {
             lock (this)
             {
-                Update();
+                Update(frame);
                 return (int)Math.Floor(Math.Max(0, position + speed * Math.Max(0, frame - mark)));
             }
         }
@@ -67,9 +68,18 @@ namespace PipelineDevice
             get { lock (this) return mode == Mode.Eject; }
         }
 
-        /// <summary>Ends a cue whose time is up: the tape then stands cued at the cue point.</summary>
-        private void Update()
+        /// <summary>
+        /// Brings the tape to the frame: past a break in its time code it reads on from there; a cue
+        /// whose time is up leaves it standing cued at the cue point.
+        /// </summary>
+        private void Update(long frame)
         {
+            if (jump >= 0 && frame >= jumpAt)
+            {
+                position = jump;
+                mark = jumpAt;
+                jump = -1;
+            }
             if (mode == Mode.Cueing && Frame >= mark + CueFrames)
             {
                 mark += CueFrames;
@@ -81,7 +91,7 @@ namespace PipelineDevice
 
         private void Set(Mode next, double rate)
         {
-            Update();
+            Update(Frame);
             long now = Frame;
             position = Math.Max(0, position + speed * Math.Max(0, now - mark));
             mark = now;
@@ -142,13 +152,16 @@ namespace PipelineDevice
             }
         }
 
-        /// <summary>Puts a tape in again after an eject, stopped at its start.</summary>
-        public void Load(int start)
+        /// <summary>
+        /// A break in the tape's recorded time code: from the next frame on, the tape reads from the
+        /// given frame count and moves on as before.
+        /// </summary>
+        public void Break(int position)
         {
             lock (this)
             {
-                position = start;
-                Set(Mode.Stop, 0);
+                jump = position;
+                jumpAt = Frame + 1;
             }
         }
 
@@ -161,7 +174,7 @@ namespace PipelineDevice
         {
             lock (this)
             {
-                Update();
+                Update(Frame);
                 byte[] s = new byte[13];
                 s[0] = 0x7B;
                 s[1] = 0x20;

@@ -356,9 +356,8 @@ namespace PipelineDevice
             long first = device.Deck.Frame, last = -1;
             for (long frame = first; running; frame++)
             {
-                TimeSpan due = device.Deck.Due(frame);
-                if (due > TimeSpan.Zero)
-                    Thread.Sleep(due);
+                for (TimeSpan due = device.Deck.Due(frame); due > TimeSpan.Zero; due = device.Deck.Due(frame))
+                    Thread.Sleep((int)Math.Ceiling(due.TotalMilliseconds));
                 if (device.Silent)
                     continue;
                 long n = frame - first, time = timebase(n, frame);

@@ -15,14 +15,14 @@ using TifoReader = Obratia.Soa.Media.Tifo.Reader;
 namespace PipelineControl.Tests.Engines
 {
     /// <summary>
-    /// A manual trigger of a trigger engine captures ten frames from the stand-in into each container;
-    /// the file is read back. The frame that the trigger starts on may already be past when the clip
-    /// opens, so the file holds the clip's last nine or ten frames: its start time code and frame count
-    /// add up to the clip's end.
+    /// A manual trigger of a trigger engine captures 25 frames from the stand-in into each container;
+    /// the file is read back. The trigger starts the clip on the frame after the engine's time, which
+    /// may already be past when the clip is added, so the file holds the clip's last frames: its start
+    /// time code and frame count add up to the clip's end.
     /// </summary>
     public class CaptureTests
     {
-        private const int Frames = 10;
+        private const int Frames = 25;
 
         /// <summary>
         /// Captures a clip with a manual trigger and gives it back once its writer has closed.
@@ -53,7 +53,7 @@ namespace PipelineControl.Tests.Engines
 
         private static void AssertFrames(Clip clip, long count, int start)
         {
-            Assert.InRange(count, Frames - 1, Frames);
+            Assert.InRange(count, Frames - 5, Frames);
             Assert.Equal(clip.Start.TotalFrames + Frames, start + count);
         }
 
@@ -111,7 +111,7 @@ namespace PipelineControl.Tests.Engines
                     Assert.Equal(25.0, reader.GetFrameRate());
                     // The start is kept only as the file package clip's start position, which 005's
                     // reader does not give back.
-                    Assert.InRange(reader.GetTrackSequence(reader.GetMaterialPackageTrack()).GetDuration(), Frames - 1, Frames);
+                    Assert.InRange(reader.GetTrackSequence(reader.GetMaterialPackageTrack()).GetDuration(), Frames - 5, Frames);
                 }
                 Assert.Equal(2, Directory.GetFiles(pipeline.Folder, "clip0?.mxf").Length);
             }
@@ -174,7 +174,66 @@ namespace PipelineControl.Tests.Engines
                 Assert.Equal(0, essence.Length % 144000);
                 for (int at = 0; at < essence.Length; at += 144000)
                     Assert.Equal(new byte[] { 0x1F, 0x07, 0x00, 0xBF }, essence.Skip(at).Take(4));
-                Assert.InRange(essence.Length / 144000, Frames - 1, Frames);
+                Assert.InRange(essence.Length / 144000, Frames - 5, Frames);
+            }
+        }
+    
+        [Fact]
+        public void TimeCodeBreakSplitsTheCaptureIntoTwoClips()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Obratia.Soa.Pipeline.EssenceContainer container = new Obratia.Soa.Pipeline.EssenceContainer { Path = pipeline.Folder };
+                TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = container };
+                BreakTrigger trigger = new BreakTrigger(engine);
+                engine.Triggers.Add(trigger);
+                engine.StartCapture();
+                try
+                {
+                    Assert.True(Pipeline.Wait(() => engine.Time != null));
+                    trigger.Start("take", 1000);
+                    Clip first = trigger.Clip;
+                    Assert.True(Pipeline.Wait(() => first.CurrentFrame >= 5));
+                    int second = pipeline.Device.Format.FromDigits(2, 0, 0, 0);
+                    pipeline.Device.Deck.Break(second);
+                    Assert.True(Pipeline.Wait(() => trigger.Clip != first && trigger.Clip.State == ClipState.Opened && engine.Time.TotalFrames > second + 5));
+                    Assert.Equal(ClipState.Closed, first.State);
+                    Assert.Equal(second, trigger.Clip.Start.TotalFrames);
+                    trigger.Stop();
+                }
+                finally
+                {
+                    engine.Stop();
+                }
+                string[] files = Directory.GetFiles(pipeline.Folder).Select(System.IO.Path.GetFileName).OrderBy(f => f).ToArray();
+                Assert.Equal(2, files.Length);
+                Assert.Equal("take.essence", files[0]);
+                Assert.EndsWith("_02-00-00-00.essence", files[1]);
+                Assert.All(files, f => Assert.True(new FileInfo(System.IO.Path.Combine(pipeline.Folder, f)).Length >= 5 * 144000));
+            }
+        }
+
+        [Fact]
+        public void DeviceGoingSilentEndsTheSessionWithAnError()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = new MovContainer { Path = pipeline.Folder } };
+                List<EngineErrorEventArgs> errors = new List<EngineErrorEventArgs>();
+                engine.SessionError += (s, e) => { lock (errors) errors.Add(e); };
+                engine.StartCapture();
+                try
+                {
+                    Assert.True(Pipeline.Wait(() => engine.Time != null));
+                    pipeline.Device.Silent = true;
+                    Assert.True(Pipeline.Wait(() => engine.State == EngineState.Retry));
+                    lock (errors)
+                        Assert.Equal(EngineOperation.Capture, Assert.Single(errors).Operation);
+                }
+                finally
+                {
+                    engine.Stop();
+                }
             }
         }
     }

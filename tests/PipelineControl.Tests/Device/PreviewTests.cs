@@ -23,10 +23,11 @@ namespace PipelineControl.Tests.Engines
                 try
                 {
                     Assert.True(Pipeline.Wait(() => engine.Time != null && sizes.Count >= 10), String.Join("\n", log) + " frames " + sizes.Count);
+                    Obratia.Soa.Media.TimeCode time = engine.Time;
                     int tape = pipeline.Device.Deck.Position;
                     Assert.Equal(EngineOperation.Preview, engine.Operation);
-                    Assert.True(engine.Time.TotalFrames <= tape && engine.Time.TotalFrames > tape - 25, engine.Time + " " + tape);
-                    Assert.Equal(25, engine.Time.Modulus);
+                    Assert.InRange(time.TotalFrames, tape - 25, tape);
+                    Assert.Equal(25, time.Modulus);
                     lock (sizes)
                         Assert.All(sizes, size => Assert.Equal(144000, size));
                 }
