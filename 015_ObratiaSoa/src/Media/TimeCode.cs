@@ -249,7 +249,7 @@ namespace Obratia.Soa.Media
         public static TimeCode FromTimeSpan(TimeSpan time, double frameRate, bool dropFrame)
         {
             TimeCode timeCode = new TimeCode(frameRate, dropFrame);
-            timeCode.SetTime(0, 0, (int)Math.Floor(time.TotalSeconds), time.Milliseconds * timeCode.modulus / 1000);
+            timeCode.SetTime(0, 0, (int)Math.Floor(time.TotalSeconds), (int)Math.Round(time.Milliseconds * timeCode.modulus / 1000.0));
             return timeCode;
         }
 
@@ -263,11 +263,11 @@ namespace Obratia.Soa.Media
         /// </summary>
         public void AddSeconds(double seconds)
         {
-            TimeSpan time = ToTimeSpan() + TimeSpan.FromSeconds(seconds);
-            if (time.Ticks < 0)
-                time += TimeSpan.FromDays(1);
-            SetTime(0, 0, (int)Math.Floor(time.TotalSeconds), time.Milliseconds * modulus / 1000);
-            totalFrames = Wrap(totalFrames);
+            int day = 86400 * modulus;
+            int labelled = (Labelled + (int)Math.Round(seconds * modulus)) % day;
+            if (labelled < 0)
+                labelled += day;
+            SetTime(0, 0, labelled / modulus, labelled % modulus);
         }
 
         /// <summary>

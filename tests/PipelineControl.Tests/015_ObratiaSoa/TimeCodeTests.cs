@@ -57,6 +57,11 @@ namespace PipelineControl.Tests.Soa
             Assert.True(start - before < 51);
             before.AddSeconds(3600);
             Assert.Equal("00:59:58:10", before.ToString(TimeCode.ShortTimeCodeFormat));
+
+            TimeCode dropFrame = new TimeCode(29.97, true) { TotalFrames = 1799 };
+            dropFrame.AddSeconds(0);
+            Assert.Equal(1799, dropFrame.TotalFrames);
+            Assert.Equal(1799, TimeCode.FromTimeSpan(dropFrame.ToTimeSpan(), 29.97, true).TotalFrames);
         }
 
         [Fact]
