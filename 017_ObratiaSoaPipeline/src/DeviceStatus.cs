@@ -32,6 +32,8 @@ namespace Obratia.Soa.Pipeline
         public static DeviceStatus Create(int length)
         {
             DeviceMessage message = new DeviceMessage(DeviceMessage.MessageType.SenseReply, length);
+            // The status sense reply's identifier, which Create(DeviceMessage) expects.
+            message.Message[1] = 0x20;
             return new DeviceStatus(message);
         }
 
