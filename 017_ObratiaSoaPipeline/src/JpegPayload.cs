@@ -124,13 +124,14 @@ namespace Obratia.Soa.Pipeline
 
       // Optional headers must be read in this order, restart first, then quantization, or later
       // fields shift.
+      // The quantization tables travel only in the first packet of a frame (RFC 2435 3.1.8).
       if (this.IsRestartHeaderPresent)
       {
         interval = reader.ReadUInt16();
         count = reader.ReadUInt16();
       }
 
-      if (this.IsQuantizationHeaderPresent)
+      if (this.IsQuantizationHeaderPresent && this.Offset == 0)
       {
         mbz = reader.ReadByte();
         precision = reader.ReadByte();
