@@ -123,7 +123,11 @@ namespace Obratia.Soa.Pipeline
 					track.AddMedia(0, media.Duration);
 				// A track indexed for more than was written (an open movie stopped early) is cut.
 				if (duration < media.Duration)
-					track.Duration = duration * movie / media.TimeScale;
+				{
+					// Rounded up in movie units, then the media cut at its own length.
+					track.Duration = (duration * movie + media.TimeScale - 1) / media.TimeScale;
+					media.Duration = duration;
+				}
 				if (marks.Count == 0)
 					return;
 

@@ -18,6 +18,11 @@ namespace PipelineControl.Tests.Pipeline
         public readonly TriggerEngine Engine = new TriggerEngine();
         public readonly List<Exception> Errors = new List<Exception>();
 
+        /// <summary>
+        /// Frame count of the first clip's start, from which the audio cadence counts.
+        /// </summary>
+        public int First;
+
         public ClipFiles(Container container, Presentation presentation)
         {
             System.IO.Directory.CreateDirectory(Directory);
@@ -42,6 +47,7 @@ namespace PipelineControl.Tests.Pipeline
         public Clip Write(string name, TimeCode start, int frames)
         {
             Clip clip = new Clip(Engine, start, frames) { Name = name };
+            First = start.TotalFrames;
             clip.Path = Path.Combine(Directory, name + "." + Engine.Container.Extension);
             Presentation p = Engine.Presentation;
             RtpProfile video = Engine.Container.GetVideoProfile(p), audio = Engine.Container.GetAudioProfile(p), application = Engine.Container.GetApplicationProfile(p);
@@ -50,8 +56,8 @@ namespace PipelineControl.Tests.Pipeline
             {
                 RtpVideoFrame v = (RtpVideoFrame)Frame(video, Engine.Container.GetFrameSize(p), i);
                 v.Buffer[1] = 0x07;
-                PcmAudioFrame a = (PcmAudioFrame)Frame(audio, (int)p.FramesToSamples(1) * p.Channels * p.SampleSize, i);
-                a.Samples = (int)p.FramesToSamples(1);
+                PcmAudioFrame a = (PcmAudioFrame)Frame(audio, Samples(i) * p.Channels * p.SampleSize, i);
+                a.Samples = Samples(i);
                 Parser parser = new Parser();
                 parser.Atoms.Add(new ClosedCaptionAtom(ByteOrder.BigEndian, 0x94, 0x2c, 0x80, 0x80));
                 byte[] atoms = parser.Write(Atom.Signature);
@@ -61,6 +67,15 @@ namespace PipelineControl.Tests.Pipeline
             }
             clip.EndWriting(start + frames);
             return clip;
+        }
+
+        /// <summary>
+        /// Samples of a frame in the 1000/1001 rates' cadence (1602, 1601, 1602, 1601, 1602 at
+        /// 29.97).
+        /// </summary>
+        int Samples(long frame)
+        {
+            return (int)(Engine.Presentation.FramesToSamples((int)frame + 1) - Engine.Presentation.FramesToSamples((int)frame));
         }
 
         /// <summary>
@@ -94,7 +109,7 @@ namespace PipelineControl.Tests.Pipeline
             {
                 RtpVideoFrame v = (RtpVideoFrame)Frame(video, 0, 0xff);
                 PcmAudioFrame a = (PcmAudioFrame)Frame(audio, 0, 0xff);
-                a.Samples = (int)p.FramesToSamples(1);
+                a.Samples = Samples(start.TotalFrames + i - First);
                 RtpApplicationFrame d = (RtpApplicationFrame)Frame(application, 0, 0);
                 if (clip != null)
                     clip.ReadMedia(start + i, v, a, d);

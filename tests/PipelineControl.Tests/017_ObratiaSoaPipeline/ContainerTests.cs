@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using OperationalPatternAtomReader = Obratia.Soa.Media.Mxf.OperationalPatternAtomReader;
 using Obratia.Soa.Net;
 using Obratia.Soa.Media;
@@ -37,6 +39,34 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
     
+        // 29.97 frames per second with two stereo tracks of 24 bit little-endian sound: the
+        // channels go into two sound tracks, in the 1602, 1601... sample cadence, and come back.
+        [Fact]
+        public void MovClipSplitsChannelsIntoAudioTracksAtNtscCadence()
+        {
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.DvNtsc, HorizontalResolution.C720, VerticalResolution.i480, 29.97);
+            presentation.AudioFormat = AudioFormat.In24LittleEndian;
+            presentation.Channels = 4;
+            presentation.AudioTracks = new List<Presentation.AudioTrack> { new Presentation.AudioTrack(presentation.AudioFormat, 2), new Presentation.AudioTrack(presentation.AudioFormat, 2) };
+            MovContainer container = new MovContainer();
+            container.Style = MovWriter.Closed;
+            using (ClipFiles files = new ClipFiles(container, presentation))
+            {
+                TimeCode start = TimeCode.Parse("01:00:00;00");
+                Clip clip = files.Write("clip", start, 31);
+                Assert.Empty(files.Errors);
+
+                int[][] read = files.Read(new Clip(files.Engine, start + 20, 5) { Path = clip.Path }, 5);
+                Assert.Empty(files.Errors);
+                Assert.Equal(new[] { 20, 21, 22, 23, 24 }, read[0]);
+                Assert.Equal(new[] { 20, 21, 22, 23, 24 }, read[1]);
+                Obratia.Soa.Media.Mp4.Movie movie;
+                using (FileStream stream = File.OpenRead(clip.Path))
+                    movie = new Obratia.Soa.Media.Mp4.Reader().ReadMovie(stream);
+                Assert.Equal(2, Enumerable.Range(0, movie.TrackCount).Count(i => movie.GetTrack(i).Media.MediaType == Obratia.Soa.Media.Mp4.Media.SoundMediaType));
+            }
+        }
+
         // MXF OP-1a (SMPTE 379M generic container, DV 25 PAL with AES3 sound) on SAN storage,
         // open (header written once) and closed (footer, then the header rewritten).
         [Theory]
