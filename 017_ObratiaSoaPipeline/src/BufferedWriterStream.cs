@@ -57,8 +57,13 @@ namespace Obratia.Soa.Pipeline
 
         public override void SetLength(long value)
         {
-            // Only the file size changes; the tracked length and the ring are untouched.
+            // The file size changes; data held in the ring past a shorter length is dropped.
             stream.SetLength(value);
+            if (length > value)
+            {
+                length = Math.Max(value, offset);
+                stream.Seek(offset, SeekOrigin.Begin);
+            }
         }
 
         public override long Seek(long offset, SeekOrigin origin)

@@ -42,11 +42,12 @@ namespace PipelineControl.Tests.Pipeline
         }
 
         /// <summary>
-        /// Writes frames whose bytes start with their index and returns the clip.
+        /// Writes frames whose bytes start with their index (of a clip of the given duration, or of
+        /// those frames) and returns the clip.
         /// </summary>
-        public Clip Write(string name, TimeCode start, int frames)
+        public Clip Write(string name, TimeCode start, int frames, int duration = 0)
         {
-            Clip clip = new Clip(Engine, start, frames) { Name = name };
+            Clip clip = new Clip(Engine, start, duration > 0 ? duration : frames) { Name = name };
             First = start.TotalFrames;
             clip.Path = Path.Combine(Directory, name + "." + Engine.Container.Extension);
             Presentation p = Engine.Presentation;

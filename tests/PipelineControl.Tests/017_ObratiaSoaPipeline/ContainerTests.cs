@@ -93,7 +93,9 @@ namespace PipelineControl.Tests.Pipeline
         }
     
         // Avid OP-Atom (one MXF file per essence) on SAN storage: the video file holds each frame
-        // at the offset its index gives, and every audio channel has its own file.
+        // at the offset its index gives, and every audio channel has its own file. The open style
+        // first lays out the whole clip (100 frames, past the ring buffer) and is cut to the 10
+        // frames written.
         [Fact]
         public void MxfAtomContainerClipWritesOneFilePerEssence()
         {
@@ -102,10 +104,11 @@ namespace PipelineControl.Tests.Pipeline
             Presentation presentation = ClipFiles.Presentation(VideoFormat.IEC_DV25_625_50, HorizontalResolution.C720, VerticalResolution.i576, 25);
             using (ClipFiles files = new ClipFiles(container, presentation))
             {
-                Clip clip = files.Write("clip", TimeCode.Parse("10:00:00:00@25"), 10);
+                Clip clip = files.Write("clip", TimeCode.Parse("10:00:00:00@25"), 10, 100);
                 Assert.Empty(files.Errors);
                 Assert.Equal(ClipState.Closed, clip.State);
                 Assert.Equal(1 + presentation.Channels, clip.MediaFilePaths.Count);
+                Assert.InRange(new FileInfo(clip.Path).Length, 10 * 144000, 11 * 144000);
 
                 using (FileStream stream = File.OpenRead(clip.Path))
                 {
