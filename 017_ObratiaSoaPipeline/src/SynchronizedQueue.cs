@@ -159,9 +159,12 @@ namespace Obratia.Soa.Pipeline
         // Notify synchronized clients
         Monitor.PulseAll(this);
 
-        // Check for queue underflow
+        // Check for queue underflow: an empty queue gives null, which the engines read as a timeout
         if(queue.Count == 0)
+        {
           underflow = true;
+          return default(T);
+        }
 
         // Dequeue the key
         item = queue.Dequeue();

@@ -218,7 +218,7 @@ namespace PipelineControl.Tests.Engines
         {
             using (Pipeline pipeline = new Pipeline())
             {
-                TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = new MovContainer { Path = pipeline.Folder } };
+                TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = new MovContainer { Path = pipeline.Folder }, Retries = 1 };
                 List<EngineErrorEventArgs> errors = new List<EngineErrorEventArgs>();
                 engine.SessionError += (s, e) => { lock (errors) errors.Add(e); };
                 engine.StartCapture();
