@@ -1042,10 +1042,13 @@ namespace Obratia.Soa.Pipeline
 						// wait until can playout.
 						int retry;
 						// Waits up to five seconds while the queue stays full, then goes on anyway
-						// so one stalled stream cannot hold up playout forever.
-						for (retry = 0; video.Queue.WaitIfFull(1000) && retry < 5; retry++)
+						// so one stalled stream cannot hold up playout forever; a deck that has
+						// finished its edits stops pulling frames, which ends the wait and playout.
+						for (retry = 0; video.Queue.WaitIfFull(1000) && retry < 5 && !device.IsComplete; retry++)
 						{
 						}
+						if (device.IsComplete)
+							break;
 						// fetch the time before waiting for the clock to tick.
 						if (video.Time != null)
 						{

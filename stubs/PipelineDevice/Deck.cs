@@ -1,7 +1,8 @@
 // Stand-in for the Pipeline capture/playout device, written from the client code (017 DeviceCommand,
 // DeviceMessage, DeviceStatus, LogEngine/PrintEngine controllers): not a rebuilt device. This file is
 // the VTR on the device's RS-422 port: a tape whose time code moves as the deck plays, cues, stops and
-// ejects, driven by Sony 9-pin commands and reported as a 9-pin status message.
+// ejects, driven by Sony 9-pin commands and reported as a 9-pin status message; an auto edit (or
+// preview) from the in, out and preroll presets records what a RECORD session receives between them.
 using System;
 using System.Diagnostics;
 
@@ -11,7 +12,7 @@ namespace PipelineDevice
     {
         private enum Mode { Stop, Play, Record, FastForward, Rewind, Jog, Variable, Shuttle, Cueing, Eject }
 
-        /// <summary>Cueing takes this many frame periods, whatever the distance.</summary>
+        /// <summary>Cueing takes this many frame periods, whatever the distance; an auto edit postrolls as long.</summary>
         private const int CueFrames = 15;
 
         private readonly Format format;
@@ -22,6 +23,12 @@ namespace PipelineDevice
         private bool cued;
         private int cue, jump = -1;
         private long jumpAt;
+        private int inPoint, outPoint, preroll;
+        /// <summary>An auto edit or a preview runs from its preroll point to its postroll.</summary>
+        private bool edit, preview;
+
+        /// <summary>The edit mode of the last edit preset (41 30 m or 42 30 m f): 0x20 assemble, 0x40 insert with 0x10 video, 0x01/0x02 audio.</summary>
+        public byte EditMode;
 
         /// <summary>A tape in, playing from the given frame count.</summary>
         public Deck(Format format, int start)
@@ -84,9 +91,36 @@ namespace PipelineDevice
             {
                 mark += CueFrames;
                 position = cue;
-                mode = Mode.Stop;
-                cued = true;
+                mode = edit ? Mode.Play : Mode.Stop;
+                speed = edit ? 1 : 0;
+                cued = !edit;
             }
+            long end = mark + (long)(outPoint + CueFrames - position);
+            if (edit && mode == Mode.Play && frame >= end)
+            {
+                position = outPoint + CueFrames;
+                mark = end;
+                mode = Mode.Stop;
+                speed = 0;
+                edit = false;
+            }
+        }
+
+        /// <summary>An auto edit (not a preview) is between its in and out points at the position.</summary>
+        private bool Editing(double at)
+        {
+            return edit && !preview && mode == Mode.Play && at >= inPoint && at < outPoint;
+        }
+
+        /// <summary>
+        /// Whether the tape records a stream (0 video, 1 audio, 2 application data) at a frame of the
+        /// frame clock: during an edit, every stream in assemble mode, the chosen ones in insert mode.
+        /// </summary>
+        public bool Recording(long frame, int stream)
+        {
+            int at = PositionAt(frame);
+            lock (this)
+                return Editing(at) && ((EditMode & 0x20) != 0 || stream == 0 && (EditMode & 0x10) != 0 || stream == 1 && (EditMode & 0x03) != 0);
         }
 
         private void Set(Mode next, double rate)
@@ -98,6 +132,7 @@ namespace PipelineDevice
             mode = next;
             speed = rate;
             cued = false;
+            edit = false;
         }
 
         /// <summary>Speed of a jog, variable or shuttle command: 10^(N/32 - 2) times play speed.</summary>
@@ -114,9 +149,20 @@ namespace PipelineDevice
             return (value >> 4) * 10 + (value & 15);
         }
 
+        /// <summary>The time code F S M H (BCD, frames halved at 40 frames a second and more) in bytes 2 to 5, as a frame count.</summary>
+        private int Time(byte[] command)
+        {
+            int frames = Bcd(command[2]);
+            if (format.Modulus >= 40)
+                frames *= 2;
+            return format.FromDigits(Bcd(command[5]), Bcd(command[4]), Bcd(command[3]), frames);
+        }
+
         /// <summary>
         /// Acts on one 9-pin command (no checksum) and gives the deck's reply, ACK (10 01). Transport
-        /// commands move the tape (none while it is out); the others (presets, edit modes) are acknowledged only.
+        /// commands move the tape (none while it is out); presets are kept for an auto edit (20 42) or
+        /// preview (20 40), which cues to the in point less the preroll and plays from there to the out
+        /// point and a postroll; the others (auto mode) are acknowledged only.
         /// </summary>
         public byte[] Execute(byte[] command)
         {
@@ -140,12 +186,26 @@ namespace PipelineDevice
                         case 0x13: Set(Mode.Shuttle, Speed(command)); break;
                         case 0x23: Set(Mode.Shuttle, -Speed(command)); break;
                         case 0x31:
-                            int frames = Bcd(command[2]);
-                            if (format.Modulus >= 40)
-                                frames *= 2;
                             Set(Mode.Cueing, 0);
-                            cue = format.FromDigits(Bcd(command[5]), Bcd(command[4]), Bcd(command[3]), frames);
+                            cue = Time(command);
                             break;
+                        case 0x40:
+                        case 0x42:
+                            Set(Mode.Cueing, 0);
+                            cue = inPoint - preroll;
+                            edit = true;
+                            preview = id == 0x40;
+                            break;
+                    }
+                }
+                if (type == 4)
+                {
+                    switch (id)
+                    {
+                        case 0x14: inPoint = Time(command); break;
+                        case 0x15: outPoint = Time(command); break;
+                        case 0x31: preroll = Time(command); break;
+                        case 0x30: EditMode = command[2]; break;
                     }
                 }
                 return new byte[] { 0x10, 0x01 };
@@ -168,7 +228,7 @@ namespace PipelineDevice
         /// <summary>
         /// The status sense reply 7B 20 with eleven data bytes, the bits DeviceStatus reads: data0
         /// TapeOut 0x20; data1 Play, Record, FF, Rewind, Eject, Stop; data2 Cued, Reverse, Variable,
-        /// Jog, Shuttle, ServoLock; data4 Cueing; data10 NTSC 0x01.
+        /// Jog, Shuttle, ServoLock; data4 Cueing (Preroll), Preview, AutoEdit, Edit; data10 NTSC 0x01.
         /// </summary>
         public byte[] Status()
         {
@@ -179,11 +239,12 @@ namespace PipelineDevice
                 s[0] = 0x7B;
                 s[1] = 0x20;
                 s[2] = (byte)(mode == Mode.Eject ? 0x20 : 0);
-                s[3] = (byte)(mode == Mode.Play ? 0x01 : mode == Mode.Record ? 0x03 : mode == Mode.FastForward ? 0x04 :
+                bool editing = Editing(position + speed * Math.Max(0, Frame - mark));
+                s[3] = (byte)(editing ? 0x03 : mode == Mode.Play ? 0x01 : mode == Mode.Record ? 0x03 : mode == Mode.FastForward ? 0x04 :
                     mode == Mode.Rewind ? 0x08 : mode == Mode.Eject ? 0x10 : mode == Mode.Stop ? 0x20 : 0);
                 s[4] = (byte)((cued ? 0x01 : 0) | (speed < 0 ? 0x04 : 0) | (mode == Mode.Variable ? 0x08 : 0) |
                     (mode == Mode.Jog ? 0x10 : 0) | (mode == Mode.Shuttle ? 0x20 : 0) | (mode == Mode.Play || mode == Mode.Record ? 0x80 : 0));
-                s[6] = (byte)(mode == Mode.Cueing ? 0x01 : 0);
+                s[6] = (byte)((mode == Mode.Cueing ? 0x01 : 0) | (edit ? (preview ? 0x02 : 0x04) : 0) | (editing ? 0x10 : 0));
                 s[12] = (byte)(format.Modulus % 30 == 0 ? 0x01 : 0);
                 return s;
             }

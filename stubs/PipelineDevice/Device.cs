@@ -23,6 +23,8 @@ namespace PipelineDevice
         public string Requested, TimeCode;
         /// <summary>The frame's x-device-sony element, or null.</summary>
         public byte[] Sony;
+        /// <summary>The deck was recording this stream (an edit between its in and out points): the frame is on tape.</summary>
+        public bool Recorded;
         public byte[] Payload;
     }
 
@@ -368,7 +370,7 @@ namespace PipelineDevice
                 {
                     foreach (Media stream in media)
                         if (stream != null)
-                            stream.Send(n, time, sony, state);
+                            stream.Send(n, time, sony, state, frame);
                     Interlocked.Increment(ref device.sent);
                 }
                 catch (SocketException) { }

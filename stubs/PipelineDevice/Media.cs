@@ -109,9 +109,10 @@ namespace PipelineDevice
 
         /// <summary>
         /// Sends frame n of this stream with the given time code, or (for a RECORD session, state set) a
-        /// single-packet control frame whose SSRC is the state's four letters.
+        /// single-packet control frame whose SSRC is the state's four letters; the deck says whether
+        /// the frame that answers it goes on tape (at this frame of its clock).
         /// </summary>
-        public void Send(long n, long time, byte[] sony, string state)
+        public void Send(long n, long time, byte[] sony, string state, long tick)
         {
             Socket to = socket;
             if (to == null)
@@ -121,7 +122,7 @@ namespace PipelineDevice
             if (state != null)
             {
                 lock (requests)
-                    requests.Enqueue(new string[] { state, device.Format.ToText(time) });
+                    requests.Enqueue(new string[] { state, device.Format.ToText(time), device.Deck.Recording(tick, index) ? "recorded" : null });
                 byte[] s = Encoding.ASCII.GetBytes(state);
                 Packet(to, extension, (uint)(s[0] << 24 | s[1] << 16 | s[2] << 8 | s[3]), stamp, null, null, 0, 0, true);
                 return;
@@ -211,8 +212,8 @@ namespace PipelineDevice
                     continue;
                 string[] request;
                 lock (requests)
-                    request = requests.Count > 0 ? requests.Dequeue() : new string[2];
-                ReceivedFrame received = new ReceivedFrame { Media = Names[index], State = request[0], Requested = request[1], Payload = payload.ToArray() };
+                    request = requests.Count > 0 ? requests.Dequeue() : new string[3];
+                ReceivedFrame received = new ReceivedFrame { Media = Names[index], State = request[0], Requested = request[1], Recorded = request[2] != null, Payload = payload.ToArray() };
                 byte[] time = Element(extension, TimeCodeElement), sony = Element(extension, SonyElement);
                 if (time != null && time.Length >= 8)
                     received.TimeCode = device.Format.ToText(device.Format.FromElement(time));
