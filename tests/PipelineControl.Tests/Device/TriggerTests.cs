@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Obratia.Soa.Media;
+using Obratia.Soa.Net;
+using Obratia.Soa.Pipeline;
+using Xunit;
+
+namespace PipelineControl.Tests.Engines
+{
+    /// <summary>Triggers of a trigger engine capturing MOV clips from the device stand-in.</summary>
+    public class TriggerTests
+    {
+        /// <summary>A trigger engine with the trigger, capturing; the test body runs while it does.</summary>
+        static void Capture(Pipeline pipeline, Func<TriggerEngine, Trigger> trigger, Action<TriggerEngine, List<string>> body)
+        {
+            TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = new MovContainer { Path = pipeline.Folder } };
+            List<string> errors = new List<string>();
+            engine.SessionError += (s, e) => { lock (errors) errors.Add(e.Exception.ToString()); };
+            engine.Triggers.Add(trigger(engine));
+            engine.StartCapture();
+            try
+            {
+                Assert.True(Pipeline.Wait(() => engine.Time != null), String.Join("\n", errors));
+                body(engine, errors);
+            }
+            finally
+            {
+                engine.Stop();
+            }
+            lock (errors)
+                Assert.Empty(errors);
+        }
+
+        /// <summary>
+        /// An edit controller's REC and STOP, relayed by the device in its video frames, start and
+        /// end a clip: it holds the frames from the one that carried REC to the one before STOP.
+        /// </summary>
+        [Fact]
+        public void RS422RecordAndStopCaptureAClip()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                RS422Trigger trigger = null;
+                Dictionary<int, int> commands = new Dictionary<int, int>();
+                Capture(pipeline, engine =>
+                {
+                    engine.FrameReceived += frame =>
+                    {
+                        DeviceMessage message = frame is RtpVideoFrame ? engine.Client.ExtractSonyDevice(frame) : null;
+                        if (message != null && message.Type == DeviceMessage.MessageType.TransportCommand)
+                            lock (commands) commands[message.Identifier] = frame.TimeCode.TotalFrames;
+                    };
+                    trigger = new RS422Trigger(engine) { RequestNameDelegate = (out string name) => name = "take" };
+                    return trigger;
+                }, (engine, errors) =>
+                {
+                    pipeline.Device.Relay(new byte[] { 0x20, 0x02 });
+                    Assert.True(Pipeline.Wait(() => trigger.Clip != null && trigger.Clip.CurrentFrame >= 10), String.Join("\n", errors));
+                    Clip clip = trigger.Clip;
+                    pipeline.Device.Relay(new byte[] { 0x20, 0x00 });
+                    Assert.True(Pipeline.Wait(() => clip.State == ClipState.Closed), String.Join("\n", errors));
+                    Assert.Null(trigger.Clip);
+                });
+                lock (commands)
+                    Assert.Equal(new[] { commands[0x02], commands[0x00] - commands[0x02] }, LogTests.StartAndFrames(Path.Combine(pipeline.Folder, "take.mov")));
+            }
+        }
+
+        /// <summary>
+        /// The web service trigger, hosted on its port, serves its help page; its record operations
+        /// start a clip, report it open with its tape and stop it, closed. Mono's WCF hands every request on that
+        /// port to the first endpoint (the help page at the root), so the operations are called here
+        /// as the host would dispatch them (README).
+        /// </summary>
+        [Fact]
+        public void WebServiceStartAndStopCaptureAClip()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                ushort port = PlayoutTests.FreePort();
+                WebServiceTrigger trigger = null;
+                Capture(pipeline, engine => trigger = new WebServiceTrigger(engine, port), (engine, errors) =>
+                {
+                    Assert.Contains("Record/start?name=", PlayoutTests.Get(port, "/"));
+                    ILookup<string, string> started = PlayoutTests.Reply(trigger.Start("web", null, null, null, null, null, "A001"));
+                    Clip clip = engine[new Guid(started["UUID"].Single())];
+                    Assert.True(Pipeline.Wait(() => clip.CurrentFrame >= 10), String.Join("\n", errors));
+                    ILookup<string, string> status = PlayoutTests.Reply(trigger.Status(clip.Identifier.ToString()));
+                    Assert.Equal(new[] { "Opened", "A001" }, new[] { status["State"].Single(), status["Tape"].Single() });
+                    ILookup<string, string> stopped = PlayoutTests.Reply(trigger.Stop(clip.Identifier.ToString(), null));
+                    Assert.Equal("Closed", stopped["State"].Single());
+                    // The clip starts on the frame after the engine's time, which may be past when
+                    // the clip is added.
+                    int[] file = LogTests.StartAndFrames(clip.Path);
+                    int start = TimeCode.Parse(started["Start"].Single()).TotalFrames;
+                    Assert.InRange(file[0], start, start + 5);
+                    Assert.InRange(file[1], 10, 25);
+                });
+            }
+        }
+    }
+}
