@@ -106,6 +106,10 @@ namespace Obratia.Soa.Pipeline
 			// Saving away the device capture status along with the video.
 			frame.Tag = device.CaptureStatus;
 
+			// The deck message is read before the frame is queued: once queued, the capture
+			// thread may write and release it, which clears its header extension.
+			DeviceMessage message = base.Client.ExtractSonyDevice(frame);
+
 			// The capture status is attached to the frame before it is queued, so the capture
 			// thread later sees the controller state as it was when the frame arrived, not the
 			// current one.
@@ -113,7 +117,6 @@ namespace Obratia.Soa.Pipeline
 
 			// Device status is updated from the deck message carried in the frame, so the
 			// controller thread only advances as fast as frames arrive.
-			DeviceMessage message = base.Client.ExtractSonyDevice(frame);
 			device.SetStatus(frame.TimeCode, message);
 		}
 

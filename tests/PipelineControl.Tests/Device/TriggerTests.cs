@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using Obratia.Soa.Media;
 using Obratia.Soa.Net;
 using Obratia.Soa.Pipeline;
+using Obratia.Soa.Vocabulary.Tokens;
 using Xunit;
 
 namespace PipelineControl.Tests.Engines
@@ -98,6 +101,71 @@ namespace PipelineControl.Tests.Engines
                     Assert.InRange(file[0], start, start + 5);
                     Assert.InRange(file[1], 10, 25);
                 });
+            }
+        }
+
+        /// <summary>
+        /// Debian's radicale serving the calendar /pipeline/calendar/ (any user name and password)
+        /// on 127.0.0.1 from a storage folder of the test, holding one event of a second, two
+        /// seconds from now; stopped on Dispose.
+        /// </summary>
+        sealed class CalendarServer : IDisposable
+        {
+            public readonly ushort Port = PlayoutTests.FreePort();
+            public readonly string Event;
+            readonly string folder = Path.Combine(Path.GetTempPath(), "radicale-" + Guid.NewGuid().ToString("N"));
+            readonly Process process;
+
+            public CalendarServer(DateTime start)
+            {
+                string calendar = Path.Combine(folder, "collection-root", "pipeline", "calendar");
+                Directory.CreateDirectory(calendar);
+                File.WriteAllText(Path.Combine(calendar, ".Radicale.props"), "{\"tag\": \"VCALENDAR\"}");
+                Event = Path.Combine(calendar, "news.ics");
+                string stamp = start.ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'"), end = start.AddSeconds(1).ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'");
+                File.WriteAllText(Event, "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:news-1\r\nDTSTAMP:" + stamp +
+                    "\r\nDTSTART:" + stamp + "\r\nDTEND:" + end + "\r\nSUMMARY:News\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
+                File.WriteAllText(Path.Combine(folder, "config"), "[server]\nhosts = 127.0.0.1:" + Port + "\n[auth]\ntype = none\n[storage]\nfilesystem_folder = " + folder + "\n");
+                process = Process.Start(new ProcessStartInfo("radicale", "-C " + Path.Combine(folder, "config")) { UseShellExecute = false });
+                Assert.True(Pipeline.Wait(() =>
+                {
+                    try { using (new TcpClient("127.0.0.1", Port)) return true; }
+                    catch (SocketException) { return false; }
+                }));
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited)
+                    process.Kill();
+                process.WaitForExit();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The calendar trigger, on the computer's clock, polls the calendar server from the first
+        /// frame: the event becomes a clip named after it, captured from its start to its end, and
+        /// the clip's state is written back as the event's description.
+        /// </summary>
+        [Fact]
+        public void CalendarEventIsCaptured()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            using (CalendarServer server = new CalendarServer(DateTime.Now.AddSeconds(3)))
+            {
+                pipeline.Presentation.TimeBase = TimeBase.InternalClock;
+                Clip clip = null;
+                Capture(pipeline, engine => new CalDAVTrigger(engine, "http://127.0.0.1:" + server.Port + "/pipeline/calendar/", "pipeline", "")
+                {
+                    RequestNameDelegate = (out string name) => name = new TokensDocument { Tokens = { new External() } }.Serialize()
+                }, (engine, errors) =>
+                {
+                    Assert.True(Pipeline.Wait(() => (clip = engine.ClipsSnapshot.FirstOrDefault()) != null), String.Join("\n", errors));
+                    Assert.True(Pipeline.Wait(() => clip.State == ClipState.Closed && File.ReadAllText(server.Event).Contains("DESCRIPTION:Closed")), String.Join("\n", errors) + clip.State + File.ReadAllText(server.Event));
+                });
+                Assert.Equal(new[] { clip.Start.TotalFrames, 25 }, LogTests.StartAndFrames(clip.Path));
+                Assert.StartsWith("News", Path.GetFileName(clip.Path));
             }
         }
     }
