@@ -27,6 +27,14 @@ namespace PipelineDevice
         /// <summary>An auto edit or a preview runs from its preroll point to its postroll.</summary>
         private bool edit, preview;
 
+        /// <summary>The deck's local switch: its status says so and transport commands are acknowledged but not acted on.</summary>
+        public volatile bool Local;
+        /// <summary>
+        /// The RS-422 cable between the device and the deck is out: the status holds only the
+        /// device's link-down flag, and commands get a NAK.
+        /// </summary>
+        public volatile bool Disconnected;
+
         /// <summary>The edit mode of the last edit preset (41 30 m or 42 30 m f): 0x20 assemble, 0x40 insert with 0x10 video, 0x01/0x02 audio.</summary>
         public byte EditMode;
 
@@ -169,7 +177,9 @@ namespace PipelineDevice
             lock (this)
             {
                 int type = command[0] >> 4, id = command.Length > 1 ? command[1] : -1;
-                if (type == 2 && mode != Mode.Eject)
+                if (Disconnected)
+                    return new byte[] { 0x11, 0x12, 0x00 };
+                if (type == 2 && mode != Mode.Eject && !Local)
                 {
                     switch (id)
                     {
@@ -227,8 +237,9 @@ namespace PipelineDevice
 
         /// <summary>
         /// The status sense reply 7B 20 with eleven data bytes, the bits DeviceStatus reads: data0
-        /// TapeOut 0x20; data1 Play, Record, FF, Rewind, Eject, Stop; data2 Cued, Reverse, Variable,
-        /// Jog, Shuttle, ServoLock; data4 Cueing (Preroll), Preview, AutoEdit, Edit; data10 NTSC 0x01.
+        /// Local 0x01, TapeOut 0x20; data1 Play, Record, FF, Rewind, Eject, Stop; data2 Cued, Reverse, Variable,
+        /// Jog, Shuttle, ServoLock; data4 Cueing (Preroll), Preview, AutoEdit, Edit; data10 NTSC 0x01
+        /// and RS-422 link down 0x08.
         /// </summary>
         public byte[] Status()
         {
@@ -238,7 +249,12 @@ namespace PipelineDevice
                 byte[] s = new byte[13];
                 s[0] = 0x7B;
                 s[1] = 0x20;
-                s[2] = (byte)(mode == Mode.Eject ? 0x20 : 0);
+                if (Disconnected)
+                {
+                    s[12] = (byte)(0x08 | (format.Modulus % 30 == 0 ? 0x01 : 0));
+                    return s;
+                }
+                s[2] = (byte)((mode == Mode.Eject ? 0x20 : 0) | (Local ? 0x01 : 0));
                 bool editing = Editing(position + speed * Math.Max(0, Frame - mark));
                 s[3] = (byte)(editing ? 0x03 : mode == Mode.Play ? 0x01 : mode == Mode.Record ? 0x03 : mode == Mode.FastForward ? 0x04 :
                     mode == Mode.Rewind ? 0x08 : mode == Mode.Eject ? 0x10 : mode == Mode.Stop ? 0x20 : 0);

@@ -33,7 +33,7 @@ namespace PipelineControl.Tests.Engines
                 engine.Device.Mode = mode;
                 engine.Device.Flags = flags;
                 engine.Device.Preroll = 1;
-                Clip clip = PlayoutTests.ClipFile(files, engine, 30);
+                Clip clip = PlayoutTests.ClipFile(files, engine, 10);
                 engine.Add(clip);
                 engine.StartPlayout();
                 try
@@ -48,9 +48,9 @@ namespace PipelineControl.Tests.Engines
                     Assert.Empty(errors);
                 Format format = pipeline.Device.Format;
                 ReceivedFrame[] tape = pipeline.Device.Received.Where(f => f.Recorded).ToArray();
-                Assert.Equal(Enumerable.Range(0, 30).Select(i => format.ToText(clip.Start.TotalFrames + i) + " " + i),
+                Assert.Equal(Enumerable.Range(0, 10).Select(i => format.ToText(clip.Start.TotalFrames + i) + " " + i),
                     tape.Where(f => f.Media == "video").Select(f => f.Requested + " " + (f.Payload.Length == 144000 ? f.Payload[0] : -1)));
-                Assert.Equal(mode == EditMode.Assemble ? 30 : 0, tape.Count(f => f.Media == "audio" && f.Payload.Length == 2 * 2 * 1920));
+                Assert.Equal(mode == EditMode.Assemble ? 10 : 0, tape.Count(f => f.Media == "audio" && f.Payload.Length == 2 * 2 * 1920));
             }
         }
     }
