@@ -18,7 +18,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
     /// to the document and rebuilds the track layout list. Must be disposed so the document and the
     /// pipeline service stop holding it through their events.
     /// </summary>
-    internal class AudioConfigurationViewModel : BaseViewModel, IDisposable
+    public class AudioConfigurationViewModel : BaseViewModel, IDisposable
     {
         private DocumentModel documentModel;
 

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 
 using Obratia.Soa.Application.Pipeline.Model;
-using Obratia.Soa.Pipeline.QuickTimePresentation;
+using Audio = Obratia.Soa.Pipeline.QuickTimePresentation.Audio;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

@@ -1,14 +1,11 @@
-using System.Management;
 using System.Windows;
 
 using Obratia.Soa.Vocabulary;
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Vocabulary.Actions;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Controls;
-using Obratia.Soa.Application.Utilities;
 using Obratia.Soa.Application.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel

@@ -7,7 +7,6 @@ using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Pipeline;
 using Obratia.Soa.Application.Controls;
-using Obratia.Soa.Pipeline.WebService2;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Obratia.Soa.Application.Pipeline.Model;
 using System.Linq;
@@ -199,19 +198,21 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             // Must be captured before Stop runs below, because Deactivate relies on it to restore
             // preview.
             wasPreviewingWhenActivated = Model.EngineOperation == EngineOperation.Preview &&
-                                         Model.EngineState != EngineState.Stopped;
+                                         Model.EngineState != EngineState.Idle;
 
             
             try
             {
                 // The engine is stopped before being re-initialised. Initialising, adding clips
                 // and starting playout must happen in this order.
-                if (Model.EngineState != EngineState.Stopped)
+                if (Model.EngineState != EngineState.Idle)
                 {
                     Model.Stop();
                 }
                 Model.InitializeEngine();
                 Model.AddClips();
+                // The engine reads from the first clip the play list gives it.
+                ((ControlledPlayoutClipsViewModel)clipsViewModel).QueueFirstClips();
                 engine.StartPlayout();
             }
             catch (Exception ex)
@@ -513,7 +514,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         private bool OnCanControlCommand()
         {
             // Commands can only execute if the engine is playing out and the manual control station is enabled
-            return (Model.PlayoutEngine.State == EngineState.Playing) && ManualEnabled;
+            return (Model.PlayoutEngine.State == EngineState.Active) && ManualEnabled;
         }
         #endregion 
 

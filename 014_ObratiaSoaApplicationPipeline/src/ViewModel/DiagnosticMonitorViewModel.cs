@@ -14,10 +14,8 @@ using System.Xml.Linq;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Properties;
-using Obratia.Soa.Pipeline.Events;
 using Obratia.Soa.Vocabulary;
-using Obratia.Soa.Vocabulary.ClipEditing;
-using Obratia.Soa.Application.Utilities.WPF;
+using Process = System.Diagnostics.Process;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

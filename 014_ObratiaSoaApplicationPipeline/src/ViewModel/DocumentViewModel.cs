@@ -11,14 +11,12 @@ using System.Threading;
 using System.Collections.ObjectModel;
 using System.ServiceModel;
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.WebService2;
 using Obratia.Soa.Application.Controls;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Application.Pipeline.Model;
 using DocumentModel = Obratia.Soa.Application.Pipeline.Model.DocumentModel;
 using MessageBox = Obratia.Soa.Application.Pipeline.Controls.MessageBox;
-using Obratia.Soa.Application.Pipeline.Validator;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {
@@ -410,7 +408,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
                 ClipViewModel activeClip =
                 (from ClipViewModel clipViewModel in clipViewModels
-                 where ClipState.Capturing == clipViewModel.ClipState || ClipState.Purging == clipViewModel.ClipState
+                 where ClipState.Opened == clipViewModel.ClipState || ClipState.Closing == clipViewModel.ClipState
                  select clipViewModel).FirstOrDefault();
 
                 return (activeClip != null);

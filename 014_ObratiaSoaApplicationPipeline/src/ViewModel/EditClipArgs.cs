@@ -8,6 +8,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
   /// </summary>
   public class EditClipArgs
   {
+    public EditClipArgs(ClipViewModel clipToEdit) : this(clipToEdit, null) { }
+
     public EditClipArgs(ClipViewModel clipToEdit, IEnumerable<ClipViewModel> siblingClips)
     {
       this.clipToEdit = clipToEdit;

@@ -10,15 +10,10 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using Obratia.Soa.Application.Pipeline.Model;
-using Obratia.Soa.Pipeline.Events;
-using Obratia.Soa.Vocabulary.ClipEditing;
 using Obratia.Soa.Pipeline;
 
-using COLORS = Obratia.Soa.Application.Pipeline.Properties.Colors;
-using IMAGES = Obratia.Soa.Application.Pipeline.Properties.Images;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Controls;
-using Obratia.Soa.Application.Utilities.WPF;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {
@@ -120,21 +115,21 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           var fileName = System.IO.Path.GetFileName(clip.Path);
           switch (clip.State)
           {
-            case ClipState.Indexing:
+            case ClipState.Opening:
               if (s != null)
                 s += "\r\n";
               s += "Indexing : " + fileName;
               break;
-            case ClipState.Open:
+            case ClipState.Opened:
               if (s != null)
                 s += "\r\n";
               // Open clips are described only while Running: as Writing for Record and as Reading
               // for Play.
-              if (documentModel.EngineState == Obratia.Soa.Pipeline.EngineState.Running)
+              if (documentModel.EngineState == Obratia.Soa.Pipeline.EngineState.Active)
               {
-                if (documentModel.EngineOperation == EngineOperation.Record)
+                if (documentModel.EngineOperation == EngineOperation.Capture)
                   s += "Writing : " + fileName;
-                if (documentModel.EngineOperation == EngineOperation.Play)
+                if (documentModel.EngineOperation == EngineOperation.Playout)
                   s += "Reading : " + fileName;
               }
               break;
@@ -152,13 +147,13 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
           switch (documentModel.EngineState)
           {
-            case Obratia.Soa.Pipeline.EngineState.Running:
+            case Obratia.Soa.Pipeline.EngineState.Active:
               s = Resources.EngineStateWaiting;
               break;
-            case Obratia.Soa.Pipeline.EngineState.Previewing:
+            case Obratia.Soa.Pipeline.EngineState.Connected:
               s = Resources.EngineStatePreviewing;
               break;
-            case Obratia.Soa.Pipeline.EngineState.Reconnecting:
+            case Obratia.Soa.Pipeline.EngineState.Retry:
               s = Resources.EngineStateReconnecting;
               break;
             default:

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Obratia.Soa.Vocabulary;
+using File = System.IO.File;
 
 #endregion
 
@@ -326,7 +327,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
       }
       else
       {
-        Pipeline.Pipeline.FilenameValidator validator = new Pipeline.Pipeline.FilenameValidator();
+        Pipeline.FilenameValidator validator = new Pipeline.FilenameValidator();
         // The extension is added so the length and character checks apply to the full file name.
         if (!validator.Validate(newName + ".label"))
         {

@@ -1,11 +1,7 @@
 using System.Windows.Threading;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.Events;
 using Obratia.Soa.Vocabulary;
-using Obratia.Soa.Vocabulary.ClipEditing;
-using COLORS = Obratia.Soa.Application.Pipeline.Properties.Colors;
-using IMAGES = Obratia.Soa.Application.Pipeline.Properties.Images;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

@@ -224,7 +224,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             // Clips can be edited only while the engine is stopped or previewing.
             return (this.clipsViewModel.SelectedClipViewModel != null)
-                && ((this.Model.EngineState == EngineState.Stopped) || (this.Model.EngineOperation == EngineOperation.Preview));
+                && ((this.Model.EngineState == EngineState.Idle) || (this.Model.EngineOperation == EngineOperation.Preview));
         }
 
         // Commands
@@ -383,7 +383,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         private bool OnCanClearAllClips()
         {
             // Clearing needs at least one clip and the engine stopped or previewing.
-            return ((this.Model.CaptureEngine.State == EngineState.Stopped) || (this.Model.CaptureEngine.Operation == EngineOperation.Preview)) && (this.Model.Document.Clips.Count > 0);
+            return ((this.Model.CaptureEngine.State == EngineState.Idle) || (this.Model.CaptureEngine.Operation == EngineOperation.Preview)) && (this.Model.Document.Clips.Count > 0);
         }
 
         private void OnClearAllClips()
@@ -585,7 +585,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 Controls.MessageBox.Show(System.Windows.Application.Current.MainWindow, Resources.ActivateWithNoClipsMessage, Resources.ActivateWithNoClipsCaption, MessageBoxButton.OK, MessageBoxImage.Stop);
                 return;
             }
-            else if (this.Model.Document.Clips.Where(c => c.State.Value == ClipState.Writing).Count() > 0)
+            else if (this.Model.Document.Clips.Where(c => c.State.Value == ClipState.Closed).Count() > 0)
             {
                 if (Controls.MessageBox.Show(System.Windows.Application.Current.MainWindow, Resources.ActivateWithCapturedClipsMessage, Resources.ActivateWithCapturedClipsCaption, MessageBoxButton.OKCancel, MessageBoxImage.Warning) == MessageBoxResult.Cancel)
                 {
@@ -600,7 +600,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                     }
                 }
             }
-            this.wasPreviewingWhenActivated = (this.Model.EngineOperation == EngineOperation.Preview) && !(this.Model.EngineState == EngineState.Stopped);
+            this.wasPreviewingWhenActivated = (this.Model.EngineOperation == EngineOperation.Preview) && !(this.Model.EngineState == EngineState.Idle);
             var engine = this.Model.CaptureEngine as LogEngine;
             // The analyzers are rebuilt on every activation, so the break analyzer is present only
             // when timecode break detection is enabled.
@@ -935,7 +935,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             var clipViewModels = this.ClipsViewModel.ClipViewModelCollectionView.SourceCollection as ObservableCollection<ClipViewModel>;
             // Only clips in the Missed state prompt the operator before clearing.
-            return clipViewModels.Where(c => c.ClipState == ClipState.Missed).Count() > 0;
+            return clipViewModels.Where(c => c.ClipState == ClipState.Waiting).Count() > 0;
         }
 
         private void OnFileTokensViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)

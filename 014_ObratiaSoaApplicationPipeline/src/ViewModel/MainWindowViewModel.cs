@@ -658,7 +658,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             var video = this.CurrentDocumentViewModel.Model.Document.Video;
 
-            if (video != null && video.Format == VideoFormats.Filler) //can't print filler
+            if (video != null && video.Format == VideoFormat.None) //can't print filler
                 return false;
 
             if (this.CurrentDocumentViewModel.ClipsViewModel.SelectedClipViewModel != null)
@@ -1437,7 +1437,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 {
                     this.mruList = new MostRecentFiles("RecentFiles");
                     // Until we monitor it we fire a message when it has been updated
-                    this.mruList.RecentFiles.CollectionChanged += (sender, args) => this.OnPropertyChanged(new PropertyChangedEventArgs("RecentDocuments"));
+                    ((INotifyCollectionChanged)this.mruList.RecentFiles).CollectionChanged += (sender, args) => this.OnPropertyChanged(new PropertyChangedEventArgs("RecentDocuments"));
 
                     // Fire a message to tell listeners that this is now valid
                     this.OnPropertyChanged(new PropertyChangedEventArgs("RecentDocuments"));
@@ -2656,7 +2656,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                     return;
                 }
 
-                if (this.CurrentDocumentViewModel.Model.EngineState == Soa.Pipeline.EngineState.Transmitting || this.CurrentDocumentViewModel.Model.EngineState == Soa.Pipeline.EngineState.Transmitted)
+                if (this.CurrentDocumentViewModel.Model.EngineState == Soa.Pipeline.EngineState.Setup || this.CurrentDocumentViewModel.Model.EngineState == Soa.Pipeline.EngineState.Connected)
                 {
                     this.CurrentDocumentViewModel.Model.StopEngine();
                 }
@@ -3126,7 +3126,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                     {
                         state = "Active";
                     }
-                    else if (document.Model.EngineOperation == Soa.Pipeline.EngineOperation.Stopped)
+                    else if (document.Model.EngineOperation == Soa.Pipeline.EngineOperation.None)
                     {
                         state = "Not active";
                     }

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
-using WPFExtensions.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

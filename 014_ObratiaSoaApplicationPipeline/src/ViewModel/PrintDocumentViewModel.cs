@@ -97,10 +97,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
       var printDoc = this.Model.Document;
       // Captured before Stop, because Stop changes EngineState and the preview flag would then
       // always be false.
-      this.wasPreviewingWhenActivated = this.Model.EngineOperation == EngineOperation.Preview && this.Model.EngineState != EngineState.Stopped;
+      this.wasPreviewingWhenActivated = this.Model.EngineOperation == EngineOperation.Preview && this.Model.EngineState != EngineState.Idle;
       try
       {
-        if (this.Model.EngineState != EngineState.Stopped)
+        if (this.Model.EngineState != EngineState.Idle)
         {
           this.Model.Stop();
         }
@@ -116,22 +116,22 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         this.Model.AddClips();
 
         op.Device.Preview = printDoc.Preview;
-        // Mode is assigned, not OR-ed, so flags from an earlier activation never carry over; crash
-        // and insert bits are added on top of EditInsert.
-        op.Device.Mode = DeviceMessage.EditMode.EditInsert;
+        // Mode is assigned, not OR-ed, so flags from an earlier activation never carry over. An
+        // assemble (or crash) edit records every track; an insert edit records the chosen ones.
+        op.Device.Mode = DeviceMessage.EditMode.Assemble;
 
         if (printDoc.PrintType == PrintDocument.PrintTypes.Crash)
         {
-          op.Device.Mode |= DeviceMessage.EditMode.CrashRecord;
+          op.Device.Mode |= DeviceMessage.EditMode.Assemble;
         }
 
         if (printDoc.PrintType == PrintDocument.PrintTypes.Insert)
         {
           op.Device.Preview = printDoc.Preview;
-          op.Device.Mode |= DeviceMessage.EditMode.TrackSelect;
-          op.Device.Mode |= printDoc.VideoTrack ? DeviceMessage.EditMode.VideoTrack1 : 0;
-          op.Device.Mode |= printDoc.AnalogAudioTrack1 ? DeviceMessage.EditMode.AudioTrack1 : 0;
-          op.Device.Mode |= printDoc.AnalogAudioTrack2 ? DeviceMessage.EditMode.AudioTrack2 : 0;
+          op.Device.Mode = DeviceMessage.EditMode.Insert;
+          op.Device.Mode |= printDoc.VideoTrack ? DeviceMessage.EditMode.Video : 0;
+          op.Device.Mode |= printDoc.AnalogAudioTrack1 ? DeviceMessage.EditMode.Audio1 : 0;
+          op.Device.Mode |= printDoc.AnalogAudioTrack2 ? DeviceMessage.EditMode.Audio2 : 0;
 
           // Digital audio tracks are sent as EditFlags, separate from the video and analog bits in
           // Mode.
@@ -142,7 +142,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           op.Device.Flags |= printDoc.DigitalAudioTrack4 ? DeviceMessage.EditFlags.DigitalAudio4 : 0;
 
           // Must have at least one track if we are doing an Insert Edit
-          if (op.Device.Mode == DeviceMessage.EditMode.TrackSelect && op.Device.Flags == DeviceMessage.EditFlags.None)
+          if (op.Device.Mode == DeviceMessage.EditMode.Insert && op.Device.Flags == DeviceMessage.EditFlags.None)
           {
             FireDisplayDialog(new NoTrackSelectedMessageBoxInfo());
             return;
@@ -181,11 +181,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           // to SMPTE; other types use the film time base.
           tc.FromTime(new TimeCodeTime { Hours = 0, Minutes = 0, Seconds = 3, Frames = 0 });
           printClipsVm.MarkInTimeCode = tc;
-          this.Model.UpdateTimeBase(TimeBase.SMPTE);
+          this.Model.UpdateTimeBase(TimeBase.Zero);
         }
         else
         {
-          this.Model.UpdateTimeBase(TimeBase.Film);
+          this.Model.UpdateTimeBase(TimeBase.Device);
         }
 
         // Changing the type to Insert can leave no track selected, so the check runs here as well

@@ -46,7 +46,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             // We can't just look at State==IDLE because the active "document" could be 
             // playing out. We need to know explicitly that we were previewing just before
             // the user activated another document tab.
-            wasPreviewingWhenActivated = (Model.EngineOperation == EngineOperation.PlayoutRecord
+            wasPreviewingWhenActivated = (Model.EngineOperation == EngineOperation.Preview
                                                 && Model.EngineState != EngineState.Idle);
 
             var engine = Model.CaptureEngine as ScheduleEngine;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
-using WPFExtensions.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

@@ -6,13 +6,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel {
   using System.ServiceModel.Channels;
   using System.ServiceModel.Web;
 
-  using Obratia.Soa.Diagnostics;
   using Obratia.Soa.Pipeline;
-  using Obratia.Soa.Pipeline.Devices;
-  using Obratia.Soa.Pipeline.Dts;
-  using Obratia.Soa.Pipeline.Macros;
 
-  using Path = Obratia.Soa.FileSystem.Path;
 
   /// <summary>
   /// The IMasterService interface.

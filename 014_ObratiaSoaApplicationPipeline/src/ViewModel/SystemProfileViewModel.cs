@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Management;
 using System.Text;
-using WPFExtensions.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

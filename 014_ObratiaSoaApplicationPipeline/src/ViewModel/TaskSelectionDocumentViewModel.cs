@@ -1,4 +1,3 @@
-using Contracts;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Pipeline;
 using Obratia.Soa.Pipeline;

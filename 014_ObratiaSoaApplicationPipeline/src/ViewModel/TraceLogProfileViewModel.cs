@@ -1,6 +1,5 @@
 using System.IO;
 
-using WPFExtensions.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

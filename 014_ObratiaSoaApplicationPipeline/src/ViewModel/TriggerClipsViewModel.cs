@@ -2,13 +2,8 @@ using System.Windows.Threading;
 
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Pipeline;
-using Obratia.Soa.Pipeline.Events;
 using Obratia.Soa.Vocabulary;
-using Obratia.Soa.Vocabulary.ClipEditing;
 
-using COLORS = Obratia.Soa.Application.Pipeline.Properties.Colors;
-using IMAGES = Obratia.Soa.Application.Pipeline.Properties.Images;
-using Obratia.Soa.Application.Utilities.WPF;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {

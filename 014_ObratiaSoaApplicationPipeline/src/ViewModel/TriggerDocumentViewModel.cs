@@ -111,7 +111,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 if (this.RS422Enabled)
                 {
                     if (this.Model.Document.TimeBase == Obratia.Soa.Pipeline.TimeBase.Auto ||
-                        this.Model.Document.TimeBase == Obratia.Soa.Pipeline.TimeBase.RS422)
+                        this.Model.Document.TimeBase == Obratia.Soa.Pipeline.TimeBase.Device)
                     {
                         warning = "RS422 Trigger may not work if clock is set to Auto or RS422.";
                     }
@@ -257,7 +257,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
             {
-                IsPollingCalendarServer = (e.Status == PollingStatus.CheckingServer);
+                IsPollingCalendarServer = (e.Status == PollingStatus.Polling);
                 this.CalendarResponse = e.Message;
             }));
         }
@@ -645,7 +645,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             TriggerEngine engine = this.Model.CaptureEngine as TriggerEngine;
             bool retVal = false;
-            if (engine.State == EngineState.Running)
+            if (engine.State == EngineState.Active)
             {
                 foreach (Trigger trigger in engine.Triggers)
                 {
@@ -665,7 +665,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         public bool StopManualClip()
         {
             TriggerEngine engine = this.Model.CaptureEngine as TriggerEngine;
-            if (engine.State == EngineState.Running)
+            if (engine.State == EngineState.Active)
             {
                 foreach (Trigger trigger in engine.Triggers)
                 {
@@ -696,7 +696,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             TriggerEngine engine = this.Model.CaptureEngine as TriggerEngine;
             bool retVal = false;
-            if (engine.State == EngineState.Running)
+            if (engine.State == EngineState.Active)
             {
                 foreach (Trigger trigger in engine.Triggers)
                 {
@@ -716,7 +716,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         public bool StopBreakClip()
         {
             TriggerEngine engine = this.Model.CaptureEngine as TriggerEngine;
-            if (engine.State == EngineState.Running)
+            if (engine.State == EngineState.Active)
             {
                 foreach (Trigger trigger in engine.Triggers)
                 {
@@ -743,7 +743,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 return;
             }
 
-            wasPreviewingWhenActivated = (this.Model.EngineOperation == EngineOperation.RealTimePreview &&
+            wasPreviewingWhenActivated = (this.Model.EngineOperation == EngineOperation.Preview &&
                                !(this.Model.EngineState == EngineState.Idle));
 
             TriggerEngine captureEngine = this.Model.CaptureEngine as TriggerEngine;

@@ -53,7 +53,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         /// </summary>
         internal static Obratia.Soa.Pipeline.QuickTimePresentation.Video GetVideoFromDocumentVideo(Obratia.Soa.Application.Pipeline.Vocabulary.Video video)
         {
-            return (from v in Obratia.Soa.Pipeline.QuickTimePresentation.VideoFormats from p in v where p.Format == video.Format && p.HorizontalResolution == video.HorizontalResolution && p.VerticalResolution == video.VerticalResolution && p.FrameRate == video.FrameRate select p).DefaultIfEmpty(new Obratia.Soa.Pipeline.QuickTimePresentation.Video(VideoFormat.MovUncompressedQ16, HorizontalResolution.UHD, VerticalResolution.S576i25, 29.97, 65536, VideoCategory.HD, "Quality 80")).FirstOrDefault();
+            return (from v in Obratia.Soa.Pipeline.QuickTimePresentation.VideoFormats from p in v where p.Format == video.Format && p.HorizontalResolution == video.HorizontalResolution && p.VerticalResolution == video.VerticalResolution && p.FrameRate == video.FrameRate select p).DefaultIfEmpty(new Obratia.Soa.Pipeline.QuickTimePresentation.Video(VideoFormat.MovUncompressedQ16, HorizontalResolution.Unknown, VerticalResolution.i576, 29.97, 65536, VideoCategory.HD, "Quality 80")).FirstOrDefault();
         }
 
         public IEnumerable Categories
@@ -149,34 +149,34 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 bool isNtsc = false, isProgressive = false;
                 Double frameRate = currentPipelineService.FrameRate;
 
-                // S576i25 is hinted for every service. The switch adds only the
+                // 576i is hinted for every service. The switch adds only the
                 // service-format-specific resolutions.
-                hintedVerticalResolutions.Add(VerticalResolution.S576i25);
+                hintedVerticalResolutions.Add(VerticalResolution.i576);
 
                 switch (currentPipelineService.Format)
                 {
                     case "N":
-                        hintedVerticalResolutions.Add(VerticalResolution.S476i2997);
-                        hintedVerticalResolutions.Add(VerticalResolution.S486i2997);
+                        hintedVerticalResolutions.Add(VerticalResolution.i480);
+                        hintedVerticalResolutions.Add(VerticalResolution.i486);
                         isNtsc = true;
                         break;
 
                     case "P":
-                        hintedVerticalResolutions.Add(VerticalResolution.S576p25);
+                        hintedVerticalResolutions.Add(VerticalResolution.i576);
                         isNtsc = true;
                         break;
 
                     case "1i":
-                        hintedVerticalResolutions.Add(VerticalResolution.S1080i25);
+                        hintedVerticalResolutions.Add(VerticalResolution.i1080);
                         break;
 
                     case "1p":
-                        hintedVerticalResolutions.Add(VerticalResolution.S1080p2398);
+                        hintedVerticalResolutions.Add(VerticalResolution.p1080);
                         isProgressive = true;
                         break;
 
                     case "7p":
-                        hintedVerticalResolutions.Add(VerticalResolution.S720p50);
+                        hintedVerticalResolutions.Add(VerticalResolution.p720);
                         isProgressive = true;
                         break;
 

@@ -417,7 +417,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 // Validation
                 if (value == false &&
-                    documentModel.EngineState != EngineState.Running &&
+                    documentModel.EngineState != EngineState.Active &&
                     documentModel.Document.EnableAudioPreview == false) 
                 {
                     // This applies when switching off while the engine is not running and audio

@@ -7,7 +7,6 @@ using System.Windows.Media;
 
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Properties;
-using Obratia.Soa.Media.PixelFormat;
 using Obratia.Soa.Pipeline;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
@@ -69,12 +68,12 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 {
                     result = Brushes.Red;
                 }
-                else if (documentModel.EngineState == EngineState.Previewing)
+                else if (documentModel.EngineState == EngineState.Active)
                 {
                     // While previewing, playing out is green and waiting is yellow.
-                    result = (documentModel.EngineOperation == EngineOperation.Play) ? Brushes.Green : Brushes.Yellow;
+                    result = (documentModel.EngineOperation == EngineOperation.Playout) ? Brushes.Green : Brushes.Yellow;
                 }
-                else if (documentModel.EngineState != EngineState.Unprepared)
+                else if (documentModel.EngineState != EngineState.Idle)
                 {
                     result = Brushes.White;
                 }
@@ -96,9 +95,9 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 {
                     result = Resources.EngineStateCapturing;
                 }
-                else if (documentModel.EngineState == EngineState.Previewing)
+                else if (documentModel.EngineState == EngineState.Active)
                 {
-                    if (documentModel.EngineOperation == EngineOperation.Play)
+                    if (documentModel.EngineOperation == EngineOperation.Playout)
                     {
                         result = Resources.EngineOperationPlayingOut;
                     }
@@ -107,11 +106,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                         result = Resources.EngineStateWaiting;
                     }
                 }
-                else if (documentModel.EngineState == EngineState.Reconnecting)
+                else if (documentModel.EngineState == EngineState.Retry)
                 {
                     result = Resources.EngineStateReconnecting;
                 }
-                else if (documentModel.EngineState != EngineState.Unprepared)
+                else if (documentModel.EngineState != EngineState.Idle)
                 {
                     result = Resources.EngineStatePreviewing;
                 }

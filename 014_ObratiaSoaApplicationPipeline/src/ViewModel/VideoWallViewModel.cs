@@ -193,7 +193,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                    // A clip that is Stopping also counts as captured, so the user is asked before
                    // a clip that is still finishing gets dropped.
                    var startedClips = observableClipCollection.FirstOrDefault(
-                       clipViewModel => clipViewModel.ClipState == ClipState.Started || clipViewModel.ClipState == ClipState.Stopping);
+                       clipViewModel => clipViewModel.ClipState == ClipState.Opened || clipViewModel.ClipState == ClipState.Closing);
                    
                    if (startedClips != null)
                    {
@@ -521,7 +521,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
        public void AddVideoWallItem(DocumentModel documentModel)
        {
            // With no neighbor, the Next position has no effect and the document is appended.
-           this.AddVideoWallItem(documentModel, null, Adorners.SlotPosition.Next);
+           this.AddVideoWallItem(documentModel, null, Adorners.SlotPosition.After);
        }
 
        /// <summary>
@@ -636,7 +636,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                            // menus bound to that property refresh.
                            this.OnPropertyChanged(new PropertyChangedEventArgs("RecentDocuments"));
                        };
-                   this.mruList.RecentFiles.CollectionChanged += eventHandler;
+                   ((INotifyCollectionChanged)this.mruList.RecentFiles).CollectionChanged += eventHandler;
                    // This notification is raised once at creation, because views that bound before
                    // the list existed need to re-read it.
                    this.OnPropertyChanged(new PropertyChangedEventArgs("RecentDocuments"));
@@ -942,7 +942,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                    insertionPoint = videoDocModels.IndexOf(neighbor.DocumentModel);
                    // Example: a neighbor at index 2 with Next gives 3, and with any other position
                    // gives 2, which places the item before the neighbor.
-                   if (position == Obratia.Soa.Application.Pipeline.Adorners.SlotPosition.Next)
+                   if (position == Obratia.Soa.Application.Pipeline.Adorners.SlotPosition.After)
                    {
                        insertionPoint++;
                    }
