@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using Obratia.Soa.Application.Pipeline.Model;
@@ -16,10 +17,16 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         private const int ChannelCount = 16;
         private const double Silence = -72.0;
         private readonly DocumentModel documentModel;
+        private readonly ObservableCollection<bool> includeAudioChannels;
 
         public AudioMonitorViewModel(DocumentModel documentModel)
         {
             this.documentModel = documentModel;
+            AudioPreview preview = documentModel.Document.AudioPreview;
+            List<bool> channels = preview != null && preview.Channels != null ? preview.Channels : new List<bool>();
+            includeAudioChannels = new ObservableCollection<bool>(channels.Concat(Enumerable.Repeat(true, Math.Max(0, ChannelCount - channels.Count))));
+            // A choice goes into the document only when it is made.
+            includeAudioChannels.CollectionChanged += (s, e) => documentModel.Document.AudioPreview = new AudioPreview { Channels = includeAudioChannels.ToList() };
             documentModel.PropertyChanged += OnDocumentModelPropertyChanged;
         }
 
@@ -40,17 +47,9 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         /// <summary>
         /// One flag per channel; the view binds the first channel of each pair.
         /// </summary>
-        public List<bool> IncludeAudioChannels
+        public IList<bool> IncludeAudioChannels
         {
-            get
-            {
-                DocumentBase document = documentModel.Document;
-                if (document.AudioPreview == null || document.AudioPreview.Channels == null || document.AudioPreview.Channels.Count < ChannelCount)
-                {
-                    document.AudioPreview = new AudioPreview { Channels = Enumerable.Repeat(true, ChannelCount).ToList() };
-                }
-                return document.AudioPreview.Channels;
-            }
+            get { return includeAudioChannels; }
         }
 
         private void OnDocumentModelPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -443,22 +443,33 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
         #endregion
 
+        /// <summary>
+        /// The views listen for the names raised here; the empty name refreshes every other
+        /// binding. Progress is bound on the clip itself.
+        /// </summary>
         private void OnClipPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The views listen for these names; the empty name refreshes every other binding.
-            if (e.PropertyName == "State")
+            switch (e.PropertyName)
             {
-                OnPropertyChanged("ClipState");
-            }
-            else if (e.PropertyName == "Start" || e.PropertyName == "MarkIn")
-            {
-                OnPropertyChanged("StartTimeCode");
-                OnPropertyChanged("ScrubberStartPercent");
-            }
-            if (e.PropertyName == "End" || e.PropertyName == "MarkOut")
-            {
-                OnPropertyChanged("EndTimeCode");
-                OnPropertyChanged("ScrubberEndPercent");
+                case "State":
+                    OnPropertyChanged("ClipState");
+                    break;
+                case "Start":
+                case "MarkIn":
+                    OnPropertyChanged("StartTimeCode");
+                    OnPropertyChanged("ScrubberStartPercent");
+                    break;
+                case "End":
+                case "MarkOut":
+                    OnPropertyChanged("EndTimeCode");
+                    OnPropertyChanged("ScrubberEndPercent");
+                    break;
+                case "LastError":
+                case "Thumbnail":
+                case "IsPlayingOut":
+                    break;
+                default:
+                    return;
             }
             OnPropertyChanged(string.Empty);
         }
