@@ -1,14 +1,17 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using Obratia.Soa.Application.Pipeline.Adorners;
-using Obratia.Soa.Application.Pipeline.Converters;
 using Obratia.Soa.Application.Pipeline.Decorators;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
+using Obratia.Soa.Media;
+using Obratia.Soa.Pipeline;
+using Obratia.Soa.Vocabulary;
 
 namespace Obratia.Soa.Application.Pipeline.ViewModel
 {
@@ -71,7 +74,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
 
         /// <summary>
-        /// Media files the converters read, or a clip of another print or playout list.
+        /// A media file the engines read, or a clip of another print or playout list.
         /// </summary>
         public bool IsDataObjectSupported(IDataObject data)
         {
@@ -80,7 +83,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 return !ClipViewModels.Cast<ClipViewModel>().Contains(clipViewModel);
             }
-            return BaseClipConverter.CreateConverter(data) != null;
+            using (Reader reader = CreateReader(DroppedFile(data)))
+            {
+                return reader != null;
+            }
         }
 
         /// <summary>
@@ -94,10 +100,52 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 ClipBase clip = clipViewModel.Clip;
                 return new ClipBase { Title = clip.Title, Path = clip.Path, Start = clip.Start, End = clip.End, MarkIn = clip.MarkIn, MarkOut = clip.MarkOut, Thumbnail = clip.Thumbnail };
             }
-            BaseClipConverter converter = BaseClipConverter.CreateConverter(data);
-            Video video;
-            Audio audio;
-            return converter == null ? null : converter.GetClipBaseFromDataObject(data, out video, out audio);
+            return ClipFromFile(DroppedFile(data));
+        }
+
+        private static string DroppedFile(IDataObject data)
+        {
+            var files = data.GetData(DataFormats.FileDrop) as string[];
+            return files == null ? null : files.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The reader the engines use for the file's kind, chosen by its extension; null for
+        /// other files.
+        /// </summary>
+        private static Reader CreateReader(string path)
+        {
+            return path == null ? null : Reader.CreateReaderFromClip(new Clip(null, new TimeCode(29.97, true), 0) { Path = path });
+        }
+
+        /// <summary>
+        /// A document clip from a media file's first time code and length; null if the file
+        /// cannot be read.
+        /// </summary>
+        private static ClipBase ClipFromFile(string path)
+        {
+            try
+            {
+                using (Reader reader = CreateReader(path))
+                {
+                    if (reader == null)
+                    {
+                        return null;
+                    }
+                    reader.ReadIndex();
+                    return new ClipBase
+                    {
+                        Path = path,
+                        LegacyTitle = System.IO.Path.GetFileNameWithoutExtension(path),
+                        Start = new Field<TimeCode>(reader.Start),
+                        End = new Field<TimeCode>(reader.Start + reader.Duration)
+                    };
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
@@ -116,10 +164,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             foreach (string path in args.ClipPaths ?? new string[0])
             {
-                BaseClipConverter converter = BaseClipConverter.CreateConverter(path);
-                Video video;
-                Audio audio;
-                ClipBase clip = converter == null ? null : converter.GetClipBaseFromFileName(path, out video, out audio);
+                ClipBase clip = ClipFromFile(path);
                 string reason = clip == null ? Resources.InvalidPrintClipError : CannotAddReason(clip);
                 if (reason != null)
                 {
