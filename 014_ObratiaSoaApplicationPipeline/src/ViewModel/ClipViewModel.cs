@@ -77,12 +77,12 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         #region Times
         public string StartTime
         {
-            get { return Format(clip.Start); }
+            get { return Format(clip.Start.Value); }
         }
 
         public string EndTime
         {
-            get { return Format(clip.End); }
+            get { return Format(clip.End.Value); }
         }
 
         /// <summary>
@@ -142,16 +142,15 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         public string PrintClipDurationText
         {
-            get { return Format(new Field<TimeCode>(EndTimeCode - StartTimeCode)); }
+            get { return Format(EndTimeCode - StartTimeCode); }
         }
 
-        private static string Format(Field<TimeCode> timeCode)
+        /// <summary>
+        /// "hh:mm:ss:ff", with ';' before the frames of drop-frame time code.
+        /// </summary>
+        internal static string Format(TimeCode timeCode)
         {
-            if (timeCode == null || timeCode.Value == null)
-            {
-                return string.Empty;
-            }
-            return timeCode.Value.ToString(timeCode.Value.DropFrame ? DropFrameFormat : TimeCode.ShortTimeCodeFormat);
+            return timeCode.ToString(timeCode.DropFrame ? DropFrameFormat : TimeCode.ShortTimeCodeFormat);
         }
 
         /// <summary>

@@ -123,8 +123,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             case ClipState.Opened:
               if (s != null)
                 s += "\r\n";
-              // Open clips are described only while Running: as Writing for Record and as Reading
-              // for Play.
+              // Opened clips are described only while Active: as Writing for Capture and as
+              // Reading for Playout.
               if (documentModel.EngineState == Obratia.Soa.Pipeline.EngineState.Active)
               {
                 if (documentModel.EngineOperation == EngineOperation.Capture)
@@ -141,8 +141,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           }
         }
 
-        // When no line was produced, the result falls back to localized text for Running,
-        // Previewing and Reconnecting, or to the enum name otherwise.
+        // When no line was produced, the result falls back to localized text for Active,
+        // Connected (previewing) and Retry, or to the enum name otherwise.
         if (s == null)
         {
           switch (documentModel.EngineState)

@@ -578,8 +578,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 return;
             }
-            // Activation stops when no clips are logged. If any clip is still in the Writing
-            // state, the operator must confirm, and all progress is then reset to zero.
+            // Activation stops when no clips are logged. If any clip was already written (Closed),
+            // the operator must confirm, and all progress is then reset to zero.
             if (this.Model.Document.Clips.Count == 0)
             {
                 Controls.MessageBox.Show(System.Windows.Application.Current.MainWindow, Resources.ActivateWithNoClipsMessage, Resources.ActivateWithNoClipsCaption, MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -934,7 +934,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         bool AnyUnwrittenClips()
         {
             var clipViewModels = this.ClipsViewModel.ClipViewModelCollectionView.SourceCollection as ObservableCollection<ClipViewModel>;
-            // Only clips in the Missed state prompt the operator before clearing.
+            // Only clips still waiting to be written prompt the operator before clearing.
             return clipViewModels.Where(c => c.ClipState == ClipState.Waiting).Count() > 0;
         }
 

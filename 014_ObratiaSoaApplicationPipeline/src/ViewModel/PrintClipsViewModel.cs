@@ -69,7 +69,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         public string DocumentEndText
         {
-            get { return MarkOutTimeCode.ToString(TimeCode.ShortTimeCodeFormat); }
+            get { return ClipViewModel.Format(MarkOutTimeCode); }
         }
 
         /// <summary>

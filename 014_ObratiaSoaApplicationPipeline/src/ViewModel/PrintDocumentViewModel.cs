@@ -177,8 +177,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         if (this.Model.Document.PrintType == PrintDocument.PrintTypes.Assemble)
         {
           TimeCode tc = printClipsVm.MarkInTimeCode.Clone();
-          // Assemble always starts at the mark in moved to 00:00:03:00 and switches the time base
-          // to SMPTE; other types use the film time base.
+          // Assemble always starts at the mark in moved to 00:00:03:00 and switches to the
+          // zero-based time base; other types follow the deck's (RS-422 device) time code.
           tc.FromTime(new TimeCodeTime { Hours = 0, Minutes = 0, Seconds = 3, Frames = 0 });
           printClipsVm.MarkInTimeCode = tc;
           this.Model.UpdateTimeBase(TimeBase.Zero);

@@ -57,7 +57,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         /// <summary>
         /// Recording takes priority over engine state. The colour is null while the engine is
-        /// unprepared.
+        /// idle.
         /// </summary>
         public Brush StatusColor
         {
@@ -82,8 +82,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
 
         /// <summary>
-        /// Uses the same priority order as StatusColor. Reconnecting gets its own text while its
-        /// colour stays white. The text is empty while unprepared.
+        /// Uses the same priority order as StatusColor. Retry (reconnecting) gets its own text while
+        /// its colour stays white. The text is empty while idle.
         /// </summary>
         public string StatusText
         {

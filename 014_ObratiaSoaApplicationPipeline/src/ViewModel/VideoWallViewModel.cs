@@ -190,7 +190,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                {
                    var observableClipCollection =
                        documentViewModel.ClipsViewModel.ClipViewModels as ObservableCollection<ClipViewModel>;
-                   // A clip that is Stopping also counts as captured, so the user is asked before
+                   // A clip that is Closing also counts as captured, so the user is asked before
                    // a clip that is still finishing gets dropped.
                    var startedClips = observableClipCollection.FirstOrDefault(
                        clipViewModel => clipViewModel.ClipState == ClipState.Opened || clipViewModel.ClipState == ClipState.Closing);
