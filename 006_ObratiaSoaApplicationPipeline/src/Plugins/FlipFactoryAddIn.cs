@@ -379,7 +379,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                                 new XElement("factory",
                                     new XAttribute("name",  ((Value)settings[ParameterIDs.FactoryName]).ValueString))))));
 
-                String target = "http://" + settings[ParameterIDs.Address] + "/Procedure?method=submitMessage";
+                String target = "http://" + ((Value)settings[ParameterIDs.Address]).ValueString + "/Procedure?method=submitMessage";
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(target);
                 request.Method = "POST";
                 request.ContentType = "text/xml";
@@ -388,7 +388,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                 // values are sized correctly.
                 byte[] messageData = Encoding.UTF8.GetBytes(messageNode.ToString());
                 request.ContentLength = messageData.Length;
-                Stream body = request.GetRequestStream();
+                System.IO.Stream body = request.GetRequestStream();
                 body.Write(messageData, 0, messageData.Length);
 
                 // This call is synchronous. PublishEvent blocks until the server replies, and

@@ -13,7 +13,6 @@ using System.Threading;
 using System.Windows.Input;
 using System.Xml;
 using System.Xml.Linq;
-using Obratia.Soa.Application.Pipeline.Services;
 using Obratia.Soa.Vocabulary;
 
 #endregion

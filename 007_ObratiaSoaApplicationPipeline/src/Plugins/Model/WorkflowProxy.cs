@@ -2,6 +2,8 @@ using System;
 
 namespace Obratia.Soa.Application.Pipeline.Plugins.Model
 {
+    using Vocabulary = Obratia.Soa.Vocabulary;
+
     /// <summary>
     /// WCF client for the Workflow service.
     /// </summary>

@@ -22,7 +22,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.VantageSdkClient
 
         Obratia.Soa.ProcedureState GetWorkflowState(Guid identifier);
 
-        ConditionList GetWorkflowVariables(Guid identifier);
+        Vocabulary.ConditionList GetWorkflowVariables(Guid identifier);
 
         Vocabulary.ItemList GetWorkflowItems(Guid identifier);
 
