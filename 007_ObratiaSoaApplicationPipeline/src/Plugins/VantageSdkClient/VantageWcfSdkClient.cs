@@ -2,12 +2,13 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.VantageSdkClient
 {
     using System;
     using System.Linq;
+    using System.ServiceModel.Channels;
     using Obratia.Soa.Application.Pipeline.Plugins.Model;
     using Vocabulary = Obratia.Soa.Vocabulary;
 
     /// <summary>
     /// Vantage SDK client built on the WCF proxies. Each call opens a new proxy on SdkUrl, so a new
-    /// Initialize takes effect on the next call; the proxy is closed, then aborted on every exit.
+    /// Initialize takes effect on the next call.
     /// </summary>
     public class VantageWcfSdkClient : IVantageSdkClient
     {
@@ -46,105 +47,55 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.VantageSdkClient
 
         public Workflow[] GetWorkflows()
         {
-            DomainProxy proxy = new DomainProxy(this.SdkUrl);
-            try
-            {
-                Vocabulary.Procedure[] procedures = proxy.GetWorkflows();
-                proxy.Close();
-                return procedures.Select(procedure => new Workflow(procedure)).ToArray();
-            }
-            finally
-            {
-                proxy.Abort();
-            }
+            return Call(new DomainProxy(this.SdkUrl), proxy => proxy.GetWorkflows()).Select(procedure => new Workflow(procedure)).ToArray();
         }
 
         public ProcedureState GetWorkflowState(Guid identifier)
         {
-            WorkflowProxy proxy = new WorkflowProxy(this.SdkUrl);
-            try
-            {
-                ProcedureState state = proxy.GetWorkflowState(identifier);
-                proxy.Close();
-                return state;
-            }
-            finally
-            {
-                proxy.Abort();
-            }
+            return Call(new WorkflowProxy(this.SdkUrl), proxy => proxy.GetWorkflowState(identifier));
         }
 
         public Vocabulary.ConditionList GetWorkflowVariables(Guid identifier)
         {
-            WorkflowProxy proxy = new WorkflowProxy(this.SdkUrl);
-            try
-            {
-                Vocabulary.Context context = proxy.GetWorkflowVariableRequirements(identifier);
-                proxy.Close();
-                return context.Conditions;
-            }
-            finally
-            {
-                proxy.Abort();
-            }
+            return Call(new WorkflowProxy(this.SdkUrl), proxy => proxy.GetWorkflowVariableRequirements(identifier)).Conditions;
         }
 
         public Vocabulary.ItemList GetWorkflowItems(Guid identifier)
         {
-            WorkflowProxy proxy = new WorkflowProxy(this.SdkUrl);
-            try
+            Vocabulary.ItemList items = new Vocabulary.ItemList();
+            foreach (Vocabulary.Item item in Call(new WorkflowProxy(this.SdkUrl), proxy => proxy.GetWorkflowItemRequirements(identifier)))
             {
-                Vocabulary.ItemList items = new Vocabulary.ItemList();
-                foreach (Vocabulary.Item item in proxy.GetWorkflowItemRequirements(identifier))
-                {
-                    items.Add(item);
-                }
-                proxy.Close();
-                return items;
+                items.Add(item);
             }
-            finally
-            {
-                proxy.Abort();
-            }
+            return items;
         }
 
         public Guid Submit(Guid workflowIdentifier, string filePath, Vocabulary.ConditionList variables, string jobTitle)
         {
-            WorkflowSubmitProxy proxy = new WorkflowSubmitProxy(this.SdkUrl);
-            try
-            {
-                Guid job = proxy.SubmitFile(workflowIdentifier, filePath, new Vocabulary.Context { Conditions = variables }, jobTitle);
-                proxy.Close();
-                return job;
-            }
-            finally
-            {
-                proxy.Abort();
-            }
+            return Call(new WorkflowSubmitProxy(this.SdkUrl), proxy => proxy.SubmitFile(workflowIdentifier, filePath, new Vocabulary.Context { Conditions = variables }, jobTitle));
         }
 
         public Guid Submit(Guid workflowIdentifier, string filePath, Vocabulary.ConditionList variables, Vocabulary.ItemList requiredItems, string jobTitle)
         {
-            WorkflowSubmitProxy proxy = new WorkflowSubmitProxy(this.SdkUrl);
-            try
-            {
-                Guid job = proxy.SubmitFileAndItems(workflowIdentifier, filePath, new Vocabulary.Context { Conditions = variables }, requiredItems.ToArray(), jobTitle);
-                proxy.Close();
-                return job;
-            }
-            finally
-            {
-                proxy.Abort();
-            }
+            return Call(new WorkflowSubmitProxy(this.SdkUrl), proxy => proxy.SubmitFileAndItems(workflowIdentifier, filePath, new Vocabulary.Context { Conditions = variables }, requiredItems.ToArray(), jobTitle));
         }
 
         public void ActivateWorkflow(Guid workflowIdentifier)
         {
-            WorkflowProxy proxy = new WorkflowProxy(this.SdkUrl);
+            Call(new WorkflowProxy(this.SdkUrl), proxy => { proxy.Activate(workflowIdentifier); return true; });
+        }
+
+        /// <summary>
+        /// Makes one call and closes the proxy; the proxy is aborted on every exit, so a call that
+        /// throws still releases it.
+        /// </summary>
+        private static T Call<TProxy, T>(TProxy proxy, Func<TProxy, T> call) where TProxy : CommunicationObject
+        {
             try
             {
-                proxy.Activate(workflowIdentifier);
+                T result = call(proxy);
                 proxy.Close();
+                return result;
             }
             finally
             {
