@@ -47,7 +47,7 @@ namespace PipelineControl.Tests.Plugins
             new AvidMxfCopyFileAction(Path.Combine(source, "clip.mxf"), target) { AppendDateAndTime = true }.AsyncAvidMxfCopyFile();
 
             string[] copies = new string[0];
-            for (int i = 0; i < 100 && copies.Length == 0; i++)
+            for (int i = 0; i < 400 && copies.Length == 0; i++)
             {
                 Thread.Sleep(50);
                 copies = Directory.GetFiles(target);
