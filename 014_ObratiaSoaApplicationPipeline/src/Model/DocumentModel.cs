@@ -552,7 +552,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 				{
 					clipBase.LastError = ((ClipErrorEventArgs)e).Exception.Message;
 				}
-				if (e is WriterCloseEventArgs && !string.IsNullOrEmpty(clip.Path))
+				if (e is WriterEventArgs && !string.IsNullOrEmpty(clip.Path))
 				{
 					clipBase.Path = clip.Path;
 				}
