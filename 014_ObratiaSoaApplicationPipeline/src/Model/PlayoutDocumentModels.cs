@@ -16,14 +16,21 @@ namespace Obratia.Soa.Application.Pipeline.Model {
             : base(document, new PrintEngine(), mainModel) { }
 
         /// <summary>
-        /// Clear the engine's clips, and add one per document clip, from its mark in to its mark out.
+        /// Clear the engine's clips, and add one per document clip, from its mark in to its mark out,
+        /// placed on tape after the leader, the clips before it and their padding.
         /// </summary>
         public void AddClips() {
             var e = PlayoutEngine as PrintEngine;
             e.Clear();
             ClipDictionary.Clear();
+            TimeCode tape = Document.DocumentMarkIn.Value + Document.Leader.Value.TotalFrames;
             foreach (var c in Document.Clips) {
-                AddPlayoutClip(c, (s, d) => e.Add(c.Path, s, d));
+                AddPlayoutClip(c, (s, d) => {
+                    Clip clip = e.Add(c.Path, tape, d);
+                    clip.MediaStart = s;
+                    tape = tape + (d + Document.Padding.Value.TotalFrames);
+                    return clip;
+                });
             }
         }
     }
