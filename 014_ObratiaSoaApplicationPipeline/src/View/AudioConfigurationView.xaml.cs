@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.ViewModel;
-using Obratia.Soa.Pipeline.QuickTimePresentation;
+using static Obratia.Soa.Pipeline.QuickTimePresentation;
 
 namespace Obratia.Soa.Application.Pipeline.View
 {

@@ -128,8 +128,8 @@ namespace Obratia.Soa.Application.Pipeline.View
 				}
 				else
 					Controls.MessageBox.Show(System.Windows.Application.Current.MainWindow,
-						Resources.DirectoryNoWriteAccessMessage,
-						Resources.DirectoryNoWriteAccessCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+						Properties.Resources.DirectoryNoWriteAccessMessage,
+						Properties.Resources.DirectoryNoWriteAccessCaption, MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 		}
 		#endregion

@@ -166,7 +166,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                     // The DataContext is read again inside the delegate because it may have
                     // changed before the delegate runs.
                     ClipViewModel viewModel = this.DataContext as ClipViewModel;
-                    if (viewModel != null && viewModel.ClipState == ClipState.Faulted)
+                    if (viewModel != null && viewModel.ClipState == ClipState.Failed)
                     {
                         this.glowStoryboard.Begin(this);
                     }

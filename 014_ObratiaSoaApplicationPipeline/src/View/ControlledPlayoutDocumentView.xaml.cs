@@ -11,8 +11,6 @@ using System.Windows.Media.Imaging;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Application.Pipeline.Properties;
 using System.ComponentModel;
-using Obratia.Vantage.Contracts;
-using Obratia.Soa.Transfer;
 
 namespace Obratia.Soa.Application.Pipeline.View
 {
@@ -197,7 +195,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             {
                 var arg = (info as RequestDeactivationArg);
 
-                MessageBoxResult result = Pipeline.Controls.MessageBox.Show(
+                MessageBoxResult result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(
                     System.Windows.Application.Current.MainWindow,
                     Properties.Resources.ClipBeingWrittenMessage,
                     Properties.Resources.ClipBeingWrittenCaption,
@@ -216,7 +214,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             else if (info is UpdateFirmwareMessageBoxInfo)
             {
                 var dialogArg = info as UpdateFirmwareMessageBoxInfo;
-                Pipeline.Controls.MessageBox.Show(
+                Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(
                     System.Windows.Application.Current.MainWindow,
                     dialogArg.Message,
                     dialogArg.Caption,

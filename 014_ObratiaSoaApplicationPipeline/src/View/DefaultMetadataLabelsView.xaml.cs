@@ -4,7 +4,6 @@ using System.Windows.Data;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Application.Pipeline.ViewModel;
 using Obratia.Soa.Vocabulary;
-using Obratia.Vantage.Contracts;
 
 namespace Obratia.Soa.Application.Pipeline.View
 {

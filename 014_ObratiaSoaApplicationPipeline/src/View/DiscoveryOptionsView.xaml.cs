@@ -29,7 +29,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 			IPAddressList.SetBinding (ListBox.SelectedValueProperty, new System.Windows.Data.Binding ("WorkingIPAddress"));
 			
 			InterfaceList.SetBinding (ItemsControl.ItemsSourceProperty, new System.Windows.Data.Binding ("Interfaces"));
-			InterfaceList.ItemTemplate = GetDataTemplate (typeof(NetworkInterfaceView), typeof(Pipeline.ViewModel.NetworkInterfaceViewModel));
+			InterfaceList.ItemTemplate = GetDataTemplate (typeof(NetworkInterfaceView), typeof(Obratia.Soa.Application.Pipeline.ViewModel.NetworkInterfaceViewModel));
 			InterfaceList.SetBinding (ListBox.SelectedValueProperty, new System.Windows.Data.Binding ("LinkLocalInterface"));
 		}
 

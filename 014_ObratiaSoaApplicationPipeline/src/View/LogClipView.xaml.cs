@@ -35,7 +35,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 
 			// Receiver progress goes to the second bar and writer progress to the main one; both
 			// are one-way so the bar never writes back to the clip.
-			Progress.SetBinding(Pipeline.Controls.DoubleProgressBar.SecondValueProperty, new System.Windows.Data.Binding("Clip.ReceiverProgress") { Mode = System.Windows.Data.BindingMode.OneWay });
+			Progress.SetBinding(Obratia.Soa.Application.Pipeline.Controls.DoubleProgressBar.SecondValueProperty, new System.Windows.Data.Binding("Clip.ReceiverProgress") { Mode = System.Windows.Data.BindingMode.OneWay });
 			Progress.SetBinding(RangeBase.ValueProperty, new System.Windows.Data.Binding("Clip.WriterProgress") { Mode = System.Windows.Data.BindingMode.OneWay });
 
 			SwatchBorder.SetBinding(Border.BorderBrushProperty, new System.Windows.Data.Binding("SwatchBrush"));

@@ -6,7 +6,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 	using System.Windows.Controls;
     using System.Windows.Data;
 
-    using Obratia.Soa.Application.Pipeline.Model.DocumentModel;
+    using static Obratia.Soa.Application.Pipeline.Model.DocumentModel;
     using Obratia.Soa.Application.Pipeline.ViewModel;
 
     public partial class MenuView : BaseView

@@ -34,14 +34,14 @@ namespace Obratia.Soa.Application.Pipeline.View
             // A DataContext that is null or not a Parameter leaves the limits as they were.
             if (null != parameter)
             {
-                // Int8 allows -128 to 127 and UInt8 allows 0 to 255. Any other type code keeps the
+                // SByte allows -128 to 127 and Byte allows 0 to 255. Any other type code keeps the
                 // previous limits.
-                if (parameter.TypeCode == TypeCode.Int8)
+                if (parameter.TypeCode == TypeCode.SByte)
                 {
                     Value.MinValue = sbyte.MinValue;
                     Value.MaxValue = sbyte.MaxValue;
                 }
-                else if (parameter.TypeCode == TypeCode.UInt8)
+                else if (parameter.TypeCode == TypeCode.Byte)
                 {
                     Value.MinValue = byte.MinValue;
                     Value.MaxValue = byte.MaxValue;

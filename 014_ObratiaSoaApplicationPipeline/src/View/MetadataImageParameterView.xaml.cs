@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Interop;
-using Obratia.Soa.Application.Pipeline.ViewModel.ViewObject;
 using Image = System.Windows.Controls.Image;
 using MessageBox = System.Windows.Forms.MessageBox;
 using Obratia.Soa.Vocabulary;

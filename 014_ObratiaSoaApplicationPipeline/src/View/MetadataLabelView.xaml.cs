@@ -83,7 +83,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                         case TypeCode.Color:
                             return BaseView.GetDataTemplate(typeof (MetadataColorParameterView), typeof (Parameter));
 
-                        case TypeCode.Unknown:
+                        case TypeCode.Empty:
                             // Unknown types get an empty UserControl, so the row shows nothing but
                             // still takes up a place in the list.
                             return BaseView.GetDataTemplate(typeof (UserControl), typeof (Parameter));
@@ -91,7 +91,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                         case TypeCode.TimeSpan:
                             return BaseView.GetDataTemplate(typeof (MetadataTimeSpanParameterView), typeof (Parameter));
 
-                        case TypeCode.WinFormsImage:
+                        case TypeCode.Image:
                             return BaseView.GetDataTemplate(typeof (MetadataImageParameterView), typeof (Parameter));
                         case TypeCode.Uri:
                             return BaseView.GetDataTemplate(typeof (MetadataUriParameterView), typeof (Parameter));

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Obratia.Soa.Application.Pipeline.ViewModel;
-using Obratia.Soa.Application.Pipeline.ViewModel.ViewObject;
 using Obratia.Soa.Application.Controls;
 
 namespace Obratia.Soa.Application.Pipeline.View

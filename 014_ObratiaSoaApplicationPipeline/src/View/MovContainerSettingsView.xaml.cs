@@ -1,7 +1,6 @@
 namespace Obratia.Soa.Application.Pipeline.View
 {
     using System.Windows.Controls.Primitives;
-    using Pipeline.Properties;
 
     /// <summary>
     /// Interaction logic for MovContainerSettingsView.xaml

@@ -13,6 +13,7 @@ using System.Windows.Threading;
 
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Application.Pipeline.ViewModel;
+using Obratia.Soa.Media;
 
 namespace Obratia.Soa.Application.Pipeline.View
 {

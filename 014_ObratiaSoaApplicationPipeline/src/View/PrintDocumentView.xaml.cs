@@ -7,8 +7,6 @@ using System.Windows.Controls.Primitives;
 
 using Obratia.Soa.Vocabulary;
 using Obratia.Soa.Media;
-using Obratia.Soa.Media.Vocabulary;
-using Obratia.Soa.Utilities;
 using Obratia.Soa.Pipeline;
 
 using Obratia.Soa.Application.Pipeline.Properties;
@@ -119,11 +117,11 @@ namespace Obratia.Soa.Application.Pipeline.View
                         message = Properties.Resources.DeviceAbortMessage;
                         caption = Properties.Resources.DeviceAbortCaption;
                         break;
-                    case DeviceFailure.CommandFailure:
+                    case DeviceFailure.Command:
                         message = Properties.Resources.DeviceCommandMessage;
                         caption = Properties.Resources.DeviceCommandCaption;
                         break;
-                    case DeviceFailure.LocalFailure:
+                    case DeviceFailure.Local:
                         message = Properties.Resources.DeviceLocalFailureMessage;
                         caption = Properties.Resources.DeviceLocalFailureCaption;
                         break;
@@ -137,7 +135,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 
                 // Only a command failure pauses here, blocking the UI thread for three seconds
                 // after the user closes the message.
-                if (args.Failure == DeviceFailure.CommandFailure)
+                if (args.Failure == DeviceFailure.Command)
                 {
                     //timing issue.
                     System.Threading.Thread.Sleep(3000);

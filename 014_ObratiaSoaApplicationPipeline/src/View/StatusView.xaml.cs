@@ -6,7 +6,6 @@ using Obratia.Soa.Pipeline;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Media;
 using System.ComponentModel.Composition;
-using Obratia.Soa.Utilities;
 using System.Windows.Input;
 
 namespace Obratia.Soa.Application.Pipeline.View

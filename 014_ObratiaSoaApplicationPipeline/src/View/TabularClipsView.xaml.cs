@@ -10,7 +10,6 @@ using Obratia.Soa.Pipeline;
 using Obratia.Soa.Application.Pipeline.Controls;
 using Obratia.Soa.Media;
 using System.ComponentModel.Composition;
-using Obratia.Soa.Utilities;
 
 namespace Obratia.Soa.Application.Pipeline.View
 {
@@ -141,11 +140,11 @@ namespace Obratia.Soa.Application.Pipeline.View
             {
                 if (ActiveFilter.IsChecked.GetValueOrDefault())
                 {
-                    // Active means Pending, Running or Ready; other states are hidden while the
-                    // box is checked.
+                    // Active means Waiting, Opening or Opened, as the trigger engine counts them;
+                    // other states are hidden while the box is checked.
                     view.Filter = (o) => ((o as Obratia.Soa.Application.Pipeline.ViewModel.ClipViewModel).ClipState == 
-                        ClipState.Pending || (o as Obratia.Soa.Application.Pipeline.ViewModel.ClipViewModel).ClipState == 
-                        ClipState.Running || (o as Obratia.Soa.Application.Pipeline.ViewModel.ClipViewModel).ClipState == ClipState.Ready);
+                        ClipState.Waiting || (o as Obratia.Soa.Application.Pipeline.ViewModel.ClipViewModel).ClipState == 
+                        ClipState.Opened || (o as Obratia.Soa.Application.Pipeline.ViewModel.ClipViewModel).ClipState == ClipState.Opening);
                 }
                 else
                 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.ViewModel;
 using Obratia.Soa.Application.Pipeline.Controls;
-using Obratia.Soa.DataModel;
 using Primitives = System.Windows.Controls.Primitives;
 using MessageBox = Obratia.Soa.Application.Pipeline.Controls.MessageBox;
 

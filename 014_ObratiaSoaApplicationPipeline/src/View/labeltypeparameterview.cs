@@ -22,7 +22,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             ParameterName.Message = Properties.Resources.LabelParameterNameEmptyMessage;
             // The value type list holds only these two type codes.
             ValueType.SetBinding(Selector.SelectedValueProperty, new Binding("TypeCode"));
-            ValueType.Items.Add(TypeCode.Text);
+            ValueType.Items.Add(TypeCode.String);
             ValueType.Items.Add(TypeCode.Content_Value);
             Delete.Command = LabelCommands.DeleteParameter;
             // The whole row is hidden when the bound ValueType turns the converter's output to
@@ -38,7 +38,7 @@ namespace Obratia.Soa.Application.Pipeline.View
         private void OnLoaded(object sender, System.Windows.RoutedEventArgs e)
         {
             Loaded -= OnLoaded;
-            var property = DataContext as Vocabulary.Parameter;
+            var property = DataContext as Obratia.Soa.Vocabulary.Parameter;
             if (property != null)
             {
                 Delete.CommandParameter = property;
