@@ -17,6 +17,10 @@ namespace Obratia.Soa.Application.Pipeline.View
 			AutoEjectTape.SetBinding(ToggleButton.IsCheckedProperty, new Binding("AutoEjectTape"));
 			IgnoreLostFrames.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IgnoreLostFrames"));
 			OnlyCaptureServoLockFrames.SetBinding(ToggleButton.IsCheckedProperty, new Binding("OnlyCaptureServoLockFrames"));
+			LiteralDuration.SetBinding(ToggleButton.IsCheckedProperty, new Binding("LiteralDuration"));
+			AlertBitstreamErrors.SetBinding(ToggleButton.IsCheckedProperty, new Binding("AlertBitstreamErrors"));
+			DefaultClipName.SetBinding(TextBox.TextProperty, new Binding("DefaultClipName"));
+			DefaultScheduleClipDuration.SetBinding(TextBox.TextProperty, new Binding("DefaultScheduleClipDuration"));
 			CaptureFrameOffset.SetBinding(TextBox.TextProperty, new Binding("CaptureFrameOffset"));
 			HistorySize.SetBinding(TextBox.TextProperty, new Binding("HistorySize"));
 			FileNameTokens.SetBinding(DataContextProperty, new Binding("FileNameTokensOptionsViewModel"));

@@ -1,5 +1,4 @@
 using System.Windows;
-using Obratia.Soa.Application.Pipeline.Converters;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.ViewModel;
 

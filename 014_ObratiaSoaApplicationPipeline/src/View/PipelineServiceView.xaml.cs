@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
-using Obratia.Soa.Application.Pipeline.Converters;
 using Obratia.Soa.Application.Pipeline.ViewModel;
 
 namespace Obratia.Soa.Application.Pipeline.View
