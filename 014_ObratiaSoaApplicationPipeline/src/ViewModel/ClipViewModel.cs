@@ -77,12 +77,12 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         #region Times
         public string StartTime
         {
-            get { return Format(clip.Start); }
+            get { return Format(clip.Start.Value); }
         }
 
         public string EndTime
         {
-            get { return Format(clip.End); }
+            get { return Format(clip.End.Value); }
         }
 
         /// <summary>
@@ -142,16 +142,15 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         public string PrintClipDurationText
         {
-            get { return Format(new Field<TimeCode>(EndTimeCode - StartTimeCode)); }
+            get { return Format(EndTimeCode - StartTimeCode); }
         }
 
-        private static string Format(Field<TimeCode> timeCode)
+        /// <summary>
+        /// "hh:mm:ss:ff", with ';' before the frames of drop-frame time code.
+        /// </summary>
+        internal static string Format(TimeCode timeCode)
         {
-            if (timeCode == null || timeCode.Value == null)
-            {
-                return string.Empty;
-            }
-            return timeCode.Value.ToString(timeCode.Value.DropFrame ? DropFrameFormat : TimeCode.ShortTimeCodeFormat);
+            return timeCode.ToString(timeCode.DropFrame ? DropFrameFormat : TimeCode.ShortTimeCodeFormat);
         }
 
         /// <summary>
@@ -443,22 +442,33 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
         #endregion
 
+        /// <summary>
+        /// The views listen for the names raised here; the empty name refreshes every other
+        /// binding. Progress is bound on the clip itself.
+        /// </summary>
         private void OnClipPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The views listen for these names; the empty name refreshes every other binding.
-            if (e.PropertyName == "State")
+            switch (e.PropertyName)
             {
-                OnPropertyChanged("ClipState");
-            }
-            else if (e.PropertyName == "Start" || e.PropertyName == "MarkIn")
-            {
-                OnPropertyChanged("StartTimeCode");
-                OnPropertyChanged("ScrubberStartPercent");
-            }
-            if (e.PropertyName == "End" || e.PropertyName == "MarkOut")
-            {
-                OnPropertyChanged("EndTimeCode");
-                OnPropertyChanged("ScrubberEndPercent");
+                case "State":
+                    OnPropertyChanged("ClipState");
+                    break;
+                case "Start":
+                case "MarkIn":
+                    OnPropertyChanged("StartTimeCode");
+                    OnPropertyChanged("ScrubberStartPercent");
+                    break;
+                case "End":
+                case "MarkOut":
+                    OnPropertyChanged("EndTimeCode");
+                    OnPropertyChanged("ScrubberEndPercent");
+                    break;
+                case "LastError":
+                case "Thumbnail":
+                case "IsPlayingOut":
+                    break;
+                default:
+                    return;
             }
             OnPropertyChanged(string.Empty);
         }
