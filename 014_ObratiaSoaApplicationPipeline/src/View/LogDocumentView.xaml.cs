@@ -54,7 +54,6 @@ namespace Obratia.Soa.Application.Pipeline.View
             WorkingClipAndLabels.DisplayMemberPath = "Name";
             WorkingClipAndLabels.ContentTemplateSelector = new WorkingClipSelector();
             WorkingClipAndLabels.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("WorkingClipAndLabels"));
-            WorkingClipAndLabels.SelectedIndex = 0;
 
             // Log adds a new clip; OK and Cancel end the edit of a logged clip.
             Log.SetBinding(ButtonBase.CommandProperty, new Binding("LogCommand"));
