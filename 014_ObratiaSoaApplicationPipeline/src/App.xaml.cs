@@ -262,7 +262,7 @@ namespace Obratia.Soa.Application.Pipeline
                     // asked.
                     if (value != -1)
                     {
-                        var result = MessageBox.Show(this.MainWindow, Properties.Resources.NetworkThrottlingMessage, Properties.Resources.NetworkThrottlingCaption, MessageBoxButton.YesNo, MessageBoxImage.Hand);
+                        var result = MessageBox.Show(this.MainWindow, Obratia.Soa.Application.Pipeline.Properties.Resources.NetworkThrottlingMessage, Obratia.Soa.Application.Pipeline.Properties.Resources.NetworkThrottlingCaption, MessageBoxButton.YesNo, MessageBoxImage.Hand);
 
                         if (result == MessageBoxResult.Yes)
                         {

@@ -20,14 +20,16 @@ namespace PipelineControl.Tests.Vocabulary
         /// that extension.
         /// </summary>
         [Theory]
-        [InlineData(".pipelineschedule", typeof(ScheduleDocument))]
-        [InlineData(".pipelinetrigger", typeof(TriggerDocument))]
-        [InlineData(".pipelinelog", typeof(LogDocument))]
-        [InlineData(".pipelineprint", typeof(PrintDocument))]
-        [InlineData(".pipelinecontrolledplayout", typeof(ControlledPlayoutDocument))]
-        [InlineData(".pipelinetestset", typeof(TestSetDocument))]
-        public void DocumentIsReadBackAsSaved(string extension, Type kind)
+        [InlineData(".pipelineschedule", "ScheduleDocument")]
+        [InlineData(".pipelinetrigger", "TriggerDocument")]
+        [InlineData(".pipelinelog", "LogDocument")]
+        [InlineData(".pipelineprint", "PrintDocument")]
+        [InlineData(".pipelinecontrolledplayout", "ControlledPlayoutDocument")]
+        [InlineData(".pipelinetestset", "TestSetDocument")]
+        public void DocumentIsReadBackAsSaved(string extension, string name)
         {
+            // By name: xunit cannot list rows holding types of PipelineControl.exe under Mono (its WPF ThemeInfo attribute).
+            Type kind = typeof(DocumentBase).Assembly.GetType(typeof(DocumentBase).Namespace + "." + name, true);
             var document = (DocumentBase)System.Activator.CreateInstance(kind);
             document.Service = new Service { Name = "Pipeline 1", Address = "127.0.0.1", Port = 554, Format = "N" };
             document.TimeBase = TimeBase.Device;
