@@ -34,43 +34,6 @@ namespace PipelineControl.Tests.Engines
             return device.Received.Where(f => f.Media == "video" && f.Payload.Length > 1000).Select(f => Tuple.Create(f.TimeCode, (int)f.Payload[0])).ToList();
         }
 
-        [Fact]
-        public void ManualStationJogsAndPlaysTheClip()
-        {
-            using (Pipeline pipeline = new Pipeline())
-            using (ClipFiles files = new ClipFiles(new MovContainer(), pipeline.Presentation))
-            {
-                ControlledPlayoutEngine engine = new ControlledPlayoutEngine { Presentation = pipeline.Presentation, Container = new MovContainer() };
-                List<string> errors = new List<string>();
-                engine.SessionError += (s, e) => { lock (errors) errors.Add(e.Exception.ToString()); };
-                ManualControlStation station = new ManualControlStation(engine);
-                engine.ControlStations.Add(station);
-                Clip clip = ClipFile(files, engine, 50);
-                engine.Add(clip);
-                engine.SetCurrentAndNextQueueingClips(clip, null);
-                engine.StartPlayout();
-                try
-                {
-                    Format format = pipeline.Device.Format;
-                    Func<int, Tuple<string, int>> frame = i => Tuple.Create(format.ToText(clip.Start.TotalFrames + i), i);
-                    Assert.True(Pipeline.Wait(() => Video(pipeline.Device).Contains(frame(0))), String.Join("\n", errors));
-                    station.Jog(5);
-                    Assert.True(Pipeline.Wait(() => Video(pipeline.Device).Contains(frame(5))), String.Join("\n", errors));
-                    station.Shuttle(1);
-                    Assert.True(Pipeline.Wait(() => Video(pipeline.Device).Contains(frame(20))), String.Join("\n", errors));
-                    List<Tuple<string, int>> sent = Video(pipeline.Device);
-                    Assert.Equal(Enumerable.Range(5, 16).Select(frame), sent.Skip(sent.LastIndexOf(frame(5))).Take(16));
-                    Assert.DoesNotContain(sent, f => f.Item2 > 0 && f.Item2 < 5);
-                }
-                finally
-                {
-                    engine.Stop();
-                }
-                lock (errors)
-                    Assert.Empty(errors);
-            }
-        }
-
         /// <summary>
         /// A controlled playout engine with the station, started on a clip of 50 frames at
         /// 10:00:00:00; the test body runs while it plays out to the device.
@@ -105,6 +68,28 @@ namespace PipelineControl.Tests.Engines
         static bool Sent(Pipeline pipeline, Clip clip, int i)
         {
             return Video(pipeline.Device).Contains(Tuple.Create(pipeline.Device.Format.ToText(clip.Start.TotalFrames + i), i));
+        }
+
+        /// <summary>
+        /// The manual station jogs the stopped engine five frames on, then plays: the device gets
+        /// the clip's frames from there on, one per frame period, and none it skipped.
+        /// </summary>
+        [Fact]
+        public void ManualStationJogsAndPlaysTheClip()
+        {
+            ManualControlStation station = null;
+            Playout(engine => station = new ManualControlStation(engine), (pipeline, clip, errors) =>
+            {
+                Func<int, Tuple<string, int>> frame = i => Tuple.Create(pipeline.Device.Format.ToText(clip.Start.TotalFrames + i), i);
+                Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 0)), String.Join("\n", errors));
+                station.Jog(5);
+                Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 5)), String.Join("\n", errors));
+                station.Shuttle(1);
+                Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 20)), String.Join("\n", errors));
+                List<Tuple<string, int>> sent = Video(pipeline.Device);
+                Assert.Equal(Enumerable.Range(5, 16).Select(frame), sent.Skip(sent.LastIndexOf(frame(5))).Take(16));
+                Assert.DoesNotContain(sent, f => f.Item2 > 0 && f.Item2 < 5);
+            });
         }
 
         /// <summary>

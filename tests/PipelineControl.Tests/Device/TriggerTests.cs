@@ -125,7 +125,7 @@ namespace PipelineControl.Tests.Engines
                 string stamp = start.ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'"), end = start.AddSeconds(1).ToUniversalTime().ToString("yyyyMMdd'T'HHmmss'Z'");
                 File.WriteAllText(Event, "BEGIN:VCALENDAR\r\nVERSION:2.0\r\nPRODID:-//test//EN\r\nBEGIN:VEVENT\r\nUID:news-1\r\nDTSTAMP:" + stamp +
                     "\r\nDTSTART:" + stamp + "\r\nDTEND:" + end + "\r\nSUMMARY:News\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n");
-                File.WriteAllText(Path.Combine(folder, "config"), "[server]\nhosts = 127.0.0.1:" + Port + "\n[auth]\ntype = none\n[storage]\nfilesystem_folder = " + folder + "\n");
+                File.WriteAllText(Path.Combine(folder, "config"), "[server]\nhosts = 127.0.0.1:" + Port + "\n[auth]\ntype = none\n[storage]\nfilesystem_folder = " + folder + "\n[logging]\nlevel = warning\n");
                 process = Process.Start(new ProcessStartInfo("radicale", "-C " + Path.Combine(folder, "config")) { UseShellExecute = false });
                 Assert.True(Pipeline.Wait(() =>
                 {
