@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Obratia.Soa.Application.Pipeline.Plugins.AgilitySdk;
@@ -61,11 +60,7 @@ namespace PipelineControl.Tests.Plugins
 
         private T Serve<T>(string replyBody, Func<uint, T> call)
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            int port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-
+            ushort port = Engines.PlayoutTests.FreePort();
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
