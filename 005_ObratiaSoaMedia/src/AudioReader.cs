@@ -29,19 +29,8 @@ namespace Obratia.Soa.Media
 		/// </summary>
 		public static AudioReader GetReader(AudioFormat format, int channels, byte[] buffer, int length)
 		{
-			switch (format)
-			{
-				case AudioFormat.Int16Big:
-					return new AudioReader(channels, buffer, length, 2, true);
-				case AudioFormat.Int16Little:
-					return new AudioReader(channels, buffer, length, 2, false);
-				case AudioFormat.Int24Big:
-					return new AudioReader(channels, buffer, length, 3, true);
-				case AudioFormat.Int24Little:
-					return new AudioReader(channels, buffer, length, 3, false);
-				default:
-					return null;
-			}
+			int bytes = AudioWriter.GetSampleSize(format);
+			return bytes == 0 ? null : new AudioReader(channels, buffer, length, bytes, AudioWriter.IsBigEndian(format));
 		}
 
 		public int Channels

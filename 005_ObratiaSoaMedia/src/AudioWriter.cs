@@ -42,7 +42,7 @@ namespace Obratia.Soa.Media
 			return bytes == 0 ? null : new AudioWriter(channels, buffer, length, bytes, IsBigEndian(format));
 		}
 
-		private static int GetSampleSize(AudioFormat format)
+		internal static int GetSampleSize(AudioFormat format)
 		{
 			switch (format)
 			{
@@ -57,7 +57,7 @@ namespace Obratia.Soa.Media
 			}
 		}
 
-		private static bool IsBigEndian(AudioFormat format)
+		internal static bool IsBigEndian(AudioFormat format)
 		{
 			return format == AudioFormat.Int16Big || format == AudioFormat.Int24Big;
 		}
