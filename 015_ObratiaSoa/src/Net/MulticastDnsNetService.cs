@@ -12,6 +12,11 @@ namespace Obratia.Soa.Net
     {
         private IPAddress address;
 
+        /// <summary>
+        /// When the multicast DNS browser drops the service unless it is announced again.
+        /// </summary>
+        internal DateTime Expiry { get; set; }
+
         public MulticastDnsNetService(NetServiceBrowser browser, string name, string type, string domain, IPAddress address, int port, string host, int interfaceIndex)
             : base(browser, name, type, domain)
         {

@@ -28,7 +28,6 @@ namespace Obratia.Soa.Net
         private IPAddress[] interfaceAddresses;
         private Socket socket;
         private Thread thread;
-        private Dictionary<string, DateTime> expiries = new Dictionary<string, DateTime>();
 
         /// <param name="serviceType">Type is the service type to browse for, for example "_rtsp._tcp".</param>
         /// <param name="port">Local port: 5353 receives every multicast answer, 0 only answers sent back to it.</param>
@@ -199,14 +198,10 @@ namespace Obratia.Soa.Net
                 }
                 else
                 {
-                    lock (expiries)
-                    {
-                        expiries[full.ToLowerInvariant()] = DateTime.UtcNow.AddSeconds(ttl);
-                    }
-
                     if (service == null)
                     {
                         service = new MulticastDnsNetService(this, full.Substring(0, full.Length - key.Length - 1), this.Type, this.Domain, null, -1, null, -1);
+                        service.Expiry = DateTime.UtcNow.AddSeconds(ttl);
                         Update(service, packet, full);
 
                         lock (services)
@@ -215,6 +210,10 @@ namespace Obratia.Soa.Net
                         }
 
                         this.OnServiceAdded(new NetServiceEventArgs(service));
+                    }
+                    else
+                    {
+                        service.Expiry = DateTime.UtcNow.AddSeconds(ttl);
                     }
                 }
             }
@@ -279,24 +278,9 @@ namespace Obratia.Soa.Net
 
         private void Expire()
         {
-            string key = this.Type + "." + this.Domain;
-
             foreach (MulticastDnsNetService service in Known())
             {
-                string full = (service.Name + "." + key).ToLowerInvariant();
-                bool expired;
-
-                lock (expiries)
-                {
-                    DateTime expiry;
-                    expired = expiries.TryGetValue(full, out expiry) && expiry < DateTime.UtcNow;
-                    if (expired)
-                    {
-                        expiries.Remove(full);
-                    }
-                }
-
-                if (expired)
+                if (service.Expiry < DateTime.UtcNow)
                 {
                     Remove(service);
                 }
