@@ -7,7 +7,7 @@ namespace Obratia.Soa.Constants
     /// </summary>
     public static class Schema
     {
-        public const string Namespace = "urn:obratia.net:soa:core";
+        public const string Namespace = Vocabulary.NamespaceUris.Core;
 
         public static readonly Guid ThumbnailVersionIdentifier = new Guid( "DFE7F8D5-FD16-49DB-81EE-A31564383DE2" );
         public static readonly Guid ProxyVersionIdentifier = new Guid( "427CC522-652E-426D-9417-510B219FBE7E" );
