@@ -50,22 +50,6 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			GoToTimeCode
 		}
 
-		#region Container identifiers
-		/// <summary>
-		/// Parameter identifiers of the engine containers (BufferedContainer.BufferPath,
-		/// Container.Path, QuickTimeContainer.Open).
-		/// </summary>
-		public static readonly Guid BufferPath = new Guid("FD11A265-F8B3-4ded-8626-8F1FE53CB109");
-		public static readonly Guid StoragePath = new Guid("AE2E2433-E1E5-4627-BBE2-835E22FAE756");
-		public static readonly Guid Open = new Guid("2FBE7456-5977-412d-9EA1-2DBE7F204FC7");
-
-		/// <summary>
-		/// Container identifiers of QuickTimeContainer and XdcamMxfContainer.
-		/// </summary>
-		public static readonly Guid QuickTime = new Guid("9E81638D-95D4-468a-B8BC-28B1E5CA469C");
-		public static readonly Guid XDCAM = new Guid("1B672FAB-27C6-418a-BAEC-9F438C6A15CF");
-		#endregion
-
 		protected DocumentModel(DocumentBase document, Engine engine, MainModel mainModel)
 		{
 			this.document = document;
