@@ -9,15 +9,15 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
     /// </summary>
     public class OptionViewModel<TValue> : INotifyPropertyChanged
     {
-            /// <summary>
-            /// The parent is stored as given and may be null; nothing here adds this option to it
-            /// or checks membership.
-            /// </summary>
             public OptionViewModel(TValue value, string friendlyName)
             : this(value, friendlyName, null)
         {
         }
 
+            /// <summary>
+            /// The parent is stored as given and may be null; nothing here adds this option to it
+            /// or checks membership.
+            /// </summary>
             public OptionViewModel(TValue value, string friendlyName, IEnumerable parent)
         {
             this.value = value;
