@@ -84,15 +84,11 @@ namespace PipelineControl.Tests.Engines
                 using (FileStream file = File.OpenRead(clip.Path))
                 {
                     Obratia.Soa.Media.Mp4.Movie movie = new Mp4Reader().ReadMovie(file);
-                    Obratia.Soa.Media.Mp4.Media[] media = Enumerable.Range(0, movie.TrackCount).Select(i => movie.GetTrack(i).Media).ToArray();
-                    Obratia.Soa.Media.Mp4.Media video = media.Single(m => m.GetSampleDescription(0) is Obratia.Soa.Media.Mp4.ImageDescription);
-                    Assert.Equal("dvcp", ((Obratia.Soa.Media.Mp4.ImageDescription)video.GetSampleDescription(0)).DataFormat.ToString());
-                    Obratia.Soa.Media.Mp4.Media timeCode = media.Single(m => m.GetSampleDescription(0) is Obratia.Soa.Media.Mp4.Apple.TimeCodeDescription);
-                    byte[] sample = new byte[4];
-                    file.Position = timeCode.GetSampleOffset(0);
-                    file.Read(sample, 0, 4);
-                    AssertFrames(clip, video.SampleCount, sample[0] << 24 | sample[1] << 16 | sample[2] << 8 | sample[3]);
+                    Assert.Equal("dvcp", Enumerable.Range(0, movie.TrackCount).Select(i => movie.GetTrack(i).Media.GetSampleDescription(0))
+                        .OfType<Obratia.Soa.Media.Mp4.ImageDescription>().Single().DataFormat.ToString());
                 }
+                int[] startAndFrames = LogTests.StartAndFrames(clip.Path);
+                AssertFrames(clip, startAndFrames[1], startAndFrames[0]);
             }
         }
 
