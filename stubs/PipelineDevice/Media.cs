@@ -25,7 +25,8 @@ namespace PipelineDevice
         private readonly bool record;
         private readonly TcpListener listener;
         private readonly byte[] frame;
-        private readonly System.Collections.Generic.Queue<string[]> requests = new System.Collections.Generic.Queue<string[]>();
+        /// <summary>The control frames sent, each to be completed by the frame that answers it.</summary>
+        private readonly System.Collections.Generic.Queue<ReceivedFrame> requests = new System.Collections.Generic.Queue<ReceivedFrame>();
         private volatile Socket socket;
         private ushort sequence;
 
@@ -122,7 +123,7 @@ namespace PipelineDevice
             if (state != null)
             {
                 lock (requests)
-                    requests.Enqueue(new string[] { state, device.Format.ToText(time), device.Deck.Recording(tick, index) ? "recorded" : null });
+                    requests.Enqueue(new ReceivedFrame { Media = Names[index], State = state, Requested = device.Format.ToText(time), Recorded = device.Deck.Recording(tick, index) });
                 byte[] s = Encoding.ASCII.GetBytes(state);
                 Packet(to, extension, (uint)(s[0] << 24 | s[1] << 16 | s[2] << 8 | s[3]), stamp, null, null, 0, 0, true);
                 return;
@@ -210,10 +211,10 @@ namespace PipelineDevice
                 payload.Write(buffer, at, length - at);
                 if ((buffer[1] & 0x80) == 0)
                     continue;
-                string[] request;
+                ReceivedFrame received;
                 lock (requests)
-                    request = requests.Count > 0 ? requests.Dequeue() : new string[3];
-                ReceivedFrame received = new ReceivedFrame { Media = Names[index], State = request[0], Requested = request[1], Recorded = request[2] != null, Payload = payload.ToArray() };
+                    received = requests.Count > 0 ? requests.Dequeue() : new ReceivedFrame { Media = Names[index] };
+                received.Payload = payload.ToArray();
                 byte[] time = Element(extension, TimeCodeElement), sony = Element(extension, SonyElement);
                 if (time != null && time.Length >= 8)
                     received.TimeCode = device.Format.ToText(device.Format.FromElement(time));
