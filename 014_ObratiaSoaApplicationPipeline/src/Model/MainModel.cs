@@ -33,16 +33,6 @@ namespace Obratia.Soa.Application.Pipeline.Model
 
 			LoadLicense();
 			ComposePlugins();
-
-			// Routes set by hand last until the machine restarts, so the chosen one is set again.
-			try
-			{
-				UpdateLinkLocalRoute();
-			}
-			catch (Exception ex)
-			{
-				Trace.WriteLineIf(PipelineControl.TraceWarning, "The link-local route could not be set: " + ex.Message);
-			}
 		}
 
 		#region Program-wide models
