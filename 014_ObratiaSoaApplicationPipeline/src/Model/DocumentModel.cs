@@ -262,11 +262,17 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		{
 			get
 			{
+				return ContainerTypes.Select(t => (Container)System.Activator.CreateInstance(t)).ToList();
+			}
+		}
+
+		private static IEnumerable<Type> ContainerTypes
+		{
+			get
+			{
 				return typeof(Container).Assembly.GetTypes()
 					.Where(t => typeof(Container).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null
-						&& t.GetCustomAttributes(typeof(CollectionIdentifierAttribute), false).Length > 0)
-					.Select(t => (Container)System.Activator.CreateInstance(t))
-					.ToList();
+						&& CollectionIdentifierAttribute.FromType(t) != Guid.Empty);
 			}
 		}
 
@@ -347,9 +353,10 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			Container result = null;
 			if (settings != null)
 			{
-				result = Containers.FirstOrDefault(c => CollectionIdentifierAttribute.FromType(c.GetType()) == settings.Identifier);
-				if (result != null)
+				Type type = ContainerTypes.FirstOrDefault(t => CollectionIdentifierAttribute.FromType(t) == settings.Identifier);
+				if (type != null)
 				{
+					result = (Container)System.Activator.CreateInstance(type);
 					result.SetContainer(settings);
 				}
 			}
