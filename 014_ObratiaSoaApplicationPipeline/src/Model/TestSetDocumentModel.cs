@@ -43,6 +43,8 @@ namespace Obratia.Soa.Application.Pipeline.Model
         }
 
         private List<TestSetItem> testSet = new List<TestSetItem>();
+        private Pipeline.Clip pendingClip;
+        private bool testRunning;
         #endregion Fields
 
 
@@ -110,14 +112,35 @@ namespace Obratia.Soa.Application.Pipeline.Model
         }
 
         /// <summary>
-        /// Starts the next pending test once the engine is ready
+        /// The item's clip joins the engine on the first video frame its capture receives and
+        /// starts at that frame's time code, so it takes its Frames frames from when its test
+        /// starts, whatever time code the device runs at.
+        /// </summary>
+        protected override void engine_FrameReceived(Obratia.Soa.Net.RtpFrame frame)
+        {
+            Pipeline.Clip clip = pendingClip;
+            if (clip != null && frame is Obratia.Soa.Net.RtpVideoFrame)
+            {
+                pendingClip = null;
+                clip.Start = frame.TimeCode;
+                clip.End = frame.TimeCode + clip.Duration;
+                CaptureEngine.Add(clip);
+            }
+            base.engine_FrameReceived(frame);
+        }
+
+        /// <summary>
+        /// Starts the next pending test once the engine is ready: the engine raises Idle at every
+        /// start and stop as well, so only the first Idle with no operation after a test's start
+        /// (its capture thread ending, or the stop after it) counts.
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         protected override void OnEngineStateChanged(object sender, Pipeline.EngineEventArgs e)
         {
-            if (e.State == Pipeline.EngineState.Idle)
+            if (testRunning && e.State == Pipeline.EngineState.Idle && e.Operation == Pipeline.EngineOperation.None)
             {
+                testRunning = false;
                 // The start is queued on the UI dispatcher with a five second pause, which gives
                 // the engine time to settle between clips; that pause blocks the UI thread while
                 // it runs.
@@ -135,6 +158,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
             // The queue is cleared before stopping so that the Ready state the stop brings finds
             // no test left to start.
             testSet.Clear();
+            pendingClip = null;
             CaptureEngine.Stop();
         }
         private Boolean StartTest()
@@ -163,9 +187,10 @@ namespace Obratia.Soa.Application.Pipeline.Model
             
             // Ensure that our Engine is valid.
             InitializeEngine();
+            testRunning = true;
 
-            // Create the clips for this session
-            Pipeline.Clip clip = new Pipeline.Clip(CaptureEngine, new TimeCode(test.Video.FrameRate, false), Document.Frames)
+            // Create the clips for this session; engine_FrameReceived sets its start and adds it.
+            Pipeline.Clip clip = new Pipeline.Clip(CaptureEngine, new TimeCode(Presentation.FrameRate, false), Document.Frames)
             {
                 Name = TestClipName,
                 Path = System.IO.Path.Combine(Document.Path, TestClipName),
@@ -180,7 +205,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 
             // The engine is cleared first so that each session records exactly one clip.
             CaptureEngine.Clear();
-            CaptureEngine.Add(clip);
+            pendingClip = clip;
             // With the signal generator, capture starts only after the device confirms the switch
             // in OnGeneratorResponse.
             if (Document.UseSigGen)
