@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using Obratia.Soa.Media;
+using Obratia.Soa.Media.QuickTime;
 
 namespace Obratia.Soa.Pipeline
 {
@@ -171,6 +173,31 @@ namespace Obratia.Soa.Pipeline
         }
         return audioFormats;
       }
+    }
+
+    /// <summary>
+    /// A QuickTime image description handle of the presentation's video (its codec, size and a
+    /// 72 dpi, 24-bit picture), as QuickTime's decompressors take it; the caller disposes it with
+    /// Memory.DisposeHandle.
+    /// </summary>
+    public static IntPtr CreateImageDescription(Presentation presentation)
+    {
+      ImageDescription description = new ImageDescription
+      {
+        Size = Marshal.SizeOf(typeof(ImageDescription)),
+        CodecType = (OSType) presentation.QuickTimeFourCC.Value,
+        Width = (short) presentation.Width,
+        Height = (short) presentation.Height,
+        HorizontalResolution = new Fixed(72),
+        VerticalResolution = new Fixed(72),
+        FrameCount = 1,
+        Name = new byte[32],
+        Depth = 24,
+        ColorTable = -1
+      };
+      IntPtr handle = Memory.NewHandleClear(description.Size);
+      Marshal.StructureToPtr(description, Marshal.ReadIntPtr(handle), false);
+      return handle;
     }
 
     private static List<T>[] NewTable<T>(Type categories)

@@ -56,7 +56,7 @@ namespace Obratia.Soa.Pipeline
     public QuickTimeVideoDecoder(Presentation presentation) : base(presentation)
     {
       // Initialize both QuickTime for Windows and QuickTime statics.
-      QTML.Initialize(QTML.Options.None);
+      QTML.Initialize(QTML.Options.Default);
       Movies.EnterMovies();
 
       // Runs only after QTML and Movies are started, since it creates QuickTime objects.

@@ -694,17 +694,34 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			engine_FrameReceived(frame);
 		}
 
+		/// <summary>
+		/// The frames come in the engine's presentation: JPEG ones are decoded as JPEG, the others
+		/// through QuickTime; the decoder is renewed when that presentation changes. A frame that
+		/// cannot be decoded leaves the picture as it was.
+		/// </summary>
 		private void DecodePreviewFrame(RtpFrame frame)
 		{
 			try
 			{
-				if (videoDecoder == null)
+				Presentation framePresentation = engine.Presentation;
+				if (videoDecoder == null || videoDecoderPresentation != framePresentation)
 				{
-					videoDecoder = new JpegVideoDecoder(presentation);
+					if (videoDecoder is IDisposable)
+					{
+						((IDisposable)videoDecoder).Dispose();
+					}
+					videoDecoder = null;
+					videoDecoderPresentation = framePresentation;
+					videoDecoder = framePresentation.VideoFormat == VideoFormat.Jpeg || framePresentation.VideoFormat == VideoFormat.MotionJpegA
+						? (VideoDecoder)new JpegVideoDecoder(framePresentation) : new QuickTimeVideoDecoder(framePresentation);
 				}
 				ImageSource image = videoDecoder.DecodeFrameAsImageSource((RtpVideoFrame)frame);
 				image.Freeze();
 				imageSource = image;
+			}
+			catch (Exception)
+			{
+				return;
 			}
 			finally
 			{
@@ -945,7 +962,8 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		private float[] averageLevels = { -72f, -72f };
 		private int[] sonyData;
 		private RtpFrameCallbackThread frameCallbackThread;
-		private JpegVideoDecoder videoDecoder;
+		private VideoDecoder videoDecoder;
+		private Presentation videoDecoderPresentation;
 		private AudioMeter audioMeter;
 		#endregion
 	}
