@@ -1,11 +1,13 @@
 // Stand-in for the Pipeline capture/playout device, written from the client code (017 Client, Engine,
 // PlayoutEngine; 015 RtspWebRequest/Response, SdpDocument, RtpClient, RtpFrame, NetService; 014's
-// command.cgi callers): not a rebuilt device. This file is the device's servers: RTSP on TCP (DESCRIBE,
-// SETUP, PLAY, RECORD, GET_PARAMETER, TEARDOWN) and HTTP command.cgi, on the same handler.
+// command.cgi callers; 015 MulticastDnsNetServiceBrowser, MulticastDNSPacket): not a rebuilt device. This
+// file is the device's servers: RTSP on TCP (DESCRIBE, SETUP, PLAY, RECORD, GET_PARAMETER, TEARDOWN) and
+// HTTP command.cgi, on the same handler, and its multicast DNS answers.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -44,6 +46,8 @@ namespace PipelineDevice
         private readonly List<TcpListener> listeners = new List<TcpListener>();
         private readonly List<Session> sessions = new List<Session>();
         private readonly Stopwatch uptime = Stopwatch.StartNew();
+        private IPAddress address;
+        private Socket multicastDns;
         internal long sent;
 
         public Device(Format format, int start)
@@ -55,6 +59,7 @@ namespace PipelineDevice
         /// <summary>Listens for RTSP and HTTP on the address; port 0 takes a free port, a negative HTTP port none.</summary>
         public void Start(IPAddress address, int rtspPort, int httpPort)
         {
+            this.address = address;
             RtspPort = Listen(address, rtspPort);
             HttpPort = httpPort < 0 ? -1 : Listen(address, httpPort);
         }
@@ -131,6 +136,79 @@ namespace PipelineDevice
                 (double)Format.Clock / Format.Duration, state, (int)uptime.Elapsed.TotalSeconds);
         }
 
+        /// <summary>
+        /// Answers multicast DNS queries for _rtsp._tcp.local on the interface of this machine's
+        /// address: the PTR answer, then SRV with the RTSP port, TXT with the x-txt record and A with
+        /// the address it listens on. A query from port 5353 is answered to the group, any other back
+        /// to its sender.
+        /// </summary>
+        public void AnswerMulticastDns(IPAddress interfaceAddress)
+        {
+            IPEndPoint group = new IPEndPoint(IPAddress.Parse("224.0.0.251"), 5353);
+            multicastDns = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            multicastDns.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            multicastDns.Bind(new IPEndPoint(IPAddress.Any, 5353));
+            multicastDns.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(group.Address, interfaceAddress));
+            multicastDns.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, interfaceAddress.GetAddressBytes());
+            byte[] type = DnsLabels("_rtsp._tcp.local");
+            new Thread(() =>
+            {
+                byte[] buffer = new byte[9000];
+                try
+                {
+                    while (true)
+                    {
+                        EndPoint remote = new IPEndPoint(IPAddress.Any, 0);
+                        int count = multicastDns.ReceiveFrom(buffer, ref remote);
+                        // A query (not a response) whose first question is the service type.
+                        if (count > 12 + type.Length && (buffer[2] & 0x80) == 0 && buffer.Skip(12).Take(type.Length).SequenceEqual(type))
+                            multicastDns.SendTo(DnsAnswer(), ((IPEndPoint)remote).Port == 5353 ? group : remote);
+                    }
+                }
+                catch (SocketException) { }
+                catch (ObjectDisposedException) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        private byte[] DnsAnswer()
+        {
+            MemoryStream packet = new MemoryStream();
+            // Identifier 0, an authoritative response, one answer and three additional records.
+            packet.Write(new byte[] { 0, 0, 0x84, 0, 0, 0, 0, 1, 0, 0, 0, 3 }, 0, 12);
+            string service = Name + "._rtsp._tcp.local", host = Name + ".local";
+            List<byte> text = new List<byte>();
+            foreach (string entry in TextRecord().Split(' '))
+            {
+                text.Add((byte)entry.Length);
+                text.AddRange(Encoding.ASCII.GetBytes(entry));
+            }
+            DnsRecord(packet, "_rtsp._tcp.local", 12, 4500, DnsLabels(service));
+            DnsRecord(packet, service, 33, 120, new byte[] { 0, 0, 0, 0, (byte)(RtspPort >> 8), (byte)RtspPort }.Concat(DnsLabels(host)).ToArray());
+            DnsRecord(packet, service, 16, 4500, text.ToArray());
+            DnsRecord(packet, host, 1, 120, address.GetAddressBytes());
+            return packet.ToArray();
+        }
+
+        private static byte[] DnsLabels(string name)
+        {
+            List<byte> bytes = new List<byte>();
+            foreach (string label in name.Split('.'))
+            {
+                bytes.Add((byte)label.Length);
+                bytes.AddRange(Encoding.ASCII.GetBytes(label));
+            }
+            bytes.Add(0);
+            return bytes.ToArray();
+        }
+
+        private static void DnsRecord(MemoryStream packet, string name, int type, int ttl, byte[] data)
+        {
+            byte[] owner = DnsLabels(name);
+            packet.Write(owner, 0, owner.Length);
+            packet.Write(new byte[] { 0, (byte)type, 0, 1, (byte)(ttl >> 24), (byte)(ttl >> 16), (byte)(ttl >> 8), (byte)ttl, (byte)(data.Length >> 8), (byte)data.Length }, 0, 10);
+            packet.Write(data, 0, data.Length);
+        }
+
         /// <summary>command.cgi: x-txt, generator=code, counters, crashlog.</summary>
         internal string Command(string query)
         {
@@ -161,6 +239,8 @@ namespace PipelineDevice
 
         public void Dispose()
         {
+            if (multicastDns != null)
+                multicastDns.Close();
             foreach (TcpListener listener in listeners)
                 listener.Stop();
             Session[] open;

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
 using System.Text;
 using Obratia.Soa.Net;
 using Xunit;
@@ -86,6 +88,30 @@ namespace PipelineControl.Tests.Soa
             browser.Receive(Answer(0, "v=1.3"));
             Assert.Equal(new[] { "added", "changed", "removed Pipeline 1" }, events.SkipWhile(e => e != "added"));
             browser.Dispose();
+        }
+
+        /// <summary>
+        /// The browser, started as the program starts it (port 5353, this machine's IPv4 addresses
+        /// without loopback), finds the device stand-in answering on this machine's address: its
+        /// name, the address and RTSP port it listens on, and its text record.
+        /// </summary>
+        [Fact]
+        public void BrowserFindsTheDeviceStandIn()
+        {
+            IPAddress[] addresses = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up)
+                .SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(a => a.Address)
+                .Where(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a)).ToArray();
+            using (Engines.Pipeline pipeline = new Engines.Pipeline())
+            using (MulticastDnsNetServiceBrowser browser = new MulticastDnsNetServiceBrowser(NetService.ServiceTypeRtsp, 5353, addresses))
+            {
+                pipeline.Device.AnswerMulticastDns(addresses[0]);
+                NetService found = null;
+                browser.ServiceAdded += (s, e) => found = e.Service;
+                browser.Browse();
+                Assert.True(Engines.Pipeline.Wait(() => found != null));
+                Assert.Equal(new object[] { pipeline.Device.Name, IPAddress.Loopback, pipeline.Device.RtspPort, "I" },
+                    new object[] { found.Name, found.IPAddress, found.Port, found.GetValue("s", Encoding.ASCII) });
+            }
         }
     }
 }
