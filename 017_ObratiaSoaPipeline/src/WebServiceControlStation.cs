@@ -150,9 +150,11 @@ namespace Obratia.Soa.Pipeline
 
             UriBuilder uri = new UriBuilder("http", Environment.MachineName, this.port);
             this.host = new WebServiceHost(this, new Uri[] { uri.Uri });
-            this.host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "");
+            // The specific endpoints come before the root one: Mono hands a request to the first
+            // endpoint whose address is a base of it.
             this.host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "Help");
             this.host.AddServiceEndpoint(typeof(IPlayoutService), new WebHttpBinding(), "Playout");
+            this.host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "");
             this.host.Open();
             Trace.WriteLineIf(Namespace.TraceVerbose, string.Format("web service started on port: {0}", this.port), "WebServiceControlStation.StartService");
         }

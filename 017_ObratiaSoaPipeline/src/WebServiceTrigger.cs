@@ -68,9 +68,11 @@ namespace Obratia.Soa.Pipeline
 
             host = new WebServiceHost(this, new[] { baseAddress.Uri });
 
-            host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "");
+            // The specific endpoints come before the root one: Mono hands a request to the first
+            // endpoint whose address is a base of it.
             host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "Help");
             host.AddServiceEndpoint(typeof(IRecordService), new WebHttpBinding(), "Record");
+            host.AddServiceEndpoint(typeof(IDefaultService), new WebHttpBinding(), "");
             host.Open();
 
             Trace.WriteLineIf(Namespace.TraceVerbose, string.Format("web service started on port: {0}", port),

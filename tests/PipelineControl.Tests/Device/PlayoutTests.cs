@@ -137,31 +137,28 @@ namespace PipelineControl.Tests.Engines
         }
 
         /// <summary>The elements of a web service reply (Response) by name.</summary>
-        internal static ILookup<string, string> Reply(System.ServiceModel.Channels.Message message)
+        internal static ILookup<string, string> Reply(string reply)
         {
-            return XElement.Load(message.GetReaderAtBodyContents()).Elements().ToLookup(e => e.Name.LocalName, e => e.Value);
+            return XElement.Parse(reply).Elements().ToLookup(e => e.Name.LocalName, e => e.Value);
         }
 
         /// <summary>
-        /// The web service station, hosted by the engine on its port, serves its help page; its
-        /// playout operations jump into the clip, play and stop. Mono's WCF hands every request on
-        /// that port to the first endpoint (the help page at the root), so the operations are
-        /// called here as the host would dispatch them (README).
+        /// The web service station, hosted by the engine on its port, serves its help page, and its
+        /// playout operations over HTTP jump into the clip, play and stop.
         /// </summary>
         [Fact]
         public void WebServiceStationJumpsPlaysAndStops()
         {
             ushort port = FreePort();
-            WebServiceControlStation station = null;
-            Playout(engine => station = new WebServiceControlStation(engine, port), (pipeline, clip, errors) =>
+            Playout(engine => new WebServiceControlStation(engine, port), (pipeline, clip, errors) =>
             {
                 Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 0)), String.Join("\n", errors));
                 Assert.Contains("Playout/jump?uuid=", Get(port, "/"));
-                Assert.Equal(clip.Identifier.ToString(), Reply(station.Jump(clip.Identifier.ToString(), "10:00:00:10"))["UUID"].Single());
+                Assert.Equal(clip.Identifier.ToString(), Reply(Get(port, "/Playout/jump?uuid=" + clip.Identifier + "&time=10:00:00:10"))["UUID"].Single());
                 Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 10)), String.Join("\n", errors));
-                station.Play();
+                Get(port, "/Playout/play");
                 Assert.True(Pipeline.Wait(() => Sent(pipeline, clip, 20)), String.Join("\n", errors));
-                Assert.Equal(new[] { clip.Identifier.ToString() }, Reply(station.Stop())["UUID"]);
+                Assert.Equal(new[] { clip.Identifier.ToString() }, Reply(Get(port, "/Playout/stop"))["UUID"]);
             });
         }
     }

@@ -72,10 +72,8 @@ namespace PipelineControl.Tests.Engines
         }
 
         /// <summary>
-        /// The web service trigger, hosted on its port, serves its help page; its record operations
-        /// start a clip, report it open with its tape and stop it, closed. Mono's WCF hands every request on that
-        /// port to the first endpoint (the help page at the root), so the operations are called here
-        /// as the host would dispatch them (README).
+        /// The web service trigger, hosted on its port, serves its help page, and its record
+        /// operations over HTTP start a clip, report it open with its tape and stop it, closed.
         /// </summary>
         [Fact]
         public void WebServiceStartAndStopCaptureAClip()
@@ -83,16 +81,15 @@ namespace PipelineControl.Tests.Engines
             using (Pipeline pipeline = new Pipeline())
             {
                 ushort port = PlayoutTests.FreePort();
-                WebServiceTrigger trigger = null;
-                Capture(pipeline, engine => trigger = new WebServiceTrigger(engine, port), (engine, errors) =>
+                Capture(pipeline, engine => new WebServiceTrigger(engine, port), (engine, errors) =>
                 {
                     Assert.Contains("Record/start?name=", PlayoutTests.Get(port, "/"));
-                    ILookup<string, string> started = PlayoutTests.Reply(trigger.Start("web", null, null, null, null, null, "A001"));
+                    ILookup<string, string> started = PlayoutTests.Reply(PlayoutTests.Get(port, "/Record/start?name=web&tape=A001"));
                     Clip clip = engine[new Guid(started["UUID"].Single())];
                     Assert.True(Pipeline.Wait(() => clip.CurrentFrame >= 10), String.Join("\n", errors));
-                    ILookup<string, string> status = PlayoutTests.Reply(trigger.Status(clip.Identifier.ToString()));
+                    ILookup<string, string> status = PlayoutTests.Reply(PlayoutTests.Get(port, "/Record/status?uuid=" + clip.Identifier));
                     Assert.Equal(new[] { "Opened", "A001" }, new[] { status["State"].Single(), status["Tape"].Single() });
-                    ILookup<string, string> stopped = PlayoutTests.Reply(trigger.Stop(clip.Identifier.ToString(), null));
+                    ILookup<string, string> stopped = PlayoutTests.Reply(PlayoutTests.Get(port, "/Record/stop?uuid=" + clip.Identifier));
                     Assert.Equal("Closed", stopped["State"].Single());
                     // The clip starts on the frame after the engine's time, which may be past when
                     // the clip is added.
