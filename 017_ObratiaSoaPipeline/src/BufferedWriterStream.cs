@@ -5,12 +5,31 @@ using System.Threading;
 namespace Obratia.Soa.Pipeline
 {
     /// <summary>
+    /// Hands WriterStream's Commit, which the writers call, to BufferedWriterStream's, which tells
+    /// whether it wrote and which its subclasses override: C# lets no one class declare both.
+    /// </summary>
+    public abstract class CommittingWriterStream : WriterStream
+    {
+        protected CommittingWriterStream(Writer writer, string path)
+            : base(writer, path)
+        {
+        }
+
+        public override void Commit(long length)
+        {
+            CommitBuffered(length);
+        }
+
+        protected abstract bool CommitBuffered(long length);
+    }
+
+    /// <summary>
     /// Writer stream that keeps written data in a ring buffer and writes it to the file in chunks
     /// of BufferSize bytes as the writer commits it. Byte n is held at ring index
     /// n % ring length until it is on disk; data before offset is on disk already.
     /// The subclass opens the file into stream.
     /// </summary>
-    public abstract class BufferedWriterStream : WriterStream
+    public abstract class BufferedWriterStream : CommittingWriterStream
     {
         /// <summary>
         /// Size of the chunks written to disk.
@@ -147,16 +166,16 @@ namespace Obratia.Soa.Pipeline
             OnWriterProgress(length);
         }
 
-        public override void Commit(long position)
+        protected override bool CommitBuffered(long position)
         {
-            CommitChunks(position);
+            return Commit(position);
         }
 
         /// <summary>
         /// Writes the whole chunks before position to disk and tells whether any was written.
         /// A position past length is clamped to length.
         /// </summary>
-        protected bool CommitChunks(long position)
+        public new virtual bool Commit(long position)
         {
             if (position > length)
             {

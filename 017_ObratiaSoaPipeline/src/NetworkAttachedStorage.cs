@@ -275,15 +275,16 @@ namespace Obratia.Soa.Pipeline
             /// commits buffered data and signals the transfer thread
             /// </summary>
             /// <param name="position"> update position </param>
-            public override void Commit(long position)
+            public override bool Commit(long position)
             {
                 // Only a successful commit wakes the transfer thread. On an IOException the thread
                 // is woken before the wrapped exception is raised.
                 try
                 {
-                    if (CommitChunks(position))
+                    if (base.Commit(position))
                     {
                         transferEvent.Set();
+                        return true;
                     }
                 }
                 catch (IOException ex)
@@ -291,6 +292,8 @@ namespace Obratia.Soa.Pipeline
                     transferEvent.Set();
                     throw new Exception("Could not write to temporary buffer location", ex);
                 }
+
+                return false;
             }
         };
 
