@@ -102,7 +102,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
         {
             base.OnEngineSessionEvent(sender, e);
             // Any engine or clip error, and the writer closing, stops the engine, and that stop
-            // leads back to Ready and on to the next test.
+            // leads back to Idle and on to the next test.
             if (e is Pipeline.EngineErrorEventArgs || e is Pipeline.ClipErrorEventArgs || e is Pipeline.WriterCloseEventArgs)
             {
                 CaptureEngine.Stop();
@@ -132,7 +132,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 
         public void StopTest()
         {
-            // The queue is cleared before stopping so that the Ready state the stop brings finds
+            // The queue is cleared before stopping so that the Idle state the stop brings finds
             // no test left to start.
             testSet.Clear();
             CaptureEngine.Stop();
@@ -187,7 +187,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
             {
                 String code = "";
                 // The code is picked from the vertical resolution and frame rate. Each rate test
-                // takes the first branch that fits: for HD720, 29.97 passes the 25 test and
+                // takes the first branch that fits: for p720, 29.97 passes the 25 test and
                 // matches the "less than 30" branch. Rates or resolutions not listed leave the
                 // code empty, and the request is sent anyway.
                 switch (Presentation.VerticalResolution)
@@ -557,7 +557,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
                 }
             }
             // Only the first item starts here; each later one starts from OnEngineStateChanged
-            // once the engine is Ready again.
+            // once the engine is Idle again.
             StartTest();
         }
 

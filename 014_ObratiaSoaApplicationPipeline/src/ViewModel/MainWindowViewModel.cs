@@ -658,7 +658,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             var video = this.CurrentDocumentViewModel.Model.Document.Video;
 
-            if (video != null && video.Format == VideoFormat.None) //can't print filler
+            if (video != null && video.Format == VideoFormat.None) //can't print without a video format
                 return false;
 
             if (this.CurrentDocumentViewModel.ClipsViewModel.SelectedClipViewModel != null)
