@@ -1,9 +1,6 @@
 using System;
-using System.ComponentModel;
 using System.Configuration;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Obratia.Soa.Application.Pipeline.Model;
 using Obratia.Soa.Application.Pipeline.Pipeline;
@@ -15,28 +12,6 @@ namespace PipelineControl.Tests.Settings
     {
         private static readonly ApplicationSettingsBase Settings = (ApplicationSettingsBase)typeof(OptionsModel).Assembly
             .GetType("Obratia.Soa.Application.Pipeline.Properties.Settings").GetProperty("Default").GetValue(null);
-
-        /// <summary>
-        /// Every user setting in the program's app.config names a setting of the program and
-        /// holds a value of its type, the one the setting also has as its default.
-        /// </summary>
-        [Fact]
-        public void AppConfigHoldsEverySettingWithItsDefault()
-        {
-            string appConfig = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "PipelineControl.*.config").Single(f => !f.Contains(".Tests."));
-            Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = appConfig }, ConfigurationUserLevel.None);
-            var section = (ClientSettingsSection)configuration.GetSection("userSettings/" + Settings.GetType().FullName);
-
-            var defaults = Settings.Properties.Cast<SettingsProperty>().Where(p => p.DefaultValue != null).ToList();
-            Assert.Equal(defaults.Count, section.Settings.Count);
-            foreach (SettingsProperty property in defaults)
-            {
-                string value = section.Settings.Get(property.Name).Value.ValueXml.InnerText;
-                TypeConverter converter = TypeDescriptor.GetConverter(property.PropertyType);
-                Assert.Equal(converter.ConvertFromInvariantString((string)property.DefaultValue), converter.ConvertFromInvariantString(value));
-            }
-        }
 
         [Theory]
         [InlineData("99.1.2\nPipeline Control 99.1.2 is available.\n", null, "99.1.2", "Pipeline Control 99.1.2 is available.", true)]

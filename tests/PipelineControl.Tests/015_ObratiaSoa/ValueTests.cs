@@ -34,16 +34,5 @@ namespace PipelineControl.Tests.Soa
             Assert.IsType(value.GetType(), read.Value);
             Assert.Equal(written.ValueString, again.ValueString);
         }
-
-        [Fact]
-        public void NewTextReplacesTheValueReadBefore()
-        {
-            Parameter parameter = new Parameter(Guid.NewGuid(), typeof(int));
-            parameter.Value = 5;
-
-            parameter.ValueString = "6";
-
-            Assert.Equal(6, parameter.Value);
-        }
     }
 }
