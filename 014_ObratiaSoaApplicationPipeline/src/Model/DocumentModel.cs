@@ -499,6 +499,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		{
 			StopEngine();
 			Dispose();
+			mainModel.Documents.Remove(this);
 		}
 
 		public virtual void Dispose()
