@@ -684,6 +684,9 @@ namespace Obratia.Soa.Application.Pipeline.Model
 				DeviceMessage status = engine.Client.ExtractSonyDevice(frame);
 				if (status != null && status.ContainsStatus)
 				{
+					DeviceStatus deck = DeviceStatus.Create(status);
+					RS422IsConnected = !deck.Rs422Disconnected;
+					DeckIsLocal = deck.Local;
 					sonyData = Enumerable.Range(0, status.DataCount).Select(i => (int)status[i]).ToArray();
 					OnPropertyChanged(new PropertyChangedEventArgs("SonyData"));
 				}
