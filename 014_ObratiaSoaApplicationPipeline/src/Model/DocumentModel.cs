@@ -402,9 +402,12 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			get { return engine.Operation == EngineOperation.Capture || engine.Operation == EngineOperation.Playout; }
 		}
 
+		/// <summary>
+		/// Previewing, or reviewing a clip (its file is played out and previewed).
+		/// </summary>
 		public bool IsPreviewing
 		{
-			get { return engine.Operation == EngineOperation.Preview; }
+			get { return engine.Operation == EngineOperation.Preview || clipBeingReviewed != null; }
 		}
 
 		public string IsPreviewingText
@@ -492,9 +495,51 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		public void StopPlayback()
 		{
 			clipBeingReviewed = null;
+			if (reviewEngine != null)
+			{
+				reviewEngine.Stop();
+			}
 			StopEngine();
 		}
 
+		/// <summary>
+		/// Plays the clip's file out to the document's device, from its mark in (else start) to its
+		/// mark out (else end), on a controlled playout engine with a manual station that the
+		/// transport commands drive; the monitor previews what it sends, and the clip is being
+		/// reviewed until that engine stops.
+		/// </summary>
+		public void Review(ClipBase clipBase)
+		{
+			StopPlayback();
+			TimeCode start = (clipBase.MarkIn ?? clipBase.Start).Value;
+			ControlledPlayoutEngine review = new ControlledPlayoutEngine { Presentation = CreatePresentation(), Container = container };
+			review.ControlStations.Add(new ManualControlStation(review));
+			review.SetCurrentAndNextQueueingClips(review.Add(clipBase.Path, start, ((clipBase.MarkOut ?? clipBase.End).Value - start).TotalFrames), null);
+			review.StateChanged += OnReviewStateChanged;
+			review.SessionError += OnEngineSessionError;
+			review.FrameSent += engine_FrameSent;
+			reviewEngine = review;
+			clipBeingReviewed = clipBase;
+			PreviewRequested = true;
+			OnPropertyChanged(new PropertyChangedEventArgs("IsPreviewing"));
+			review.StartPlayout();
+			review.ControlStations[0].Shuttle(1.0);
+		}
+
+		private void OnReviewStateChanged(object sender, EngineEventArgs e)
+		{
+			if (e.State == EngineState.Teardown && sender == reviewEngine)
+			{
+				clipBeingReviewed = null;
+				PreviewRequested = false;
+				OnPropertyChanged(new PropertyChangedEventArgs("IsPreviewing"));
+			}
+		}
+
+		/// <summary>
+		/// Stops the engine and any review, and takes the document out of the main model, which
+		/// takes its tab away.
+		/// </summary>
 		public void Close()
 		{
 			StopEngine();
@@ -505,6 +550,10 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		public virtual void Dispose()
 		{
 			engine.Stop();
+			if (reviewEngine != null)
+			{
+				reviewEngine.Stop();
+			}
 			document.PropertyChanged -= document_PropertyChanged;
 			engine.StateChanged -= OnEngineStateChanged;
 			engine.SessionEvent -= OnEngineSessionEvent;
@@ -652,6 +701,67 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
+		/// The time of the frame the engine last took from its queues (and wrote, when capturing).
+		/// </summary>
+		public TimeSpan CurrentEngineTime
+		{
+			get { return engine.Time == null ? TimeSpan.Zero : engine.Time.ToTimeSpan(); }
+		}
+
+		/// <summary>
+		/// The time code of the last video frame received (or sent).
+		/// </summary>
+		public TimeSpan CurrentFrameTime
+		{
+			get { return frameTime == null ? TimeSpan.Zero : frameTime.ToTimeSpan(); }
+		}
+
+		/// <summary>
+		/// Frames in the engine's deepest receive queue (a playout engine's: frames read ahead).
+		/// </summary>
+		public int ReceivedDelay
+		{
+			get { return engine.ReceivedDelay; }
+		}
+
+		/// <summary>
+		/// Megabytes written by the writers that the container's storage has not yet stored.
+		/// </summary>
+		public long DiskBuffer
+		{
+			get { return container.WriterDelay >> 20; }
+		}
+
+		/// <summary>
+		/// Frames waiting to be delivered to the Pipeline (017's engines give none yet: 0).
+		/// </summary>
+		public long PipelineFrameQueue
+		{
+			get { return engine.DeliveryDelay; }
+		}
+
+		/// <summary>
+		/// Where the review is in the reviewed clip, from 0 to 10 (the range of the monitor's
+		/// slider); setting it jumps there.
+		/// </summary>
+		public double Scrubber
+		{
+			get
+			{
+				Clip clip = clipBeingReviewed == null ? null : reviewEngine.ClipsSnapshot[0];
+				return clip == null || reviewEngine.Time == null || clip.Duration == 0 ? 0.0 : 10.0 * (reviewEngine.Time - clip.Start).TotalFrames / clip.Duration;
+			}
+			set
+			{
+				if (clipBeingReviewed != null)
+				{
+					Clip clip = reviewEngine.ClipsSnapshot[0];
+					PlaybackStation.Jump(clip, clip.Start + (int)(value * clip.Duration / 10.0), false);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Preview pictures are decoded on their own thread, the latest frame first; the deck's
 		/// status and the audio levels come with the frames.
 		/// </summary>
@@ -667,7 +777,11 @@ namespace Obratia.Soa.Application.Pipeline.Model
 					}
 					frameCallbackThread.RequestCallback(frame, DecodePreviewFrame);
 				}
-				OnPropertyChanged(new PropertyChangedEventArgs("CurrentTimeCode"));
+				frameTime = frame.TimeCode;
+				foreach (string name in new[] { "CurrentTimeCode", "CurrentEngineTime", "CurrentFrameTime", "ReceivedDelay", "DiskBuffer", "PipelineFrameQueue", "Scrubber" })
+				{
+					OnPropertyChanged(new PropertyChangedEventArgs(name));
+				}
 			}
 			else if (frame is PcmAudioFrame)
 			{
@@ -753,7 +867,8 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		#region Deck and playback commands
 		public bool CanSendDeviceCommand(PlaybackEngineAndDeckCommand command)
 		{
-			if (engine.Client == null || engine.State == EngineState.Idle)
+			Engine transport = clipBeingReviewed != null ? reviewEngine : engine;
+			if (transport.Client == null || transport.State == EngineState.Idle)
 			{
 				return false;
 			}
@@ -761,8 +876,9 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
-		/// A controlled playout engine with a manual control station is driven directly; any
-		/// other engine passes the command to the deck on the device's RS-422 port.
+		/// A controlled playout engine with a manual control station (the review's, while a clip is
+		/// being reviewed) is driven directly; any other engine passes the command to the deck on
+		/// the device's RS-422 port.
 		/// </summary>
 		public void SendDeviceCommand(PlaybackEngineAndDeckCommandArgs args)
 		{
@@ -785,14 +901,14 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		{
 			get
 			{
-				ControlledPlayoutEngine playout = engine as ControlledPlayoutEngine;
+				ControlledPlayoutEngine playout = (clipBeingReviewed != null ? reviewEngine : engine) as ControlledPlayoutEngine;
 				return playout == null ? null : playout.ControlStations.OfType<ManualControlStation>().FirstOrDefault();
 			}
 		}
 
 		private void SendPlaybackCommand(ControlStation station, PlaybackEngineAndDeckCommandArgs args)
 		{
-			Clip[] clips = engine.ClipsSnapshot;
+			Clip[] clips = station.Engine.ClipsSnapshot;
 			switch (args.Command)
 			{
 				case PlaybackEngineAndDeckCommand.Stop:
@@ -803,7 +919,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 					station.Shuttle(1.0);
 					break;
 				case PlaybackEngineAndDeckCommand.TogglePlay:
-					station.Shuttle(((ControlledPlayoutEngine)engine).IsStopped ? 1.0 : 0.0);
+					station.Shuttle(station.Engine.IsStopped ? 1.0 : 0.0);
 					break;
 				case PlaybackEngineAndDeckCommand.Rewind:
 					station.Shuttle(-MaximumShuttleSpeed);
@@ -945,6 +1061,8 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		private bool deckPlaying;
 		private TimeCode cueTimeCode;
 		private ClipBase clipBeingReviewed;
+		private ControlledPlayoutEngine reviewEngine;
+		private TimeCode frameTime;
 		private ImageSource imageSource;
 		private float[] averageLevels = { -72f, -72f };
 		private int[] sonyData;

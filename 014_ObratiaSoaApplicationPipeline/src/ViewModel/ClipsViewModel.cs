@@ -255,18 +255,17 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
 
         /// <summary>
-        /// A clip is played back on the deck (or the playout's manual control station), cued to
-        /// where it lies on the tape.
+        /// A clip with a file is reviewed (its file played out and previewed) while the document
+        /// neither captures nor plays out; pause goes to the review's transport and stop ends it.
         /// </summary>
         internal bool CanPlayClip(ClipViewModel clipViewModel)
         {
-            return clipViewModel != null && documentModel.CanSendDeviceCommand(DeckCommand.Play);
+            return clipViewModel != null && !string.IsNullOrEmpty(clipViewModel.Clip.Path) && !documentModel.Activated;
         }
 
         internal void PlayClip(ClipViewModel clipViewModel)
         {
-            documentModel.SendDeviceCommand(new PlaybackEngineAndDeckCommandArgs(DeckCommand.GoToTimeCode, clipViewModel.MarkIn));
-            documentModel.SendDeviceCommand(new PlaybackEngineAndDeckCommandArgs(DeckCommand.Play, null));
+            documentModel.Review(clipViewModel.Clip);
         }
 
         internal void PauseClip()
@@ -276,7 +275,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         internal void StopClip()
         {
-            documentModel.SendDeviceCommand(new PlaybackEngineAndDeckCommandArgs(DeckCommand.Stop, null));
+            if (documentModel.ClipBeingReviewed != null)
+            {
+                documentModel.StopPlayback();
+            }
         }
         #endregion
 
