@@ -565,6 +565,11 @@ namespace Obratia.Soa.Application.Pipeline.Model
 				frameCallbackThread.Dispose();
 				frameCallbackThread = null;
 			}
+			if (waveOut != null)
+			{
+				waveOut.Dispose();
+				waveOut = null;
+			}
 		}
 
 		protected virtual void OnEngineStateChanged(object sender, EngineEventArgs e)
@@ -762,6 +767,23 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
+		/// The chosen channels of the frame, mixed to 16-bit stereo, go to the default wave-out
+		/// device; each check box of the audio monitor chooses a pair by its first channel.
+		/// </summary>
+		private void PlayPreviewAudio(PcmAudioFrame frame)
+		{
+			if (waveOut == null)
+			{
+				int rate = presentation.SampleRate;
+				waveOut = new WaveOut(new WaveFormatEx { FormatTag = 1, Channels = 2, SamplesPerSec = rate, AvgBytesPerSec = rate * 4, BlockAlign = 4, BitsPerSample = 16 });
+				waveOut.Open(new IntPtr(-1));
+			}
+			List<bool> pairs = document.AudioPreview == null ? null : document.AudioPreview.Channels;
+			waveOut.Play(frame.GetMonitorAudio(pairs == null ? null :
+				Enumerable.Range(0, frame.Channels).Select(c => c - c % 2 >= pairs.Count || pairs[c - c % 2]).ToArray()));
+		}
+
+		/// <summary>
 		/// Preview pictures are decoded on their own thread, the latest frame first; the deck's
 		/// status and the audio levels come with the frames.
 		/// </summary>
@@ -792,6 +814,10 @@ namespace Obratia.Soa.Application.Pipeline.Model
 				audioMeter.MeterFrame((PcmAudioFrame)frame);
 				averageLevels = audioMeter.GetAverageLevels();
 				OnPropertyChanged(new PropertyChangedEventArgs("AverageLevels"));
+				if (document.EnableAudioPreview)
+				{
+					PlayPreviewAudio((PcmAudioFrame)frame);
+				}
 			}
 			else if (frame is RtpApplicationFrame && engine.Client != null)
 			{
@@ -1063,6 +1089,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		private ClipBase clipBeingReviewed;
 		private ControlledPlayoutEngine reviewEngine;
 		private TimeCode frameTime;
+		private WaveOut waveOut;
 		private ImageSource imageSource;
 		private float[] averageLevels = { -72f, -72f };
 		private int[] sonyData;
