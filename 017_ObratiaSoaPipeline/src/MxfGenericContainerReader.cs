@@ -72,7 +72,7 @@ namespace Obratia.Soa.Pipeline
                 if (time == null)
                     throw new InvalidOperationException();
 
-                return time;
+                return GetTimeCodeForFrame(0);
             }
         }
 

@@ -19,6 +19,7 @@ namespace Obratia.Soa.Pipeline
 		private Obratia.Soa.Media.Tifo.Reader reader;
 
 		private TimeCode time;
+		private int duration;
 		private List<AudioTrack> audioTracks;
 
 		public TifoReader(Clip clip) : base(clip)
@@ -27,8 +28,8 @@ namespace Obratia.Soa.Pipeline
 			// writing.
 			this.fileStream = new FileStream(Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 			this.reader = new Obratia.Soa.Media.Tifo.Reader(fileStream);
-			// Start is always this timecode at the presentation frame rate; it is set here and
-			// never advanced.
+			// Start is this timecode at the presentation frame rate until ReadIndex finds the first
+			// video frame's; it is never advanced.
 			this.time = new TimeCode(clip.Engine.Presentation.FrameRate, false);
 		}
 
@@ -62,7 +63,7 @@ namespace Obratia.Soa.Pipeline
 		{
 			get
 			{
-				return 0;
+				return duration;
 			}
 		}
 
@@ -113,6 +114,17 @@ namespace Obratia.Soa.Pipeline
 			// ReadMedia indexes this list by track, so ReadIndex must run before the first
 			// ReadMedia call.
 			audioTracks = reader.Tracks.OfType<AudioTrack>().ToList();
+			// The start is the first video frame's time code and the length the count of video
+			// frames; reading then goes on from the first frame.
+			long first = fileStream.Position;
+			for (Frame frame = reader.ReadFrame(true); frame != null; frame = reader.ReadFrame(true))
+			{
+				if (frame is VideoFrame && duration++ == 0)
+				{
+					time = ((VideoFrame)frame).TimeCode;
+				}
+			}
+			fileStream.Position = first;
 		}
 
 		public override void BeginMedia(TimeCode time)

@@ -17,9 +17,18 @@ namespace Obratia.Soa.Media.Mxf
             return Header.HeaderMetadata.GetMetadataSetsFromInstanceUIDs<Track>(uuidTracks);
         }
 
+        /// <summary>
+        /// The source package of the file's essence, the one with a file descriptor: an OP-Atom
+        /// file holds its tape's source package first.
+        /// </summary>
+        SourcePackage GetFileSourcePackage()
+        {
+            return Header.HeaderMetadata.OfType<SourcePackage>().First(p => Header.HeaderMetadata.GetMetadataSetFromInstanceUID<FileDescriptor>(p.GetDescriptorUID()) != null);
+        }
+
         public IEnumerable<Track> GetSourcePackageTracks()
         {
-            SourcePackage sourcePackage = Header.HeaderMetadata[UL.MXF_SOURCE_PACKAGE_METADATA_SET] as SourcePackage;
+            SourcePackage sourcePackage = GetFileSourcePackage();
             UUIDBatchItem uuidTracks = sourcePackage.GetTracks();
 
             return Header.HeaderMetadata.GetMetadataSetsFromInstanceUIDs<Track>(uuidTracks);
@@ -27,7 +36,7 @@ namespace Obratia.Soa.Media.Mxf
 
         public IEnumerable<FileDescriptor> GetSourcePackageFileDescriptors()
         {
-            SourcePackage sourcePackage = Header.HeaderMetadata[UL.MXF_SOURCE_PACKAGE_METADATA_SET] as SourcePackage;
+            SourcePackage sourcePackage = GetFileSourcePackage();
             UUID uuidDescriptor = sourcePackage.GetDescriptorUID();
             FileDescriptor fileDescriptor = Header.HeaderMetadata.GetMetadataSetFromInstanceUID<FileDescriptor>(uuidDescriptor);
 
@@ -257,11 +266,15 @@ namespace Obratia.Soa.Media.Mxf
             return element;
         }
 
+        /// <summary>
+        /// The picture track is the one its descriptor links; an OP-Atom descriptor links none,
+        /// its package holding the one essence track.
+        /// </summary>
         public override double GetFrameRate()
         {
             GenericPictureEssenceDescriptor descriptor = this.GetSourcePackageFileDescriptors().OfType<GenericPictureEssenceDescriptor>().FirstOrDefault();
 
-            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID()).FirstOrDefault();
+            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID() || descriptor.GetLinkedTrackID() == 0).FirstOrDefault();
 
             Rational rational = track.GetEditRate();
             return Math.Round((double)rational.Numerator / (double)rational.Denominator, 3);
@@ -271,7 +284,7 @@ namespace Obratia.Soa.Media.Mxf
         {
             GenericPictureEssenceDescriptor descriptor = this.GetSourcePackageFileDescriptors().OfType<GenericPictureEssenceDescriptor>().FirstOrDefault();
 
-            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID()).FirstOrDefault();
+            Track track = this.GetSourcePackageTracks().Where(t => t.GetTrackID() == descriptor.GetLinkedTrackID() || descriptor.GetLinkedTrackID() == 0).FirstOrDefault();
             Sequence sequence = GetTrackSequence(track);
 
             return sequence.GetDuration();

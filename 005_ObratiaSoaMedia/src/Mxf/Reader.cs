@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Obratia.Soa.Media.Mxf
 {
@@ -26,6 +27,10 @@ namespace Obratia.Soa.Media.Mxf
 
             TimeCode timeCode = new TimeCode(GetFrameRate(), timecodeComponent.GetDropFrame());
             timeCode.TotalFrames = (int)timecodeComponent.GetStartingTimecode();
+            // An OP-Atom file has no time code in its material package: the one above is its tape's,
+            // and the file package's clip starts at its position on that tape.
+            if (header.OperationalPattern == UL.MXF_OPERATIONAL_PATTERN_ATOM_MULTIPLE_ESSENCE)
+                timeCode.TotalFrames += (int)header.HeaderMetadata.OfType<SourceClip>().Max(c => c.GetItemValue<long>(0x1201));
 
             return timeCode;
         }

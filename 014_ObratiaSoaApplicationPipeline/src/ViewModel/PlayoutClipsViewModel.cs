@@ -110,19 +110,25 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         }
 
         /// <summary>
-        /// The reader the engines use for the file's kind, chosen by its extension; null for
+        /// The reader the engines use for the file's kind, chosen by its extension, on the
+        /// document's engine with the document's presentation (as activation gives it); null for
         /// other files.
         /// </summary>
-        private static Reader CreateReader(string path)
+        private Reader CreateReader(string path)
         {
-            return path == null ? null : Reader.CreateReaderFromClip(new Clip(null, new TimeCode(29.97, true), 0) { Path = path });
+            PlayoutEngine engine = DocumentModel.PlayoutEngine;
+            if (engine.State == EngineState.Idle)
+            {
+                engine.Presentation = DocumentModel.Presentation;
+            }
+            return path == null ? null : Reader.CreateReaderFromClip(new Clip(engine, new TimeCode(29.97, true), 0) { Path = path });
         }
 
         /// <summary>
         /// A document clip from a media file's first time code and length; null if the file
         /// cannot be read.
         /// </summary>
-        private static ClipBase ClipFromFile(string path)
+        private ClipBase ClipFromFile(string path)
         {
             try
             {

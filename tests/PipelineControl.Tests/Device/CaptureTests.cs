@@ -57,6 +57,31 @@ namespace PipelineControl.Tests.Engines
             Assert.Equal(clip.Start.TotalFrames + Frames, start + count);
         }
 
+        /// <summary>
+        /// A captured file added to a print list is read as the list reads it: by the reader of its
+        /// extension, on the print engine with the document's presentation. Each reads back the start
+        /// and length it holds; an essence file holds no time code.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(MovContainer), true)]
+        [InlineData(typeof(MxfGenericContainer), true)]
+        [InlineData(typeof(MxfAtomContainer), true)]
+        [InlineData(typeof(TifoContainer), true)]
+        [InlineData(typeof(Obratia.Soa.Pipeline.EssenceContainer), false)]
+        public void CapturedFileReadsBackItsStartAndLengthForAPrintList(Type kind, bool timeCode)
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Clip clip = Capture(pipeline, (Container)Activator.CreateInstance(kind));
+                PrintEngine engine = new PrintEngine { Presentation = pipeline.Presentation };
+                using (Obratia.Soa.Pipeline.Reader reader = Obratia.Soa.Pipeline.Reader.CreateReaderFromClip(new Clip(engine, new TimeCode(29.97, true), 0) { Path = clip.Path }))
+                {
+                    reader.ReadIndex();
+                    AssertFrames(clip, reader.Duration, timeCode ? reader.Start.TotalFrames : clip.Start.TotalFrames + Frames - reader.Duration);
+                }
+            }
+        }
+
         [Fact]
         public void ManualTriggerCapturesMxfOp1a()
         {
