@@ -29,6 +29,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
         }
     }
 
+	[XmlInclude(typeof(ScheduleClip))]
 	public class ClipBase : Element
 	{
 		public ClipBase()

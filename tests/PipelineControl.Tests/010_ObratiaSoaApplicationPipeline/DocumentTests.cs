@@ -62,6 +62,20 @@ namespace PipelineControl.Tests.Vocabulary
             Assert.Equal(ClipState.Closed, clip.State.Value);
         }
 
+        /// <summary>
+        /// A schedule's clips are ScheduleClips (ScheduleClipsViewModel's new clip).
+        /// </summary>
+        [Fact]
+        public void ScheduleClipIsReadBackAsSaved()
+        {
+            var schedule = new ScheduleDocument();
+            schedule.Clips.Add(new ScheduleClip { Start = new Field<TimeCode>(new TimeCode(25, false) { TotalFrames = 90000 }) });
+
+            var read = (ScheduleDocument)Document.Deserialize(typeof(ScheduleDocument), new FileInfo(Save(schedule, ".pipelineschedule")));
+
+            Assert.Equal(90000, Assert.IsType<ScheduleClip>(read.Clips.Single()).Start.Value.TotalFrames);
+        }
+
         [Fact]
         public void VideoWallIsReadBackAsSaved()
         {
