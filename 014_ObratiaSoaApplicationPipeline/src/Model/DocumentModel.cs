@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Obratia.Soa.Application.Pipeline.Contracts;
@@ -956,8 +957,29 @@ namespace Obratia.Soa.Application.Pipeline.Model
 	public abstract class DocumentModel<T> : DocumentModel where T : DocumentBase, new()
 	{
 		protected DocumentModel(T document, Engine engine, MainModel mainModel)
-			: base(document ?? new T(), engine, mainModel)
+			: base(document ?? NewDocument(), engine, mainModel)
 		{
+		}
+
+		/// <summary>
+		/// A new document takes the settings that Save Settings as Template wrote to
+		/// template.pipeline (Service, Video, Audio, Container, TimeBase, HandleLength, Publish,
+		/// ManualTrigger_Duration) when that file exists.
+		/// </summary>
+		private static T NewDocument()
+		{
+			string templatePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Obratia\\template.pipeline");
+			if (!System.IO.File.Exists(templatePath))
+			{
+				return new T();
+			}
+			XElement document = XElement.Parse(new T().Serialize());
+			foreach (XElement setting in XElement.Load(templatePath).Elements())
+			{
+				document.Elements(setting.Name).Remove();
+				document.Add(setting);
+			}
+			return (T)Obratia.Soa.Vocabulary.Document.Deserialize(typeof(T), document.ToString());
 		}
 
 		public new T Document
