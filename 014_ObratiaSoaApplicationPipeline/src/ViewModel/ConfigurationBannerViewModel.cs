@@ -92,6 +92,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             availablePlugins = MainModel.Plugins.Select(p => new OptionViewModel<IPipelineControlPlugin>(p, p.Name)).ToList();
 
             documentModel.PropertyChanged += OnDocumentModelPropertyChanged;
+            documentModel.Document.PropertyChanged += OnDocumentPropertyChanged;
         }
 
         public DocumentModel DocumentModel
@@ -330,9 +331,21 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             }
         }
 
+        /// <summary>
+        /// The plug-in's settings dialog writes the document's publish settings.
+        /// </summary>
+        private void OnDocumentPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Publish")
+            {
+                OnPropertyChanged("SelectedPlugin");
+            }
+        }
+
         public void Dispose()
         {
             documentModel.PropertyChanged -= OnDocumentModelPropertyChanged;
+            documentModel.Document.PropertyChanged -= OnDocumentPropertyChanged;
             MainModel.PipelineServiceBrowser.Pipelines.CollectionChanged -= OnPipelinesChanged;
             pipelineServiceViewModels.CurrentChanged -= OnPipelineServiceChanged;
             containers.CurrentChanged -= OnContainerChanged;
