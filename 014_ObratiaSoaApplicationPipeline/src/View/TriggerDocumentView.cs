@@ -42,7 +42,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                                     new Binding("RS422Warning"));
 
             RS422Warning.SetBinding(VisibilityProperty,
-                                    new Binding("RS422WarningVisibility"));
+                                    new Binding("RS422WarningVisibilty"));
 
 
             WebServicePort.SetBinding(TextBox.TextProperty,

@@ -1863,7 +1863,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             fileOpenDialog.CheckPathExists = true;
             fileOpenDialog.Multiselect = true;
             fileOpenDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            fileOpenDialog.Filter = "Pipeline Files|*.pipelineschedule;*.pipelinetrigger;*.pipelinelog;*.pipelineprint;*.pipelinecontrolledplayout";
+            fileOpenDialog.Filter = "Pipeline Files|*.pipelineschedule;*.pipelinetrigger;*.pipelinelog;*.pipelineprint;*.pipelinecontrolledplayout;*.pipelinetestset;*.pipelinevideowall";
 
             bool? showDialog = fileOpenDialog.ShowDialog();
 

@@ -737,7 +737,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         /// <summary>
         /// Gets all parameters for the profile.
         /// </summary>
-        private IEnumerable<Parameter> Parameters
+        public IEnumerable<Parameter> Parameters
         {
             get 
             {
