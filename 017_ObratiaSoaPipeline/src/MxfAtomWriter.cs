@@ -160,7 +160,7 @@ namespace Obratia.Soa.Pipeline
                 // 48000 / (25 * 1) = 192000. The multiplications happen in long before the integer
                 // division, so the result is truncated, not rounded.
                 picture.Alternate.Duration =
-                    writer.Duration * picture.EditRate.Denominator * picture.Alternate.EditRate.Numerator / (picture.EditRate.Numerator * picture.Alternate.EditRate.Denominator);
+                    (long)writer.Duration * picture.EditRate.Denominator * picture.Alternate.EditRate.Numerator / (picture.EditRate.Numerator * picture.Alternate.EditRate.Denominator);
 
                 picture.WriteHeaderPartition(stream);
                 picture.WriteBodyPartition(stream);
@@ -338,7 +338,7 @@ namespace Obratia.Soa.Pipeline
                     // This is the reverse of the conversion in the video and data streams: the
                     // writer duration is taken in the alternate rate and converted into this
                     // channel's rate.
-                    sound[i].Duration = writer.Duration * sound[i].Alternate.EditRate.Denominator
+                    sound[i].Duration = (long)writer.Duration * sound[i].Alternate.EditRate.Denominator
                         * sound[i].EditRate.Numerator / (sound[i].Alternate.EditRate.Numerator * sound[i].EditRate.Denominator);
                     // For audio, the writer's own duration is the alternate duration.
                     sound[i].Alternate.Duration = writer.Duration;
@@ -500,7 +500,7 @@ namespace Obratia.Soa.Pipeline
                 data.StartingTimeCode = writer.Start;
                 data.Duration = writer.Duration;
                 data.Alternate.Duration =
-                    writer.Duration * data.EditRate.Denominator * data.Alternate.EditRate.Numerator / (data.EditRate.Numerator * data.Alternate.EditRate.Denominator);
+                    (long)writer.Duration * data.EditRate.Denominator * data.Alternate.EditRate.Numerator / (data.EditRate.Numerator * data.Alternate.EditRate.Denominator);
 
                 data.WriteHeaderPartition(stream);
                 data.WriteBodyPartition(stream);
