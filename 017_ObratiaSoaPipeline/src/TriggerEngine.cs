@@ -670,14 +670,18 @@ namespace Obratia.Soa.Pipeline
 
 			if (clip != null)
 			{
-				lock (engine)
-				{
-					clip.EndWriting(time);
-
-					engine.Remove(clip);
-				}
+				// The trigger lets go of the clip before closing it, so a close handler that resets
+				// the trigger whose clip closes (stop, duration) leaves a break's own close alone.
+				Clip current = clip;
 
 				clip = null;
+
+				lock (engine)
+				{
+					current.EndWriting(time);
+
+					engine.Remove(current);
+				}
 			}
 
 			// if nothing happened, just continue paused

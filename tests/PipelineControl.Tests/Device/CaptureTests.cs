@@ -183,6 +183,8 @@ namespace PipelineControl.Tests.Engines
                 TriggerEngine engine = new TriggerEngine { Presentation = pipeline.Presentation, Container = container };
                 BreakTrigger trigger = new BreakTrigger(engine);
                 engine.Triggers.Add(trigger);
+                // TriggerDocumentViewModel's session-event handler resets the trigger whose clip closes.
+                engine.SessionEvent += (s, e) => { if ((e is ClipCloseEventArgs || e is ClipErrorEventArgs) && trigger.Clip == ((ClipEventArgs)e).Clip) trigger.Reset(); };
                 engine.StartCapture();
                 try
                 {
