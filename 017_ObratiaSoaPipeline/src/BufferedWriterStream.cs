@@ -21,7 +21,8 @@ namespace Obratia.Soa.Pipeline
 
         /// <summary>
         /// position is the logical write position, and length is the highest position written so
-        /// far. Length reports the latter, not the file size.
+        /// far. Length reports the latter, or the file size where SetLength made the file longer
+        /// (a preallocated file), so a writer can cut it back to the data written.
         /// </summary>
         protected long position = 0;
         protected long length = 0;
@@ -52,7 +53,7 @@ namespace Obratia.Soa.Pipeline
 
         public override long Length
         {
-            get { return length; }
+            get { return Math.Max(length, stream.Length); }
         }
 
         public override void SetLength(long value)

@@ -324,6 +324,7 @@ namespace Obratia.Soa.Pipeline
 			private Presentation presentation;
 			private long indexed;
 			private byte[] buffer;
+			private long dataEnd;
 
 			public AudioStream(MovWriter writer) : base(writer)
 			{
@@ -413,9 +414,19 @@ namespace Obratia.Soa.Pipeline
 					}
 					end = Math.Min(end, mediaOffset);
 				}
+				dataEnd = mediaOffset;
 				if (tracks.Count > 0)
 					mediaOffset = end;
 				sample += count;
+			}
+
+			/// <summary>
+			/// Gets the end of the data written last by the last track, which each chunk holds
+			/// after the other tracks': the end of all the sound written.
+			/// </summary>
+			public long GetDataEnd()
+			{
+				return dataEnd;
 			}
 
 			public void UpdateDuration()

@@ -218,7 +218,7 @@ namespace Obratia.Soa.Pipeline
             try
             {
                 long offset = this.video.GetMediaOffset();
-                offset = Math.Max(offset, this.audio.GetMediaOffset());
+                offset = Math.Max(offset, this.audio.GetDataEnd());
                 if (this.caption != null)
                 {
                     offset = Math.Max(offset, this.caption.GetMediaOffset());

@@ -92,6 +92,41 @@ namespace PipelineControl.Tests.Engines
             }
         }
 
+        // A MOV of two mono sound tracks without captions, stopped well before its preallocated
+        // length: the file is cut back to the end of its last sample, the second track's.
+        [Fact]
+        public void ManualTriggerStoppedEarlyCutsTheMovToItsData()
+        {
+            using (Pipeline pipeline = new Pipeline())
+            {
+                Presentation presentation = pipeline.Presentation;
+                presentation.AudioTracks = new List<Presentation.AudioTrack> { new Presentation.AudioTrack(presentation.AudioFormat, 1), new Presentation.AudioTrack(presentation.AudioFormat, 1) };
+                TriggerEngine engine = new TriggerEngine { Presentation = presentation, Container = new MovContainer { Path = pipeline.Folder, InsertCaptionTrack = false } };
+                ManualTrigger trigger = new ManualTrigger(engine);
+                engine.Triggers.Add(trigger);
+                engine.StartCapture();
+                Clip clip;
+                try
+                {
+                    Assert.True(Pipeline.Wait(() => engine.Time != null));
+                    trigger.Start("clip", 3000, 1);
+                    clip = trigger.Clip;
+                    Assert.True(Pipeline.Wait(() => clip.CurrentFrame >= Frames));
+                    trigger.Stop();
+                }
+                finally
+                {
+                    engine.Stop();
+                }
+                using (FileStream file = File.OpenRead(clip.Path))
+                {
+                    Obratia.Soa.Media.Mp4.Movie movie = new Mp4Reader().ReadMovie(file);
+                    long end = Enumerable.Range(0, movie.TrackCount).Select(i => movie.GetTrack(i).Media).Max(m => m.GetSampleOffset(m.SampleCount - 1) + m.GetSampleSize(m.SampleCount - 1));
+                    Assert.Equal(end, file.Length);
+                }
+            }
+        }
+
         [Fact]
         public void ManualTriggerCapturesAvidOpAtomMxf()
         {
