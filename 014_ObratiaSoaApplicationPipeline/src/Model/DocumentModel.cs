@@ -840,15 +840,16 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
-		/// The frames come in the engine's presentation: JPEG ones are decoded as JPEG, the others
-		/// through QuickTime; the decoder is renewed when that presentation changes. A frame that
-		/// cannot be decoded leaves the picture as it was.
+		/// The frames come in the engine's presentation (the review's, while a clip is being
+		/// reviewed): JPEG ones are decoded as JPEG, the others through QuickTime; the decoder is
+		/// renewed when that presentation changes. A frame that cannot be decoded leaves the
+		/// picture as it was.
 		/// </summary>
 		private void DecodePreviewFrame(RtpFrame frame)
 		{
 			try
 			{
-				Presentation framePresentation = engine.Presentation;
+				Presentation framePresentation = (clipBeingReviewed != null ? reviewEngine : engine).Presentation;
 				if (videoDecoder == null || videoDecoderPresentation != framePresentation)
 				{
 					if (videoDecoder is IDisposable)
