@@ -176,29 +176,31 @@ namespace PipelineDevice
             // Identifier 0, an authoritative response, one answer and three additional records.
             packet.Write(new byte[] { 0, 0, 0x84, 0, 0, 0, 0, 1, 0, 0, 0, 3 }, 0, 12);
             string service = Name + "._rtsp._tcp.local", host = Name + ".local";
-            List<byte> text = new List<byte>();
-            foreach (string entry in TextRecord().Split(' '))
-            {
-                text.Add((byte)entry.Length);
-                text.AddRange(Encoding.ASCII.GetBytes(entry));
-            }
             DnsRecord(packet, "_rtsp._tcp.local", 12, 4500, DnsLabels(service));
             DnsRecord(packet, service, 33, 120, new byte[] { 0, 0, 0, 0, (byte)(RtspPort >> 8), (byte)RtspPort }.Concat(DnsLabels(host)).ToArray());
-            DnsRecord(packet, service, 16, 4500, text.ToArray());
+            DnsRecord(packet, service, 16, 4500, DnsStrings(TextRecord().Split(' ')).ToArray());
             DnsRecord(packet, host, 1, 120, address.GetAddressBytes());
             return packet.ToArray();
         }
 
+        /// <summary>A name's labels, each after its length, then the empty root label.</summary>
         private static byte[] DnsLabels(string name)
         {
-            List<byte> bytes = new List<byte>();
-            foreach (string label in name.Split('.'))
-            {
-                bytes.Add((byte)label.Length);
-                bytes.AddRange(Encoding.ASCII.GetBytes(label));
-            }
+            List<byte> bytes = DnsStrings(name.Split('.'));
             bytes.Add(0);
             return bytes.ToArray();
+        }
+
+        /// <summary>Each string after its length (a TXT record's data, or a name's labels).</summary>
+        private static List<byte> DnsStrings(IEnumerable<string> strings)
+        {
+            List<byte> bytes = new List<byte>();
+            foreach (string text in strings)
+            {
+                bytes.Add((byte)text.Length);
+                bytes.AddRange(Encoding.ASCII.GetBytes(text));
+            }
+            return bytes;
         }
 
         private static void DnsRecord(MemoryStream packet, string name, int type, int ttl, byte[] data)
