@@ -527,6 +527,14 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			review.ControlStations[0].Shuttle(1.0);
 		}
 
+		/// <summary>
+		/// The review's engine while a clip is being reviewed, else the document's.
+		/// </summary>
+		private Engine TransportEngine
+		{
+			get { return clipBeingReviewed != null ? reviewEngine : engine; }
+		}
+
 		private void OnReviewStateChanged(object sender, EngineEventArgs e)
 		{
 			if (e.State == EngineState.Teardown && sender == reviewEngine)
@@ -538,13 +546,11 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
-		/// Stops the engine and any review, and takes the document out of the main model, which
-		/// takes its tab away.
+		/// Takes the document out of the main model, which takes its tab away and stops and
+		/// disposes the model (MainWindowViewModel.Documents_CollectionChanged).
 		/// </summary>
 		public void Close()
 		{
-			StopEngine();
-			Dispose();
 			mainModel.Documents.Remove(this);
 		}
 
@@ -849,7 +855,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		{
 			try
 			{
-				Presentation framePresentation = (clipBeingReviewed != null ? reviewEngine : engine).Presentation;
+				Presentation framePresentation = TransportEngine.Presentation;
 				if (videoDecoder == null || videoDecoderPresentation != framePresentation)
 				{
 					if (videoDecoder is IDisposable)
@@ -912,7 +918,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		#region Deck and playback commands
 		public bool CanSendDeviceCommand(PlaybackEngineAndDeckCommand command)
 		{
-			Engine transport = clipBeingReviewed != null ? reviewEngine : engine;
+			Engine transport = TransportEngine;
 			if (transport.Client == null || transport.State == EngineState.Idle)
 			{
 				return false;
@@ -946,7 +952,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		{
 			get
 			{
-				ControlledPlayoutEngine playout = (clipBeingReviewed != null ? reviewEngine : engine) as ControlledPlayoutEngine;
+				ControlledPlayoutEngine playout = TransportEngine as ControlledPlayoutEngine;
 				return playout == null ? null : playout.ControlStations.OfType<ManualControlStation>().FirstOrDefault();
 			}
 		}
