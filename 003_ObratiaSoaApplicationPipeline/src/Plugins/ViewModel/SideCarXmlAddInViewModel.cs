@@ -112,13 +112,13 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
         public Boolean PublishOnCompletion
         {
             get { return !( Boolean )this.settings[ParameterIDs.PublishOnCreation].Value; }
-            set { this.settings[ParameterIDs.PublishOnCreation].Value = false; }
+            set { this.settings[ParameterIDs.PublishOnCreation].Value = !value; }
         }
 
         public Boolean PublishOnCreation
         {
             get { return ( Boolean )this.settings[ParameterIDs.PublishOnCreation].Value; }
-            set { this.settings[ParameterIDs.PublishOnCreation].Value = true; }
+            set { this.settings[ParameterIDs.PublishOnCreation].Value = value; }
         }
         #endregion Common for all plugins
     }
