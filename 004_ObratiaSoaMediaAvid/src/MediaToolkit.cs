@@ -690,7 +690,7 @@ namespace Obratia.Soa.Media.Avid
                 MemoryStream stream = new MemoryStream();
 
                 XmlWriterSettings settings = new XmlWriterSettings();
-                settings.Encoding = Encoding.UTF8;
+                settings.Encoding = new UTF8Encoding(false);
                 
                 XmlWriter writer = XmlWriter.Create(stream, settings);
                 
@@ -705,7 +705,7 @@ namespace Obratia.Soa.Media.Avid
                 
                 // GetBuffer returns the stream's whole internal array, not a copy trimmed to the
                 // written length.
-                return Encoding.UTF8.GetString(stream.GetBuffer());
+                return Encoding.UTF8.GetString(stream.GetBuffer(), 0, (int)stream.Length);
             }
             
             private Format format;
