@@ -228,15 +228,16 @@ namespace Obratia.Soa.Media.Aaf
 		{
 			UL ul = new UL();
 			KLV k;
-			// Reads KLV items one after another until the closed complete footer partition key is
-			// found.
+			// Reads KLV items one after another until a closed complete or closed incomplete footer
+			// partition key is found.
 			do
 			{
 				ul.Read(stream);
 				k = KLV.Create(ul);
 				k.Read(stream);
 			}
-			while (k.Key != UL.MXF_CLOSED_COMPLETE_FOOTER_PARTITION);
+			while (k.Key != UL.MXF_CLOSED_COMPLETE_FOOTER_PARTITION &&
+				k.Key != UL.MXF_CLOSED_INCOMPLETE_FOOTER_PARTITION);
 
 			footer = k as Partition;
 		}

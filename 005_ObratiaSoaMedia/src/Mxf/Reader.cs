@@ -148,7 +148,7 @@ namespace Obratia.Soa.Media.Mxf
             UL uleKey = new UL();
             uleKey.Read(stream);
 
-            if (uleKey == UL.MXF_CLOSED_COMPLETE_FOOTER_PARTITION)
+            if (uleKey == UL.MXF_CLOSED_COMPLETE_FOOTER_PARTITION || uleKey == UL.MXF_CLOSED_INCOMPLETE_FOOTER_PARTITION)
             {
                 footer = new Partition(uleKey);
                 footer.Read(stream);

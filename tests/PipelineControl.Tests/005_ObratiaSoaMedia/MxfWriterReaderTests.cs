@@ -135,5 +135,18 @@ namespace PipelineControl.Tests.Media
             Assert.Equal(reader.Header.FooterPartition, reader.Footer.ThisPartition);
             Assert.Equal((uint)DvPictureAtomWriter.DV_25_625, ((IndexTable)reader.Footer.IndexTable[UL.MXF_INDEX_TABLE_SEGMENT]).GetEditUnitByteCount());
         }
+
+        [Fact]
+        public void AafReaderReadsAClosedIncompleteFooterPartition()
+        {
+            MemoryStream stream = new MemoryStream();
+            new Partition(UL.MXF_CLOSED_INCOMPLETE_FOOTER_PARTITION).Write(stream);
+            stream.Position = 0;
+
+            Obratia.Soa.Media.Aaf.Reader reader = new Obratia.Soa.Media.Aaf.Reader();
+            reader.ReadFooterPartition(stream);
+            Assert.Equal(PartitionKind.Footer, reader.Footer.Kind);
+            Assert.Equal(PartitionStatus.ClosedIncomplete, reader.Footer.Status);
+        }
     }
 }
