@@ -63,6 +63,7 @@ namespace Obratia.Soa.Media.Aaf
         private TimeStamp timestamp;
 
         private UMID identifier;
+        private UMID sourceIdentifier;
         private string name;
 
         private TimeCode start;
@@ -84,6 +85,7 @@ namespace Obratia.Soa.Media.Aaf
             // Becomes the material package UID, so each new writer names a distinct package unless
             // Identifier is set.
             identifier = UMID.NewUMID();
+            sourceIdentifier = UMID.NewUMID();
             header = new Partition(UL.MXF_CLOSED_COMPLETE_HEADER_PARTITION);
             body   = new Partition(UL.MXF_CLOSED_COMPLETE_BODY_PARTITION);
             footer = new Partition(UL.MXF_CLOSED_COMPLETE_FOOTER_PARTITION);
@@ -198,7 +200,7 @@ namespace Obratia.Soa.Media.Aaf
 
             // Source package UID, also written as the linked package of EssenceContainerData. That
             // link only holds because both take this same value.
-            UMID uid = UMID.NewUMID();
+            UMID uid = sourceIdentifier;
 
             MaterialPackage material = new MaterialPackage();
             material.Initialize(timestamp);
