@@ -302,8 +302,8 @@ namespace Obratia.Soa.Media
 			using (MemoryStream stream = new MemoryStream(buffer, 0, length))
 			using (BinaryWriter writer = new BinaryWriter(stream, order))
 			{
-				writer.Write(signature);
-				if (signature != Atom.Signature)
+				writer.Write(Atom.Signature);
+				if (signature != Atom.Signature && signature != Atom.erutangiS)
 				{
 					throw new ArgumentException();
 				}
