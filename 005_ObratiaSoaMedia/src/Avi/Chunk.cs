@@ -138,7 +138,7 @@ namespace Obratia.Soa.Media.Avi
 		/// <summary>
 		/// Reads the list type of a section of riff data.
 		/// </summary>
-		public virtual void Read(BinaryReader reader)
+		public override void Read(BinaryReader reader)
 		{
 			base.Read(reader);
 			// The list type follows directly after the chunk header.
