@@ -112,6 +112,7 @@ namespace Obratia.Soa.Media.Mp4
 		
 		protected internal override uint GetSize ()
 		{
+			SelectVersion ();
 			uint size = base.GetSize ();
 			size += 4;
 			switch (Version) {
@@ -144,16 +145,21 @@ namespace Obratia.Soa.Media.Mp4
 		
 		public override void Write (BinaryWriter writer)
 		{
-			Version = 0;
-			foreach (Record record in records)
-				if (record.Duration >= uint.MaxValue) {
-					Version = 1;
-					break;
-				}
+			SelectVersion ();
 			base.Write (writer);
 			writer.Write (records.Count);
 			foreach (Record record in records)
 				record.Write (this, writer);
+		}
+		
+		private void SelectVersion ()
+		{
+			Version = 0;
+			foreach (Record record in records)
+				if (record.Duration >= uint.MaxValue || record.Time > int.MaxValue || record.Time < int.MinValue) {
+					Version = 1;
+					break;
+				}
 		}
 		
 		private List<Record> records;
