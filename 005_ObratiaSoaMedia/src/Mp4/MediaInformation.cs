@@ -162,7 +162,7 @@ namespace Obratia.Soa.Media.Mp4
             uint size = base.GetSize ( );
 
             // Version 0: creation, modification, scale and duration at 4 bytes each, 16 in all.
-            if ( Version == 0x0 )
+            if ( duration <= UInt32.MaxValue )
             {
                 size += 4;
                 size += 4;
@@ -170,7 +170,7 @@ namespace Obratia.Soa.Media.Mp4
                 size += 4;
             }
             // Version 1: three 8-byte times and a 4-byte scale, 28 in all.
-            if ( Version == 0x01 )
+            if ( duration > UInt32.MaxValue )
             {
                 size += 8;
                 size += 8;

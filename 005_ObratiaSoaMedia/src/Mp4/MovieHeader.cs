@@ -63,7 +63,7 @@ namespace Obratia.Soa.Media.Mp4
 		{
 			uint size = base.GetSize ( );
 
-			if ( Version == 0x0 )
+			if ( duration <= UInt32.MaxValue )
 			{
 				size += 4;
 				size += 4;
@@ -71,7 +71,7 @@ namespace Obratia.Soa.Media.Mp4
 				size += 4;
 			}
 
-			if ( Version == 0x1 )
+			if ( duration > UInt32.MaxValue )
 			{
 				size += 8;
 				size += 8;

@@ -95,14 +95,14 @@ namespace Obratia.Soa.Media.Mp4
 		protected internal override uint GetSize ()
 		{
 			uint size = base.GetSize ();
-			if (Version == 0) {
+			if (duration <= uint.MaxValue) {
 				size += sizeof(uint);
 				size += sizeof(uint);
 				size += sizeof(uint);
 				size += sizeof(uint);
 				size += sizeof(uint);
 			}
-			if (Version == 1) {
+			if (duration > uint.MaxValue) {
 				size += sizeof(ulong);
 				size += sizeof(ulong);
 				size += sizeof(uint);

@@ -100,5 +100,45 @@ namespace PipelineControl.Tests.Media
             start.TotalFrames = sample[0] << 24 | sample[1] << 16 | sample[2] << 8 | sample[3];
             Assert.Equal("10:00:00:00", start.ToString("00:00:00:00"));
         }
+
+        // Two samples of 4000000000 units at the movie's scale of 600: the media, track, movie and
+        // edit durations pass 32 bits, so their boxes take the 64-bit layout, sized as written,
+        // and the movie reads back.
+        [Fact]
+        public void MovieLongerThan32BitDurationsReadsBack()
+        {
+            MemoryStream stream = new MemoryStream();
+            Writer writer = new Writer(FileType.QuickTimeFileType, 0x20050300, 600);
+            Track video = writer.Movie.NewTrack();
+            Obratia.Soa.Media.Mp4.Media media = video.NewMedia(Obratia.Soa.Media.Mp4.Media.VideoMediaType, 600);
+            media.AddDataReference(new AliasDataReference(null) { SelfContained = true });
+            media.AddSampleDescription(new ImageDescription(BoxType.dvcp) { Width = 720, Height = 576 });
+
+            writer.WriteFileType(stream, 0);
+            writer.OpenMediaData(stream, stream.Position);
+            for (int i = 0; i < 2; i++)
+            {
+                media.AddSampleReferences(1, stream.Position, 4, 4000000000u, 0);
+                stream.Write(new byte[4], 0, 4);
+            }
+            writer.CloseMediaData(stream, stream.Position, true);
+            video.AddMedia(0, media.Duration);
+            long moov = stream.Position;
+            writer.WriteMovie(stream, stream.Position);
+
+            // The movie box declares the bytes written for it.
+            byte[] size = new byte[4];
+            stream.Position = moov;
+            stream.Read(size, 0, 4);
+            Assert.Equal(stream.Length - moov, size[0] << 24 | size[1] << 16 | size[2] << 8 | size[3]);
+
+            stream.Position = 0;
+            Movie movie = new Reader().ReadMovie(stream);
+            Assert.Equal(8000000000L, movie.Duration);
+            Assert.Equal(8000000000L, movie.GetTrack(0).Duration);
+            Assert.Equal(8000000000L, movie.GetTrack(0).Media.Duration);
+            Assert.Equal(8000000000L, movie.GetTrack(0).Edit.EditList[0].Duration);
+            Assert.Equal(2, movie.GetTrack(0).Media.SampleCount);
+        }
     }
 }
