@@ -123,6 +123,9 @@ namespace Obratia.Soa.Media.Mp4
 			// reader boxes until the next moof is found
 			while (true) {
 				long position = stream.Position;
+				if (position >= stream.Length) {
+					break;
+				}
 				uint size = reader.ReadUInt32 ();
 				BoxType type = (BoxType)FourCharacterCode.ReadUInt32 (reader);
 				if (size == 0) {
