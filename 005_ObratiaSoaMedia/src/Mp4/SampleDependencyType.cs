@@ -48,6 +48,8 @@ namespace Obratia.Soa.Media.Mp4
 		public override void Write (BinaryWriter writer)
 		{
 			base.Write (writer);
+			if (table != null)
+				writer.Write (table);
 		}
 		
 		private byte[] table;
