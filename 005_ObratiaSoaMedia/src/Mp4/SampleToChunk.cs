@@ -162,6 +162,7 @@ namespace Obratia.Soa.Media.Mp4
 					if (samples >= offset)
 						continue;
 				}
+				int description = records[i].SampleDescriptionIndex;
 				if (records.Count > i + 1)
 					records.RemoveRange (i + 1, records.Count - (i + 1));
 				if (samples - start > records[i].SampleCount) {
