@@ -131,12 +131,12 @@
              {
                  header.Duration = value;
                  // Converts movie time units to media time units, e.g. 600 units at movie scale
-                 // 600 and media scale 48000 give 48000. This requires media and edit to be set.
+                 // 600 and media scale 48000 give 48000. This requires media to be set.
                  media.Duration = value * media.TimeScale / movie.TimeScale;
  
                  // Only a single edit is kept in step with the track; with several edits their
                  // durations are left unchanged.
-                 if (edit.EditList.Count == 1)
+                 if (edit != null && edit.EditList.Count == 1)
                  {
                      EditList.Record record = edit.EditList[0];
                      record.Duration = value;
@@ -243,9 +243,10 @@
                  // explicitly set duration of previous record
                  EditList.Record record = edit.EditList[edit.EditList.Count - 1];
                  // Only an open-ended previous record, one with a zero duration, gets its duration
-                 // filled in here. No new record is appended in this branch.
+                 // filled in here. The new record is then appended.
                  if (record.Duration == 0)
-                     record.Duration = (duration - record.Time) * movie.TimeScale / media.TimeScale;
+                     record.Duration = (time - record.Time) * movie.TimeScale / media.TimeScale;
+                 edit.AddEdit(time, longDuration, 1 << 16);
              }
          }
  
