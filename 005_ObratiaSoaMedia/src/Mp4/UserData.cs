@@ -217,6 +217,11 @@
          {
              base.Read(reader);
  
+             // The base read keeps the payload as raw bytes; step back over it so that the records
+             // are parsed into languages instead.
+             reader.BaseStream.Position -= Data.Length;
+             Data = null;
+ 
              // Records follow one another until the end of the box. A record that runs past that
              // end is not checked.
              for (long position = reader.BaseStream.Position;
