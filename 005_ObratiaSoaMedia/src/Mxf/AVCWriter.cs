@@ -214,15 +214,14 @@ namespace Obratia.Soa.Media.Mxf
 		{
 			get
 			{
-				// A coding that matches none of the checks below, such as DV_BASED_25_525 or
-				// DV_BASED_25_625, leaves the payload at 0. The result is then only the KLV header
-				// and any padding.
+				// A coding that matches none of the checks below leaves the payload at 0. The result
+				// is then only the KLV header and any padding.
 				long length = 0;
-				if (pictureCoding == UL.IEC_DV_25_525_PICTURE_CODING)
+				if (pictureCoding == UL.IEC_DV_25_525_PICTURE_CODING || pictureCoding == UL.DV_BASED_25_525_PICTURE_CODING)
 				{
 					length = DV_25_525;
 				}
-				if (pictureCoding == UL.IEC_DV_25_625_PICTURE_CODING)
+				if (pictureCoding == UL.IEC_DV_25_625_PICTURE_CODING || pictureCoding == UL.DV_BASED_25_625_PICTURE_CODING)
 				{
 					length = DV_25_625;
 				}
@@ -378,7 +377,7 @@ namespace Obratia.Soa.Media.Mxf
 			pictureDescriptor.SetSampleRate(EditRate);
 			pictureDescriptor.SetEssenceContainer(pictureEssence);
 
-			if (pictureCoding == UL.IEC_DV_25_525_PICTURE_CODING || pictureCoding == UL.DV_BASED_50_525_PICTURE_CODING)
+			if (pictureCoding == UL.IEC_DV_25_525_PICTURE_CODING || pictureCoding == UL.DV_BASED_25_525_PICTURE_CODING || pictureCoding == UL.DV_BASED_50_525_PICTURE_CODING)
 			{
 				pictureDescriptor.SetSignalStandard(GenericPictureEssenceDescriptor.SignalStandard.SMPTE125M);
 				pictureDescriptor.SetFrameLayout(GenericPictureEssenceDescriptor.FrameLayout.SeparateFields);
@@ -398,7 +397,7 @@ namespace Obratia.Soa.Media.Mxf
 				pictureDescriptor.AddVideoLineMap(285);
 				pictureDescriptor.SetAspectRatio(4,3);
 			}
-			if (pictureCoding == UL.IEC_DV_25_625_PICTURE_CODING || pictureCoding == UL.DV_BASED_50_625_PICTURE_CODING)
+			if (pictureCoding == UL.IEC_DV_25_625_PICTURE_CODING || pictureCoding == UL.DV_BASED_25_625_PICTURE_CODING || pictureCoding == UL.DV_BASED_50_625_PICTURE_CODING)
 			{
 				pictureDescriptor.SetSignalStandard(GenericPictureEssenceDescriptor.SignalStandard.SMPTE125M);
 				pictureDescriptor.SetFrameLayout(GenericPictureEssenceDescriptor.FrameLayout.SeparateFields);
@@ -677,8 +676,8 @@ namespace Obratia.Soa.Media.Mxf
 			// channels values. Any leftover partial frame of samples is dropped. Zero channels
 			// would make this a division by zero.
 			int samples = reader.Samples / channels;
-			// The output is always 16-bit little-endian, whatever the input format is.
-			AudioWriter writer = AudioWriter.GetWriter(AudioFormat.Int16Little, samples);
+			// The output is little-endian, with the same sample width as the input format.
+			AudioWriter writer = AudioWriter.GetWriter((format == AudioFormat.Int24Little || format == AudioFormat.Int24Big) ? AudioFormat.Int24Little : AudioFormat.Int16Little, samples);
 			if (writer == null)
 			{
 				throw new NotSupportedException();
