@@ -26,7 +26,14 @@ namespace Obratia.Soa.Media.Mxf
             if (value < 0 || (stream.CanSeek && value > stream.Length - stream.Position))
                 throw new InvalidDataException();
             this.value = new byte[value];
-            stream.Read(this.value, 0, this.value.Length);
+            int offset = 0;
+            while (offset < this.value.Length)
+            {
+                int read = stream.Read(this.value, offset, this.value.Length - offset);
+                if (read <= 0)
+                    throw new EndOfStreamException();
+                offset += read;
+            }
         }
 
         public override void Write(Stream stream)
