@@ -9,10 +9,10 @@ namespace Obratia.Soa.Media.Mxf
 
         public void AddTimecode(TimeCode value)
         {
-            TimecodeArrayItem item = GetItem(0x0101) as TimecodeArrayItem;
+            TimecodeArrayItem item = GetItem(0x0102) as TimecodeArrayItem;
             if (item == null)
             {
-                item = new TimecodeArrayItem(0x0101);
+                item = new TimecodeArrayItem(0x0102);
                 AddItem(item);
             }
             item.AddElement(value);
