@@ -57,7 +57,7 @@ namespace Obratia.Soa.Media.Mxf
 			}
 			length = size;
 			buffer = new byte[length];
-			stream.Read(buffer, 0, length);
+			ReadFully(stream, buffer, length);
 		}
 
 		/// <summary>
@@ -71,8 +71,18 @@ namespace Obratia.Soa.Media.Mxf
 			{
 				throw new InvalidOperationException();
 			}
-			stream.Read(buffer, 0, size);
+			ReadFully(stream, buffer, size);
 			return size;
+		}
+
+		private static void ReadFully(Stream stream, byte[] buffer, int size)
+		{
+			int offset = 0;
+			int read;
+			while (offset < size && (read = stream.Read(buffer, offset, size - offset)) > 0)
+			{
+				offset += read;
+			}
 		}
 
 		public override void Write(Stream stream)

@@ -348,7 +348,16 @@ namespace Obratia.Soa.Media.Mxf
 				throw new EndOfStreamException();
 			}
 			byte[] value = new byte[length];
-			stream.Read(value, 0, value.Length);
+			int offset = 0;
+			while (offset < value.Length)
+			{
+				int read = stream.Read(value, offset, value.Length - offset);
+				if (read <= 0)
+				{
+					throw new EndOfStreamException();
+				}
+				offset += read;
+			}
 			// The key has already been consumed by the caller. ReadValue parses big-endian from a
 			// private copy, so it cannot read past this unit's value.
 			System.IO.BinaryReader reader = new Obratia.Soa.IO.BinaryReader(new MemoryStream(value), ByteOrder.BigEndian);

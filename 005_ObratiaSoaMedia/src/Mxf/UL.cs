@@ -45,7 +45,10 @@ namespace Obratia.Soa.Media.Mxf
         public void Read(Stream stream)
         {
             byte[] bytes = new byte[16];
-            stream.Read(bytes, 0, 16);
+            int offset = 0;
+            int read;
+            while (offset < 16 && (read = stream.Read(bytes, offset, 16 - offset)) > 0)
+                offset += read;
             this = new UL(bytes);
         }
 
