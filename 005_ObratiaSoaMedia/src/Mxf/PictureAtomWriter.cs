@@ -702,7 +702,15 @@ namespace Obratia.Soa.Media.Mxf
 
             descriptor.SetCaptureGamma(UL.ITU_BT709_TRANSFER_CHARACTERISTIC);
             descriptor.SetPictureEssenceCoding(coding);
-            descriptor.SetComponentDepth(8);
+            if (coding == UL.VC3_10_1080P_PICTURE_CODING || coding == UL.VC3_10_1080I_PICTURE_CODING ||
+                coding == UL.VC3_10_720P_PICTURE_CODING)
+            {
+                descriptor.SetComponentDepth(10);
+            }
+            else
+            {
+                descriptor.SetComponentDepth(8);
+            }
             descriptor.SetHorizontalSubsampling(2);
             descriptor.SetVerticalSubsampling(1);
 
