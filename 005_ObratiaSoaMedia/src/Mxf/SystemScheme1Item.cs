@@ -24,12 +24,12 @@ namespace Obratia.Soa.Media.Mxf
 
             public void AddTimecode(TimeCode value)
             {
-                // Timecodes are kept in tag 0x0101, which reads back as the frame count; both
+                // Timecodes are kept in tag 0x0102, which reads back as the timecode array; both
                 // calls must agree on the tag for values to round-trip.
-                TimecodeArrayItem item = this.GetItem(0x0101) as TimecodeArrayItem;
+                TimecodeArrayItem item = this.GetItem(0x0102) as TimecodeArrayItem;
                 if (item == null)
                 {
-                    item = new TimecodeArrayItem(0x0101);
+                    item = new TimecodeArrayItem(0x0102);
                     AddItem(item);
                 }
 
