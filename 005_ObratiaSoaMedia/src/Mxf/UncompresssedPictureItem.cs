@@ -14,6 +14,7 @@ namespace Obratia.Soa.Media.Mxf
 			base(writer)
 		{
 			this.container = UL.MXF_GC_UNCOMPRESSED_FRAME_ESSENCE_CONTAINER;
+			this.coding = UL.UNCOMPRESSED_PICTURE_CODING;
 
 			base.EditRate = new Rational(timeBase, frameDuration);
 
