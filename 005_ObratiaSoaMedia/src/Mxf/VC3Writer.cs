@@ -280,7 +280,12 @@ namespace Obratia.Soa.Media.Mxf
 			
 			video.SetCaptureGamma(UL.ITU_BT709_TRANSFER_CHARACTERISTIC);
 			video.SetPictureEssenceCoding(pictureCoding);
-			video.SetComponentDepth(8);
+			if (pictureCoding == UL.VC3_10_1080P_PICTURE_CODING ||
+				pictureCoding == UL.VC3_10_1080I_PICTURE_CODING ||
+				pictureCoding == UL.VC3_10_720P_PICTURE_CODING)
+				video.SetComponentDepth(10);
+			else
+				video.SetComponentDepth(8);
 			video.SetHorizontalSubsampling(2);
 			video.SetVerticalSubsampling(1);
 			video.SetColorSiting(CDCIEssenceDescriptor.ColorSiting.Rec601);
