@@ -291,9 +291,20 @@ namespace Obratia.Soa.Media.Mxf
 			video.SetColorSiting(CDCIEssenceDescriptor.ColorSiting.Rec601);
 			video.SetReversedByteOrder(false);
 			video.SetPaddingBits(0);
-			video.SetBlackReferenceLevel(16);
-			video.SetWhiteReferenceLevel(235);
-			video.SetColorRange(255);
+			if (pictureCoding == UL.VC3_10_1080P_PICTURE_CODING ||
+				pictureCoding == UL.VC3_10_1080I_PICTURE_CODING ||
+				pictureCoding == UL.VC3_10_720P_PICTURE_CODING)
+			{
+				video.SetBlackReferenceLevel(64);
+				video.SetWhiteReferenceLevel(940);
+				video.SetColorRange(897);
+			}
+			else
+			{
+				video.SetBlackReferenceLevel(16);
+				video.SetWhiteReferenceLevel(235);
+				video.SetColorRange(255);
+			}
 
 			header.Add(video);
 

@@ -246,17 +246,36 @@ namespace Obratia.Soa.Media.Mxf
 
             // Add the following to the CDCIEssenceDescriptor
             cdci.SetPictureEssenceCoding(coding);
-            // Component depth stays 8 even for the 10-bit codings.
-            cdci.SetComponentDepth(8);
+            // Component depth and reference levels follow the bit depth of the coding.
+            bool tenBit = coding == UL.VC3_10_1080P_PICTURE_CODING ||
+                coding == UL.VC3_10_1080I_PICTURE_CODING ||
+                coding == UL.VC3_10_720P_PICTURE_CODING;
+            if (tenBit)
+            {
+                cdci.SetComponentDepth(10);
+            }
+            else
+            {
+                cdci.SetComponentDepth(8);
+            }
             cdci.SetHorizontalSubsampling(2);
             cdci.SetVerticalSubsampling(1);
             cdci.SetColorSiting(CDCIEssenceDescriptor.ColorSiting.Rec601);
             cdci.SetReversedByteOrder(false);
             cdci.SetPaddingBits(0);
-            cdci.SetBlackReferenceLevel(16);
-            cdci.SetWhiteReferenceLevel(235);
-            // With black at 16 and white at 235, color range 225 is written for every VC-3 coding.
-            cdci.SetColorRange(225);
+            if (tenBit)
+            {
+                cdci.SetBlackReferenceLevel(64);
+                cdci.SetWhiteReferenceLevel(940);
+                cdci.SetColorRange(897);
+            }
+            else
+            {
+                cdci.SetBlackReferenceLevel(16);
+                cdci.SetWhiteReferenceLevel(235);
+                // With black at 16 and white at 235, color range 225 is written for the 8-bit codings.
+                cdci.SetColorRange(225);
+            }
 
             // Add picture descriptor to file header.
             header.Add(cdci);
