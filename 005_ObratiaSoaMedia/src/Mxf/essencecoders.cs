@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using Obratia.Soa;
@@ -318,6 +319,15 @@ namespace Obratia.Soa.Media.Mxf
 			{
 				bufferToWrite = null;
 				lengthToWrite = 0;
+			}
+
+			// Spare space too small to hold a fill is taken into the element as trailing zeros.
+			long spare = thisLength - (16 + 4 + lengthToWrite);
+
+			if (spare > 0 && spare < 20)
+			{
+				Array.Resize(ref bufferToWrite, lengthToWrite + (int) spare);
+				lengthToWrite += (int) spare;
 			}
 
 			UL key = new UL(thisElement);
