@@ -174,8 +174,7 @@ namespace Obratia.Soa.Pipeline
 				throw new ArgumentOutOfRangeException();
 			}
 			GCHandle buf = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-			// Uses ToInt32, so the address is only valid in a 32-bit process.
-			IntPtr ptr = new IntPtr(buf.AddrOfPinnedObject().ToInt32() + index);
+			IntPtr ptr = new IntPtr(buf.AddrOfPinnedObject().ToInt64() + index);
 			try
 			{
 				Read(handler, offset, ptr, count);

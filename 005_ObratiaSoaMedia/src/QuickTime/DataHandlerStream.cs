@@ -112,10 +112,19 @@ namespace Obratia.Soa.Media.QuickTime
             if ((offset + count) > buffer.Length)
                 throw new ArgumentOutOfRangeException();
 
+            long length = Length;
+            if (length >= 0)
+            {
+                if (position >= length)
+                    return 0;
+                if (count > length - position)
+                    count = (int)(length - position);
+            }
+
             GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
             // Moves the pinned address forward by offset, so data lands at buffer[offset]. For
             // example, an offset of 16 gives the start address plus 16.
-            IntPtr b = new IntPtr(handle.AddrOfPinnedObject().ToInt32() + offset);
+            IntPtr b = new IntPtr(handle.AddrOfPinnedObject().ToInt64() + offset);
             {
                 ComponentResult cr = DataHandler.DataHScheduleData64(handler,
                     b, ref position, count,
@@ -127,8 +136,8 @@ namespace Obratia.Soa.Media.QuickTime
                     throw new IOException();
             }
 
-            // Advances by the full count, and Read always returns count. A short read is not
-            // reported.
+            // Advances by count, which is cut to the bytes left before the end when the size is
+            // known, and returns it.
             position += count;
 
             return count;
@@ -167,7 +176,7 @@ namespace Obratia.Soa.Media.QuickTime
                 throw new ArgumentException();
 
             GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-            IntPtr b = new IntPtr(handle.AddrOfPinnedObject().ToInt32() + offset);
+            IntPtr b = new IntPtr(handle.AddrOfPinnedObject().ToInt64() + offset);
             {
                 ComponentResult cr = DataHandler.DataHWrite64(handler,
                     b, ref position, count,
