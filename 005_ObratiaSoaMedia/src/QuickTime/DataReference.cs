@@ -106,7 +106,7 @@ namespace Obratia.Soa.Media.QuickTime {
         public void Dispose() {
             if (handle != IntPtr.Zero) {
                 if (type == OSType.hndl) {
-                    IntPtr h = Marshal.ReadIntPtr(handle);
+                    IntPtr h = Marshal.ReadIntPtr(Marshal.ReadIntPtr(handle));
                     Memory.DisposeHandle(h);
                 }
                 Memory.DisposeHandle(handle);
