@@ -231,6 +231,7 @@ namespace Obratia.Soa.Media.QuickTime
             {
                 Movies.DisposeMovie(movie);
                 movie = IntPtr.Zero;
+                timecode = IntPtr.Zero;
             }
 
             if(reference != null)
