@@ -35,7 +35,7 @@ namespace Obratia.Soa.Media.QuickTime
         /// The returned port is released with DestroyPortAssociation.
         /// </summary>
         [DllImport("QTMLClient.dll", EntryPoint = "CreatePortAssociation")]
-        public static extern IntPtr CreatePortAssociation(IntPtr window, IntPtr storage, long flags);
+        public static extern IntPtr CreatePortAssociation(IntPtr window, IntPtr storage, int flags);
 
         [DllImport("QTMLClient.dll", EntryPoint = "NativeEventToMacEvent")]
         public static extern void NativeEventToMacEvent(ref int mesage, ref EventRecord record);
