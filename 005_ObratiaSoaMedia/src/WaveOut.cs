@@ -143,7 +143,7 @@ namespace Obratia.Soa.Media {
 		private static extern Result SetVolume(IntPtr device, uint volume);
 		
 		[DllImport("winmm.dll", EntryPoint = "waveOutGetVolume")]
-		private static extern Result GetVolume(IntPtr device, out ushort volume);
+		private static extern Result GetVolume(IntPtr device, out uint volume);
 
 		private const int CALLBACK_FUNCTION = 0x00030000; /* dwCallback is a FARPROC */
 
@@ -188,6 +188,7 @@ namespace Obratia.Soa.Media {
 		/// </summary>
 		public void Dispose() {
 			if(this.device != IntPtr.Zero) {
+				Reset(this.device);
 				Close(this.device);
 				this.device = IntPtr.Zero;
 			}
@@ -272,6 +273,7 @@ namespace Obratia.Soa.Media {
 
 		public void Close() {
 			if(this.device == IntPtr.Zero) return;
+			Reset(this.device);
 			// Blocks are disposed while the device is still open, so their headers are unprepared
 			// before waveOutClose.
 			foreach(WaveOutBuffer buffer in this.buffers) {			
@@ -296,9 +298,9 @@ namespace Obratia.Soa.Media {
 			if(this.device == IntPtr.Zero) {
 				return 0;
 			}
-			ushort ret = 0;
+			uint ret = 0;
 			GetVolume(this.device, out ret);
-			return ret;
+			return (ushort)ret;
       }
 	}
 }
