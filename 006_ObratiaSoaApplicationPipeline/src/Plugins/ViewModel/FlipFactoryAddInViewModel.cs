@@ -261,14 +261,16 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 			{
 				HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
 
-				HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse;
+				XDocument accountsDoc;
+				using (HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse)
+				using (XmlTextReader reader = new XmlTextReader(response.GetResponseStream()))
+				{
+					// Stops the reader from resolving external DTDs or entities named in the server's
+					// reply.
+					reader.XmlResolver = null;
 
-				XmlTextReader reader = new XmlTextReader(response.GetResponseStream());
-				// Stops the reader from resolving external DTDs or entities named in the server's
-				// reply.
-				reader.XmlResolver = null;
-
-				XDocument accountsDoc = XDocument.Load(reader);
+					accountsDoc = XDocument.Load(reader);
+				}
 
 				// Unhooked before disposal so the old view's selection changes send no more
 				// getUser requests.
@@ -278,6 +280,8 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 					this.accounts.Dispose();
 				}
 
+				this.flipFactoryServices.Dispatcher.Invoke((ThreadStart) delegate
+				{
 				this.accounts = new DisposableCollectionView(accountsDoc.Descendants("account").Attributes("username").Select<XAttribute, string>(x => x.Value.ToString()));
 
 				// Restores the saved account, or falls back to the first one. The handler is
@@ -290,6 +294,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 				}
 
 				this.accounts.CurrentChanged += new System.EventHandler(this.accounts_CurrentChanged);
+				});
 				this.FirePropertyChanged(new PropertyChangedEventArgs("Accounts"));
 			}
 			catch (Exception e)
@@ -316,12 +321,14 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 			{
 				HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
 
-				HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse;
+				XDocument factoryDoc;
+				using (HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse)
+				using (XmlTextReader reader = new XmlTextReader(response.GetResponseStream()))
+				{
+					reader.XmlResolver = null;
 
-				XmlTextReader reader = new XmlTextReader(response.GetResponseStream());
-				reader.XmlResolver = null;
-
-				XDocument factoryDoc = XDocument.Load(reader);
+					factoryDoc = XDocument.Load(reader);
+				}
 
 				if (this.factories != null)
 				{
@@ -329,6 +336,8 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 					this.factories.Dispose();
 				}
 
+				this.flipFactoryServices.Dispatcher.Invoke((ThreadStart) delegate
+				{
 				this.factories = new DisposableCollectionView(factoryDoc.Descendants("factory").Attributes("name").Select<XAttribute, string>(x => x.Value.ToString())); ;
 				this.factories.MoveCurrentTo(this.settings[ParameterIDs.FactoryName].ValueString);
 
@@ -338,6 +347,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 				}
 
 				this.factories.CurrentChanged += new System.EventHandler(this.factories_CurrentChanged);
+				});
 				this.FirePropertyChanged(new PropertyChangedEventArgs("Factories"));
 			}
 			catch (Exception e)
