@@ -26,6 +26,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
         private Int32 cachedPort = -1;
         private ICommand activateSelectedWorkflow;
         private Boolean errorActivatingWorkflow;
+        private Workflow activatingWorkflow;
 
 
         public WorkflowsViewModel(Publish settings)
@@ -216,7 +217,9 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
             {
                 // The workflow is captured when the task starts, so a later selection change does
                 // not redirect the activation.
-                this.StartBackgroundTask(param => this.OnActivateSelectedWorkflow_Async(this.SelectedWorkflow), this.OnActivateSelectedWorkflow_Completed);
+                var workflow = this.SelectedWorkflow;
+                this.activatingWorkflow = workflow;
+                this.StartBackgroundTask(param => this.OnActivateSelectedWorkflow_Async(workflow), this.OnActivateSelectedWorkflow_Completed);
             }
         }
         private void OnActivateSelectedWorkflow_Async(Object workflow)
@@ -228,7 +231,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
         {
             // Runs whether activation succeeded or failed so the displayed state reflects the
             // server.
-            this.SelectedWorkflow.RefreshWorkflowState();
+            this.activatingWorkflow.RefreshWorkflowState();
             if (result.Error != null)
             {
                 this.Message = this.ErrorToUserMessage(result.Error);
