@@ -184,10 +184,15 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
             // Items are gathered first and added in one call rather than one by one.
             profiles.AddRange(profilesList);
 
-            // The first profile is chosen only when none is resolved, which persists its name
-            // through the setter.
-            if (profiles.Count > 0 && SelectedProfile == null)
-                SelectedProfile = profiles[0];
+            // The selection is moved to the loaded entry of the same name, or to the first profile
+            // when none matches, which persists its name through the setter.
+            if (profiles.Count > 0)
+            {
+                var current = SelectedProfile;
+                SelectedProfile = profiles.FirstOrDefault(p => current != null && p.Name == current.Name) ?? profiles[0];
+            }
+            else if (selectedProfile != null)
+                SelectedProfile = null;
 
             // The cache is set only after a completed load, and it is what enables the Refresh
             // commands.
@@ -229,6 +234,11 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
         {
             profiles.Clear();
             SelectedProfile = null;
+
+            profileSpaces.Clear();
+            selectedProfileSpace = null;
+            Settings.SetParameter(ParameterIDs.SelectedProfileSpace, string.Empty);
+            OnPropertyChanged("SelectedProfileSpace");
 
             // Port -1 with an empty host disables both Refresh commands until the next successful
             // load.
