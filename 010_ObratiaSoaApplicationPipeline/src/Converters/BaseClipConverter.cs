@@ -225,8 +225,8 @@ namespace Obratia.Soa.Application.Pipeline.Converters
             int hResolution = (frame[16] << 8) + frame[17];
             int vResolution = (frame[18] << 8) + frame[19];
 
-            // This is bits 2 and 3 of byte 20, giving 0 to 3. Only the value 1 is read as
-            // interlaced, and 0, 2 and 3 all give progressive.
+            // This is bits 2 and 3 of byte 20, giving 0 to 3. The values 1 and 2 are read as
+            // interlaced, and 0 and 3 give progressive.
             int framerate_profile = (frame[20] & 0x0C) >> 2; 
 
 
@@ -267,7 +267,7 @@ namespace Obratia.Soa.Application.Pipeline.Converters
                                     video = new Video()
                                     {
                                         HorizontalResolution = HorizontalResolution.Horiz1440,
-                                        VerticalResolution = framerate_profile == 1 
+                                        VerticalResolution = (framerate_profile == 1 || framerate_profile == 2)
                                                                     ? VerticalResolution.Vert1080i 
                                                                     : VerticalResolution.Vert1080p 
                                     };
@@ -278,7 +278,7 @@ namespace Obratia.Soa.Application.Pipeline.Converters
                                     video = new Video()
                                     {
                                         HorizontalResolution = HorizontalResolution.Horiz1920,
-                                        VerticalResolution = framerate_profile == 1
+                                        VerticalResolution = (framerate_profile == 1 || framerate_profile == 2)
                                                                     ? VerticalResolution.Vert1080i
                                                                     : VerticalResolution.Vert1080p
                                     };
