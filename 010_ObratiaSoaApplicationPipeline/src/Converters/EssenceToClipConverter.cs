@@ -36,6 +36,8 @@ namespace Obratia.Soa.Application.Pipeline.Converters
             
             
             System.IO.FileStream fs = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+            try
+            {
             // Only the first 400 bytes are read. That is enough for the DNxHD, ProRes and
             // signature checks, but a DV-signature header makes GetVideoParamsFromDvFrame read
             // past the end of this buffer.
@@ -46,9 +48,12 @@ namespace Obratia.Soa.Application.Pipeline.Converters
             
            
 
-            // If Read or parsing throws, this Close is skipped because it is not in a finally or
-            // using block.
-            fs.Close();
+            }
+            finally
+            {
+                // The stream is closed on every path, including when Read or parsing throws.
+                fs.Close();
+            }
 
             
         }

@@ -33,6 +33,8 @@ namespace Obratia.Soa.Application.Pipeline.Converters
 			// FileShare.ReadWrite lets the file be opened while another process is still writing
 			// it.
 			var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+			try
+			{
 			reader.ReadHeaderPartition(stream);
 			// The footer is read only when the header names a footer offset and carried no index
 			// table, so the delta entry lookup below has index data to work from.
@@ -399,8 +401,12 @@ namespace Obratia.Soa.Application.Pipeline.Converters
 				}
 			}
 
-			// The stream is closed only on this path; an exception thrown earlier leaves it open.
-			stream.Close();
+			}
+			finally
+			{
+				// The stream is closed on every path, including when an exception is thrown.
+				stream.Close();
+			}
 
 			try
 			{
