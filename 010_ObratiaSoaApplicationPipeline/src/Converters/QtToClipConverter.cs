@@ -40,7 +40,8 @@ namespace Obratia.Soa.Application.Pipeline.Converters
             // FileShare.ReadWrite allows opening a file that another process still has open for
             // writing. The same stream is reused inside the loop to read the raw timecode sample,
             // so it has to stay open until the loop ends.
-            FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite );
+            using ( FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite ) )
+            {
             Movie movie = reader.ReadMovie( fileStream );
             for ( int i = 0; i < movie.TrackCount; i++ )
             {
@@ -162,6 +163,7 @@ namespace Obratia.Soa.Application.Pipeline.Converters
                     }
                 }
             }
+            }
             // Backup position used for AVID raw codecs
             if ( startTimeCode == null )
             {
@@ -201,6 +203,7 @@ namespace Obratia.Soa.Application.Pipeline.Converters
                         // extension. Identifiers not listed leave the format as AVdn and the
                         // resolution Unknown.
                         var resolution = vidDesc.Extensions.Find( e => e.Type == 1095910739 ) as Resolution;    //=='AVdh'
+                        if ( resolution != null )
                         switch ( resolution.Identifier )
                         {
                             case 1235:
