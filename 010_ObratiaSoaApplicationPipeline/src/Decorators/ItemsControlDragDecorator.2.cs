@@ -163,8 +163,8 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 				{
 					var uiElement = generator.ContainerFromItem(item) as ContentControl;
 					// ContainerFromItem returns null for items without a generated container, such
-					// as virtualized ones, so this line assumes every item has one.
-					if(uiElement.IsMouseOver
+					// as virtualized ones, so such items are skipped.
+					if(uiElement != null && uiElement.IsMouseOver
 						&& ItemType.IsAssignableFrom(item.GetType()))
 					{
 						containerBeingDragged = uiElement;
