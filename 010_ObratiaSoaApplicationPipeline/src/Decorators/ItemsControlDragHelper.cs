@@ -226,6 +226,7 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 				if (item != null)
 				{
 					var uiContainer = generator.ContainerFromItem(item) as UIElement;
+					if (uiContainer == null) continue;
 					var itemRectangle = new Rect(
 						uiContainer.TranslatePoint(new Point(), itemsControl), uiContainer.RenderSize);
 					if (itemRectangle.Contains(mousePos))
@@ -248,6 +249,7 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 				if (item != null)
 				{
 					var uiContainer = generator.ContainerFromItem(item) as UIElement;
+					if (uiContainer == null) continue;
 					if (retVal == null)
 					{
 						retVal = uiContainer;
