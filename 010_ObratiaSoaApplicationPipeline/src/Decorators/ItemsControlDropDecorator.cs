@@ -136,7 +136,7 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 		private void OnPreviewDrop(object sender, DragEventArgs e)
 		{
 			CleanupAdorners();
-			if (CanDropData(e.Data))
+			if (DropEnabled && CanDropData(e.Data))
 			{
 				var newData = ConvertDropData(e.Data);
 				if (newData != null)
