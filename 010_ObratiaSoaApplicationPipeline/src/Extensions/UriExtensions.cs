@@ -15,16 +15,17 @@ namespace Obratia.Soa.Application.Pipeline.Extensions
         /// <returns>The corresponding Windows path.</returns>
         public static string ToWindowsPath(this Uri uri)
         {
-            // The URI must be absolute, or LocalPath throws. Only the loopback UNC case differs
-            // from LocalPath. Note the helper names: IsLoopback here means loopback and UNC, and
-            // IsLocalPath means loopback and not UNC.
+            // The URI must be absolute, or LocalPath throws. Only the loopback UNC case whose path
+            // starts with a drive differs from LocalPath. Note the helper names: IsLoopback here
+            // means loopback and UNC, and IsLocalPath means loopback and not UNC.
             string windowsPath = uri.LocalPath;
 
             if (IsLoopback(uri))
             {
-                // The Path component comes without its leading slash, which lets Path.Combine keep
-                // "C:\". For example, \\localhost\share\a.txt becomes C:\share\a.txt.
-                windowsPath = Path.Combine(@"C:\", uri.GetComponents(UriComponents.Path, UriFormat.SafeUnescaped));
+                // A path that starts with a drive, as in file://localhost/C:/a.txt, becomes C:\a.txt.
+                // A share keeps its host, so \\localhost\share\a.txt stays as it is.
+                string path = uri.GetComponents(UriComponents.Path, UriFormat.SafeUnescaped);
+                windowsPath = Path.IsPathRooted(path) ? path : uri.LocalPath;
                 windowsPath = windowsPath.Replace('/', '\\');
             }
             else if (IsLocalPath(uri))
