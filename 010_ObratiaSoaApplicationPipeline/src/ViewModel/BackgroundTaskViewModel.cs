@@ -122,10 +122,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 BackgroundTaskCompletedResult taskCompletedResult = new BackgroundTaskCompletedResult(result, error);
 
                 // let the subscriber know the task has completed.
-                taskResponder(taskCompletedResult);
-                // Cleared only after the call, so a responder that starts a new task with its own
-                // responder has that responder wiped out here.
+                Action<BackgroundTaskCompletedResult> responder = taskResponder;
+                // Cleared before the call, so a responder that starts a new task with its own
+                // responder keeps that responder.
                 taskResponder = null;
+                responder(taskCompletedResult);
             }
             // Raised last, after the responder has seen the outcome.
             OnInvokeIsBusyChanged();
