@@ -130,6 +130,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
                 }
                 catch (Exception)
                 {
+                    tokenizedTitle = null;
                 }
 
                 // Only reached with no tokens; the backing field is set directly so no extra
@@ -167,7 +168,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
             {
                 // Compares against the URI's AbsolutePath, which is escaped, so a path with spaces
                 // or special characters may count as changed every time.
-                string originalFile = (Media.Files.Count > 0) ? Media.Files[0].Location.Value.AbsolutePath : string.Empty;
+                string originalFile = (Media.Files.Count > 0 && Media.Files[0].Location.Value != null) ? Media.Files[0].Location.Value.AbsolutePath : string.Empty;
                 if (originalFile != value)
                 {
                     string s = "file://" + value;

@@ -7,6 +7,7 @@ using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Obratia.Soa.Media;
 using Obratia.Soa.Pipeline;
 using Obratia.Soa.Vocabulary;
+using Obratia.Soa.Vocabulary.Tokens;
 using Xunit;
 using Document = Obratia.Soa.Vocabulary.Document;
 using Service = Obratia.Soa.Application.Pipeline.Vocabulary.Service;
@@ -86,6 +87,18 @@ namespace PipelineControl.Tests.Vocabulary
 
             Assert.True(read.AutoActivate);
             Assert.Equal(wall.Videos.Single().Path.Value, read.Videos.Single().Path.Value);
+        }
+
+        [Fact]
+        public void PlainTitleReplacesTokenTitle()
+        {
+            var tokens = new TokensDocument();
+            tokens.Tokens.Add(new Literal { Value = "Take 1" });
+            var clip = new ClipBase { TokenizedTitle = tokens };
+
+            clip.Title = "Interview";
+
+            Assert.Equal("Interview", clip.TokenizedTitle.Tokens.Single().Value);
         }
 
         private static string Save(Document document, string extension)
