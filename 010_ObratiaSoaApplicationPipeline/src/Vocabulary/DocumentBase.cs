@@ -66,8 +66,19 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
                     clip.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(clip_PropertyChanged);
                 }
             }
-            // A Reset, as from Clear, carries no OldItems, so the cleared clips keep their
-            // handlers.
+            // A Reset, as from Clear, carries no OldItems, so the clips recorded before it are
+            // released and the current ones are hooked again.
+            if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+            {
+                foreach (ClipBase clip in hookedClips)
+                {
+                    clip.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(clip_PropertyChanged);
+                }
+                foreach (ClipBase clip in clips)
+                {
+                    clip.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(clip_PropertyChanged);
+                }
+            }
             if( e.OldItems != null && e.OldItems.Count > 0 )
             {
                 foreach (ClipBase clip in e.OldItems)
@@ -75,6 +86,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
                     clip.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(clip_PropertyChanged);
                 }
             }
+            hookedClips = new List<ClipBase>(clips);
             OnPropertyChanged("Clips");
         }
         void clip_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -121,6 +133,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
                         clip.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(clip_PropertyChanged);
                     }
                     clips.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(clips_CollectionChanged);
+                    hookedClips = new List<ClipBase>(clips);
                     OnPropertyChanged("Clips");
                 }
             }
@@ -373,6 +386,7 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
         bool isAutoActivate = false;
         bool enableDiagnosticMonitor = false;
         ObservableCollection<ClipBase> clips;
+        List<ClipBase> hookedClips = new List<ClipBase>();
         /// <summary>
         /// Default version "1.0", used when the attribute is absent.
         /// </summary>
