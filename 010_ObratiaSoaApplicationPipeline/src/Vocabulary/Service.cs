@@ -96,10 +96,10 @@ namespace Obratia.Soa.Application.Pipeline.Vocabulary
 
         public override int GetHashCode()
         {
-            // Uses the same fields as Equals. A null address throws here, while Equals accepts
+            // Uses the same fields as Equals. A null address adds nothing to the key, as Equals accepts
             // null. Name and address are joined with no separator, so different pairs can give the
             // same key.
-            string key = this.name + this.address.ToString() + this.port.ToString();
+            string key = this.name + this.address + this.port.ToString();
 
             return key.GetHashCode();           
         }
