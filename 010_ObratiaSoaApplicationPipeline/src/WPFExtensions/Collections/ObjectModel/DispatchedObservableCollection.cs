@@ -26,29 +26,38 @@ namespace WPFExtensions.Collections.ObjectModel
         }
         public void Add(Delegate handler, Dispatcher dispatcher)
         {
-            handlers.Add(new DispatchHandler(handler, dispatcher));
+            lock (handlers)
+                handlers.Add(new DispatchHandler(handler, dispatcher));
         }
         public void Remove(Delegate handler)
         {
             // Only the first matching registration is removed, so a handler added twice needs two
             // removals.
-            DispatchHandler target = handlers.Where(h => h.DelegateEquals(handler)).FirstOrDefault();
-            if(target != null)
+            lock (handlers)
             {
-                handlers.Remove(target);
-                target.Dispose();
+                DispatchHandler target = handlers.Where(h => h.DelegateEquals(handler)).FirstOrDefault();
+                if(target != null)
+                {
+                    handlers.Remove(target);
+                    target.Dispose();
+                }
             }
         }
         public void Fire(object sender, EventArgs args)
         {
             // Handlers reporting IsDisposable are pruned before every fire; ToArray snapshots them
             // so the list can change during the loop.
-            foreach (var disposable in handlers.Where(h => h.IsDisposable).ToArray())
+            DispatchHandler[] snapshot;
+            lock (handlers)
             {
-                handlers.Remove(disposable);
-                disposable.Dispose();
+                foreach (var disposable in handlers.Where(h => h.IsDisposable).ToArray())
+                {
+                    handlers.Remove(disposable);
+                    disposable.Dispose();
+                }
+                snapshot = handlers.ToArray();
             }
-            foreach (var handler in handlers)
+            foreach (var handler in snapshot)
                 handler.Invoke(sender, new object[] {args});
         }
         #endregion Methods
