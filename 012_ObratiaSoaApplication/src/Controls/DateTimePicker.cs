@@ -717,6 +717,9 @@ namespace Obratia.Soa.Application.Controls
 				if (!valueSet)
 					Year = int.Parse(e.Text);
 
+				if (Year != 0 && Day > Calendar.GetDaysInMonth(Year, Month))
+					Day = Calendar.GetDaysInMonth(Year, Month);
+
 				field.NewEdit = false;
 				UpdateValue();
 			}
@@ -766,16 +769,16 @@ namespace Obratia.Soa.Application.Controls
 				{
 					int newValue = int.Parse(field.Text + e.Text);
 					// The combined number is limited to 12 because the field shows a 12-hour
-					// clock. The parsed number is still written straight into Hours, which holds 0
-					// to 23.
+					// clock. The parsed number is converted to Hours, which holds 0 to 23, keeping
+					// the current AM or PM half.
 					if (newValue <= GetMaxValue(field))
 					{
-						Hours = newValue;
+						Hours = ToHours24(newValue);
 						valueSet = true;
 					}
 				}
 				if (!valueSet)
-					Hours = int.Parse(e.Text);
+					Hours = ToHours24(int.Parse(e.Text));
 
 				field.NewEdit = false;
 				UpdateValue();
@@ -783,6 +786,11 @@ namespace Obratia.Soa.Application.Controls
 			else
 				SystemSounds.Beep.Play();
 			e.Handled = true;
+		}
+
+		private int ToHours24(int hour12)
+		{
+			return hour12 % 12 + (Hours >= 12 ? 12 : 0);
 		}
 
 		private void minuteTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
