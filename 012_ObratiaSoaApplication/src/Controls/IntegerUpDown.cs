@@ -447,8 +447,8 @@ namespace Obratia.Soa.Application.Controls
         if (this.RoundValueByIncrement && (this.Value % this.Increment != 0))
         {
           // Integer division truncates toward zero, so with Increment 5, pressing down at 7 gives
-          // 5. For negative values, -7 becomes -5, which is a step up.
-          this.Value = (this.Increment * (this.Value / this.Increment));
+          // 5. For negative values one more step is taken, so -7 becomes -10.
+          this.Value = (this.Increment * (this.Value / this.Increment - (this.Value < 0 ? 1 : 0)));
         }
         else
         {
