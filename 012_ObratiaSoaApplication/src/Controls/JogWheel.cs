@@ -53,6 +53,16 @@ namespace Obratia.Soa.Application.Controls
                 this.controller = null;
             };
             this.Unloaded += unloadedHandler;
+            this.Loaded += (object s, RoutedEventArgs e) =>
+            {
+                this.Unloaded -= unloadedHandler;
+                this.Unloaded += unloadedHandler;
+                if (this.controller == null)
+                {
+                    this.controller = this.Mode == JogMode.Shuttle ? (JogWheelController)new ShuttleController(this) : new JogController(this);
+                    this.controller.Interpreter = new CircularMotionInterpreter();
+                }
+            };
         }
 
         /// <summary>
@@ -433,7 +443,10 @@ namespace Obratia.Soa.Application.Controls
         {
             // Disposing unhooks the old controller's mouse handlers. The new controller's
             // constructor resets the dial to 0, so switching mode loses the current angle.
-            this.controller.Dispose();
+            if (this.controller != null)
+            {
+                this.controller.Dispose();
+            }
             this.controller = null;
             JogWheelController nextController = null;
             switch (mode)
@@ -533,6 +546,7 @@ namespace Obratia.Soa.Application.Controls
             private MouseInterpreter interpreter;
             private bool rotateModeOn = false;
             private Point previousPosition = new Point(0, 0);
+            private double lastReportedAngle = 0.0;
 
             public JogWheelController(JogWheel jogWheel)
             {
@@ -580,16 +594,14 @@ namespace Obratia.Soa.Application.Controls
             {
                 newAbsAngle = CoerceDialAngle(newAbsAngle, this.JogWheel.CurrentAngle);
                 this.RotatePartDial(newAbsAngle);
-                // The check compares against the angle before this call, not the angle last
-                // reported. Steady moves of 1 degree or less each turn the dial but never raise
-                // Rotated or Shuttled. Example: three moves of 0.8 degrees rotate the dial 2.4
-                // degrees with no event.
-                if (Math.Abs(this.JogWheel.CurrentAngle - newAbsAngle) > 1)
+                // The check compares against the angle last reported, so small steady moves
+                // add up until they pass 1 degree and then raise Rotated or Shuttled.
+                if (Math.Abs(this.lastReportedAngle - newAbsAngle) > 1)
                 {
-                    // This must come before the CurrentAngle assignment. The raise methods take
-                    // the old angle from their second argument, and jog direction and size come
-                    // from the difference.
-                    this.RaiseDialRotatedEvent(newAbsAngle, this.JogWheel.CurrentAngle);
+                    // The raise methods take the old angle from their second argument, and jog
+                    // direction and size come from the difference.
+                    this.RaiseDialRotatedEvent(newAbsAngle, this.lastReportedAngle);
+                    this.lastReportedAngle = newAbsAngle;
                 }
 
                 this.JogWheel.CurrentAngle = newAbsAngle;
@@ -725,6 +737,7 @@ namespace Obratia.Soa.Application.Controls
             {
                 this.RotatePartDial(0.0);
                 this.JogWheel.CurrentAngle = 0.0;
+                this.lastReportedAngle = 0.0;
                 this.JogWheel.ShuttleSpeed = "0.0";
             }
 
