@@ -85,6 +85,16 @@ namespace Obratia.Soa.Application.Controls
                 textBox.SetValue(NumericTextBoxService.NumberTypeProperty, value);
             }
         }
+
+        public static NumberType GetNumberType(TextBox textBox)
+        {
+            return GetNumberTypeProperty(textBox);
+        }
+
+        public static void SetNumberType(TextBox textBox, NumberType value)
+        {
+            SetNumberTypeProperty(textBox, value);
+        }
         #endregion
         #region Property Changed Callback
         /// <summary>
