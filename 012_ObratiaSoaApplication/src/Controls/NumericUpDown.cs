@@ -30,6 +30,7 @@ namespace Obratia.Soa.Application.Controls
         private RepeatButton m_downButton;
         private TextBox m_valueText;
         private bool m_autoMinWidth = false;
+        private bool m_updatingText = false;
 
         public NumericUpDown()
         {
@@ -52,7 +53,7 @@ namespace Obratia.Soa.Application.Controls
 
         /// <summary>
         /// The text form of the Increment sets the displayed decimal digits. Only a '.' in its
-        /// current-culture text is looked for, so a value such as 2 leaves the previous digit count
+        /// invariant-culture text is looked for, so a value such as 2 leaves the previous digit count
         /// unchanged.
         /// </summary>
         public static readonly DependencyProperty IncrementProperty =
@@ -97,7 +98,7 @@ namespace Obratia.Soa.Application.Controls
         {
             NumericUpDown numericUpDown = d as NumericUpDown;
 
-            string increment = e.NewValue.ToString();
+            string increment = ((double)e.NewValue).ToString(CultureInfo.InvariantCulture);
             int index = increment.IndexOf('.');
             if (index >= 0)
             {
@@ -316,7 +317,10 @@ namespace Obratia.Soa.Application.Controls
                     AddToolTip();
                     return;
                 }
-                Value = tempValue;
+                if (!m_updatingText)
+                {
+                    Value = tempValue;
+                }
             }
         }
 
@@ -336,6 +340,7 @@ namespace Obratia.Soa.Application.Controls
                     // 2.6 steps to 4, and 2.5 rounds to 2 and steps to 3.
                     int roundValue = (int)Math.Round(Value / Increment);
                     Value = (roundValue + 1) * Increment;
+                    SanityCheckValue();
                 }
                 else
                 {
@@ -364,6 +369,7 @@ namespace Obratia.Soa.Application.Controls
                 {
                     int roundValue = (int)Math.Round(Value / Increment);
                     Value = (roundValue - 1) * Increment;
+                    SanityCheckValue();
                 }
                 else
                 {
@@ -392,7 +398,7 @@ namespace Obratia.Soa.Application.Controls
                 return;
             }
 
-            double minValue = MinValue;
+            double minValue = (MinValue == double.MinValue) ? MaxValue : MinValue;
             FormattedText ftMinValue = new FormattedText(minValue.ToString("N", numberFormatInfo), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(m_valueText.FontFamily.ToString()), m_valueText.FontSize, Brushes.Black);
             FormattedText ftMaxValue = new FormattedText(MaxValue.ToString("N", numberFormatInfo), CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(m_valueText.FontFamily.ToString()), m_valueText.FontSize, Brushes.Black); ;
             double textWidth = Math.Max(ftMinValue.Width, ftMaxValue.Width);
@@ -522,6 +528,7 @@ namespace Obratia.Soa.Application.Controls
             // from Value. This keeps "1.50" as typed until focus leaves.
             if (force || !double.TryParse(m_valueText.Text, out currentValue) || currentValue != Value)
             {
+                m_updatingText = true;
                 if (RoundValueByIncrement)
                 {
                     // With 1 decimal digit, 1234.5 displays as "1,234.5".
@@ -531,6 +538,7 @@ namespace Obratia.Soa.Application.Controls
                 {
                     m_valueText.Text = Value.ToString("G");
                 }
+                m_updatingText = false;
             }
         }
 
