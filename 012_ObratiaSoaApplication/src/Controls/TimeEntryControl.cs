@@ -510,6 +510,26 @@ namespace Obratia.Soa.Application.Controls
                         control.Text = TextTime;
                         break;
 
+                    case ControlStyles.MinutesSeconds:
+                        control.Text = string.Format("{0:d2}:{1:d2}", newTime.Minutes, newTime.Seconds);
+                        break;
+
+                    case ControlStyles.Seconds:
+                        control.Text = string.Format("{0:d2}", newTime.Seconds);
+                        break;
+
+                    case ControlStyles.Frames:
+                        control.Text = string.Format("{0:d2}", newTime.Frames);
+                        break;
+
+                    case ControlStyles.MinutesSecondsFrames:
+                        control.Text = string.Format("{0:d2}:{1:d2}:{2:d2}", newTime.Minutes, newTime.Seconds, newTime.Frames);
+                        break;
+
+                    case ControlStyles.SecondsFrames:
+                        control.Text = string.Format("{0:d2}:{1:d2}", newTime.Seconds, newTime.Frames);
+                        break;
+
                     default:
                         // Formatting with milliseconds and then cutting at the '.' truncates
                         // rather than rounds. 13.999 seconds shows as 13.
