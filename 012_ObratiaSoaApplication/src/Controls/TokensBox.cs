@@ -537,10 +537,9 @@ namespace Obratia.Soa.Application.Controls
                    =>
                    {
                        TokensDocument document = new TokensDocument();
-                       // When the control is filled through Items with no ItemsSource,
-                       // SourceCollection is the ItemCollection, which is not an
-                       // IEnumerable<Token>, so no string is built.
-                       IEnumerable<Token> source = Items.SourceCollection as IEnumerable<Token>;
+                       // SourceCollection is the bound source or, with no ItemsSource, the
+                       // ItemCollection; its Token items are taken either way.
+                       IEnumerable<Token> source = Items.SourceCollection.OfType<Token>();
                        if (source != null)
                        {
                            // The document receives a copy, so serializing does not enumerate the
