@@ -36,6 +36,20 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         {
         }
 
+        protected override void OnMinimumChanged(double oldMinimum, double newMinimum)
+        {
+            base.OnMinimumChanged(oldMinimum, newMinimum);
+            CoerceValue(SecondValueProperty);
+            UpdateSecondIndicatorLength();
+        }
+
+        protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+            base.OnMaximumChanged(oldMaximum, newMaximum);
+            CoerceValue(SecondValueProperty);
+            UpdateSecondIndicatorLength();
+        }
+
         public event RoutedEventHandler SecondValueChanged
         {
             add { AddHandler(SecondValueChangedEvent, value); }
