@@ -152,8 +152,11 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             // from the current content before it is shown.
             e.Handled = true;
             base.OnMouseDoubleClick(e);
-            UpdateTextBoxFromContent();
-            ShowTextBox();
+            if (textBox == null || textBox.Visibility != Visibility.Visible)
+            {
+                UpdateTextBoxFromContent();
+                ShowTextBox();
+            }
         }
 
         /// <summary>
