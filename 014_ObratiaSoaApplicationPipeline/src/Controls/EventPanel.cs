@@ -457,9 +457,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             }
             // Stores the offset as a fraction of the scroll range, not in pixels, so the same
             // relative position survives a change of TimeScale or viewport size. When maxYOffset
-            // is zero or less, offset has already been forced to 0, so the quotient is 0/0 and
-            // becomes NaN, which then flows into VerticalOffset.
-            scrollOffsetPercent.Y = (offset / maxYOffset);
+            // is zero or less, offset has already been forced to 0, so the fraction is stored as 0.
+            scrollOffsetPercent.Y = (maxYOffset > 0) ? (offset / maxYOffset) : 0;
 
             if (IsScrolling)
             {
@@ -739,19 +738,25 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         }
  
         /// <summary>
-        /// GetAdornerLayer returns null when no AdornerLayer is found above this panel, and that
-        /// makes Remove or Add throw here.
+        /// GetAdornerLayer returns null when no AdornerLayer is found above this panel, and then
+        /// nothing is removed or added here.
         /// </summary>
         private void RemoveAdornerFromAdornerLayer()
         {
             AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(this);
-            adornerLayer.Remove(frameTimeCodeAdorner);
+            if (adornerLayer != null)
+            {
+                adornerLayer.Remove(frameTimeCodeAdorner);
+            }
         }
 
         private void AddAdornerToAdornerLayer()
         {
             AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(this);
-            adornerLayer.Add(frameTimeCodeAdorner);
+            if (adornerLayer != null)
+            {
+                adornerLayer.Add(frameTimeCodeAdorner);
+            }
         }
 
         /// <summary>
