@@ -289,8 +289,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls
 		[Description("Gets or sets the desired time interval to be drawn.")]
 		public TimeInterval DesiredTimeInterval 
         {
-			get { return (TimeInterval)GetValue(EventPanel.DesiredTimeIntervalProperty); }
-			set { SetValue(EventPanel.DesiredTimeIntervalProperty, value); }
+			get { return (TimeInterval)GetValue(DesiredTimeIntervalProperty); }
+			set { SetValue(DesiredTimeIntervalProperty, value); }
 		}
 
         public bool IsInRecordingMode
@@ -674,7 +674,10 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             {
                 // Focuses the container of the first added item so arrow keys reach this control.
                 EventSchedulerItem c = GetItemContainer(e.AddedItems[0] as IEventItem);
-                c.Focus();
+                if (c != null)
+                {
+                    c.Focus();
+                }
             }
 
 			base.OnSelectionChanged(e);
