@@ -186,9 +186,15 @@ namespace Obratia.Soa.Application.Pipeline.Controls {
                 currentKnobAngle = angleTo;
                 ReorientKnob(currentKnobAngle);
                 // The event reports the change since the last move, not the absolute angle.
-                // Example: moving from 170 to -170 across the bottom reports 340 counter-clockwise
-                // even though the pointer moved 20 degrees.
-                OnRotated(angleTo - old);
+                // Example: moving from 170 to -170 across the bottom reports the 20 degrees
+                // the pointer actually moved.
+                double delta = angleTo - old;
+                if (delta > 180) {
+                    delta -= 360;
+                } else if (delta < -180) {
+                    delta += 360;
+                }
+                OnRotated(delta);
             }
         }
 
