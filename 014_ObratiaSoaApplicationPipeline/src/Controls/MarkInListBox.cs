@@ -529,6 +529,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 Panel.FilmStripTileBrush = this.FilmStripTileBrush;
                 Panel.IsWritingFrames = this.IsWritingFrames;
                 Panel.ReceivedDelay = this.ReceivedDelay;
+                Panel.CurrentTapeTime = this.CurrentTapeTime;
             }
         }
 
