@@ -14,10 +14,10 @@ namespace Obratia.Soa.Application.Pipeline.Controls.Primitives
         /// arrange pass on change.
         /// </summary>
         public static readonly DependencyProperty MinimumProperty =
-            RangeBase.MinimumProperty.AddOwner(typeof(DoubleTrack), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsArrange));
+            RangeBase.MinimumProperty.AddOwner(typeof(DoubleTrack), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.AffectsArrange, OnRangePropertyChanged));
 
         public static readonly DependencyProperty MaximumProperty =
-            RangeBase.MaximumProperty.AddOwner(typeof(DoubleTrack), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsArrange));
+            RangeBase.MaximumProperty.AddOwner(typeof(DoubleTrack), new FrameworkPropertyMetadata(1.0, FrameworkPropertyMetadataOptions.AffectsArrange, OnRangePropertyChanged));
 
         public static readonly DependencyProperty OrientationProperty =
             Track.OrientationProperty.AddOwner(typeof(DoubleTrack), new FrameworkPropertyMetadata(Orientation.Horizontal, FrameworkPropertyMetadataOptions.AffectsMeasure, OnOrientationPropertyChanged));
@@ -341,6 +341,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls.Primitives
 
             if (doubleTrack != null)
             {
+                doubleTrack.CoerceValue(EndValueProperty);
                 doubleTrack.OnRaiseSelectedRangeChanged();
             }
         }
@@ -351,7 +352,19 @@ namespace Obratia.Soa.Application.Pipeline.Controls.Primitives
 
             if (doubleTrack != null)
             {
+                doubleTrack.CoerceValue(StartValueProperty);
                 doubleTrack.OnRaiseSelectedRangeChanged();
+            }
+        }
+
+        private static void OnRangePropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
+        {
+            DoubleTrack doubleTrack = obj as DoubleTrack;
+
+            if (doubleTrack != null)
+            {
+                doubleTrack.CoerceValue(StartValueProperty);
+                doubleTrack.CoerceValue(EndValueProperty);
             }
         }
 
