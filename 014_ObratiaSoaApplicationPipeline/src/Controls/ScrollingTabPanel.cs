@@ -373,7 +373,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
 			double scrollable = this.ExtentWidth - this.viewportSize.Width;
 			if(scrollable<0)
 			{
-				offset = 0;
+				scrollable = 0;
 			}
 			if(offset < 0)
 			{
