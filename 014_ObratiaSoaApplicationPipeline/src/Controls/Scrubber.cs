@@ -209,8 +209,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                     doubleTrack = value;
 
                     // Range is copied before Start/End so the track bounds are in place when the
-                    // values are assigned. These are one-time copies: later changes to Minimum,
-                    // Maximum or Orientation are not forwarded here.
+                    // values are assigned. Later Minimum and Maximum changes are forwarded by the
+                    // range overrides; Orientation is copied only once.
                     doubleTrack.Maximum = this.Maximum;
                     doubleTrack.Minimum = this.Minimum;
                     doubleTrack.StartValue = this.StartValue;
@@ -308,6 +308,24 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             }
         }
 
+        protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+            base.OnMaximumChanged(oldMaximum, newMaximum);
+            if (DoubleTrack != null)
+            {
+                DoubleTrack.Maximum = newMaximum;
+            }
+        }
+
+        protected override void OnMinimumChanged(double oldMinimum, double newMinimum)
+        {
+            base.OnMinimumChanged(oldMinimum, newMinimum);
+            if (DoubleTrack != null)
+            {
+                DoubleTrack.Minimum = newMinimum;
+            }
+        }
+
         protected override Size ArrangeOverride(Size arrangeBounds)
         {
             Size result = base.ArrangeOverride(arrangeBounds);
@@ -323,30 +341,33 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         {
             // Only horizontal layout handles Left/Right; vertical scrubbers get no arrow-key
             // stepping from this override.
-            if (Orientation == Orientation.Horizontal)
+            if (Orientation == Orientation.Horizontal && DoubleTrack != null)
             {
                 switch (e.Key)
                 {
                     case Key.Right:
-                        // Assumes a template has been applied; DoubleTrack is null before that, so
-                        // this line throws on key input before OnApplyTemplate.
+                        // Skipped when no track part is available, as before OnApplyTemplate.
                         if(DoubleTrack.StartThumb.IsFocused)
                         {
                             IncreaseStartSmall.Execute(null, this);
+                            e.Handled = true;
                         }
                         else if (DoubleTrack.EndThumb.IsFocused)
                         {
                             IncreaseEndSmall.Execute(null, this);
+                            e.Handled = true;
                         }
                         break;
                     case Key.Left:
                         if (DoubleTrack.StartThumb.IsFocused)
                         {
                             DecreaseStartSmall.Execute(null, this);
+                            e.Handled = true;
                         }
                         else if (DoubleTrack.EndThumb.IsFocused)
                         {
                             DecreaseEndSmall.Execute(null, this);
+                            e.Handled = true;
                         }
                         break;
                 }
