@@ -66,6 +66,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			if (offset == nextDocByte)
 			{
 				this.contiguousSection.Length += bytesToCopy;		//	Just add to current contiguous section if we can
+				this.missingSections.RemoveAll(s => this.contiguousSection.Offset <= s.Offset && this.contiguousSection.Offset + this.contiguousSection.Length >= s.Offset + s.Length);
 			}
 			else
 			{
@@ -110,7 +111,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 					this.missingSections.Add(new TransmissionSection(offset: nextDocByte, length: offset - nextDocByte));
 				}
 
-				this.contiguousSection = new TransmissionSection(offset: offset, length: 0);
+				this.contiguousSection = new TransmissionSection(offset: offset, length: bytesToCopy);
 
 			}
 
