@@ -296,7 +296,8 @@ namespace Obratia.Soa.Application.Pipeline.Model
                 {
                     VideoDocumentModels.Remove(docToRemove);
 
-                    docToRemove.Dispose();
+                    if (!mainModel.Documents.Contains(docToRemove))
+                        docToRemove.Dispose();
                 }
             }
         }
