@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.ComponentModel.Composition;
+using System.Runtime.InteropServices;
 using Obratia.Soa.Application.Pipeline.Contracts;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
@@ -47,12 +48,22 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
 		{
 			get
 			{
-                Bitmap bitmap = Resources.NonePluginIcon;
-                var source = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),
-                                        IntPtr.Zero,
-                                        Int32Rect.Empty,
-                                        BitmapSizeOptions.FromEmptyOptions());
-				return new ImageBrush(source);
+                using (Bitmap bitmap = Resources.NonePluginIcon)
+                {
+                    IntPtr hBitmap = bitmap.GetHbitmap();
+                    try
+                    {
+                        var source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                                                IntPtr.Zero,
+                                                Int32Rect.Empty,
+                                                BitmapSizeOptions.FromEmptyOptions());
+                        return new ImageBrush(source);
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
+                }
 			}
 		}
 
@@ -71,6 +82,10 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
 
 
 		#region Methods
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public void Dispose()
         {
         }
