@@ -201,7 +201,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 
         /// <summary>
         /// The PluginView does not toggle its IsSelected property; this handler
-        /// re-applies the selection when the already selected plugin is clicked.
+        /// shows the settings dialog again when the already selected plugin is clicked.
         /// </summary>
         private void OnPluginViewClicked(object sender, RoutedEventArgs args)
         {            
@@ -211,7 +211,14 @@ namespace Obratia.Soa.Application.Pipeline.View
             // dereference throws.
             if (this.Plugins.SelectedItem == view.DataContext)
             {
-                this.Plugins.SelectedItem = view.DataContext;
+                // Reselecting the same item raises no change, so the selected plug-in's settings
+                // dialog is asked for directly ("None" has none).
+                ConfigurationBannerViewModel viewModel = this.DataContext as ConfigurationBannerViewModel;
+                OptionViewModel<IPipelineControlPlugin> option = view.DataContext as OptionViewModel<IPipelineControlPlugin>;
+                if (viewModel != null && option != null && option == viewModel.SelectedPlugin && option.Value.ID != Guid.Empty)
+                {
+                    viewModel.FireDisplayDialog(option.Value);
+                }
             }
         }
 
