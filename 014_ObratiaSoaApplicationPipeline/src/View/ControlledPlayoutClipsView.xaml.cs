@@ -120,10 +120,19 @@ namespace Obratia.Soa.Application.Pipeline.View
         {
             base.OnPropertyChanged(e);
 
-            // Gestures are appended on every change to a matching view model and never removed, so
-            // each assignment adds that model's gestures again.
+            // Gestures of the previous view model are removed before those of the new one are
+            // appended, so only the current model's gestures stay bound.
             if (e.Property.Name == DataContextProperty.Name)
             {
+                ControlledPlayoutClipsViewModel oldViewModel = e.OldValue as ControlledPlayoutClipsViewModel;
+                if (oldViewModel != null)
+                {
+                    foreach (System.Windows.Input.InputBinding binding in oldViewModel.InputGestures)
+                    {
+                        InputBindings.Remove(binding);
+                    }
+                }
+
                 ControlledPlayoutClipsViewModel viewModel = DataContext as ControlledPlayoutClipsViewModel;
                 if (viewModel != null)
                 {
