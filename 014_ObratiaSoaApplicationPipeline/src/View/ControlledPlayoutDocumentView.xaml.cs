@@ -274,6 +274,14 @@ namespace Obratia.Soa.Application.Pipeline.View
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            this.Unloaded -= OnUnloaded;
+            this.Unloaded += OnUnloaded;
+
+            this.JogWheel.Rotated -= new RotatedRoutedEventHandler(this.OnJogWheelRotated);
+            this.JogWheel.Rotated += new RotatedRoutedEventHandler(this.OnJogWheelRotated);
+            this.JogWheel.ShuttleEnded -= new RoutedEventHandler(this.OnJogWheelShuttleEnded);
+            this.JogWheel.ShuttleEnded += new RoutedEventHandler(this.OnJogWheelShuttleEnded);
+
             var viewModel = (this.DataContext as ControlledPlayoutDocumentViewModel);
             // Subscribes on load and unsubscribes on unload so that the view model does not keep
             // the view alive.
@@ -292,7 +300,7 @@ namespace Obratia.Soa.Application.Pipeline.View
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            // The view unsubscribes from its own Unloaded event, so this cleanup runs only once.
+            // The view unsubscribes from its own Unloaded event; OnLoaded subscribes it again on the next load.
             this.Unloaded -= OnUnloaded;
 
             this.JogWheel.Rotated -= new RotatedRoutedEventHandler(this.OnJogWheelRotated);
