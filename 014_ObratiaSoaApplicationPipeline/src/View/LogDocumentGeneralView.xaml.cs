@@ -62,9 +62,8 @@ namespace Obratia.Soa.Application.Pipeline.View
 		}
 
 		/// <summary>
-		/// The time codes are refreshed on every new view model, but the subscription is made only
-		/// when none is held; moving from one view model straight to another keeps listening to the
-		/// first.
+		/// The time codes are refreshed on every new view model, and the subscription moves to it
+		/// from any view model held before.
 		/// </summary>
 		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
 		{
@@ -83,8 +82,12 @@ namespace Obratia.Soa.Application.Pipeline.View
 				{
 					// Runs before subscribing so the entries show the new values at once.
 					UpdateTimeCodeControlsFromViewModel();
-					if (logDocumentViewModel == null)
+					if (logDocumentViewModel != viewModel)
 					{
+						if (logDocumentViewModel != null)
+						{
+							logDocumentViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+						}
 						viewModel.PropertyChanged += OnViewModelPropertyChanged;
 						logDocumentViewModel = viewModel;
 					}
