@@ -55,9 +55,9 @@ namespace Obratia.Soa.Application.Pipeline.View
                         case TypeCode.UInt32:
                         case TypeCode.Int64:
                         case TypeCode.UInt64:
-                        // Double uses the numeric text box, but Decimal has no case here, so it
-                        // falls through and gets no template.
+                        // Double and Decimal use the numeric text box.
                         case TypeCode.Double:
+                        case TypeCode.Decimal:
                             return BaseView.GetDataTemplate(typeof(MetadataIntParameterView), typeof(Parameter));
 
                         // SByte and Byte have their own view and never reach the numeric text box.
