@@ -92,15 +92,12 @@ namespace Obratia.Soa.Application.Pipeline.View
         }
 
         /// <summary>
-        /// Every handler attached in the loaded and constructor paths is removed here, and the
-        /// model reference is dropped. Because the loaded and unloaded handlers are also removed, a
-        /// view that is unloaded and then loaded again does not re-subscribe.
+        /// Every handler attached in the loaded path is removed here, and the
+        /// model reference is dropped. The loaded and unloaded handlers stay attached, so a
+        /// view that is unloaded and then loaded again subscribes anew.
         /// </summary>
         private void PrintClipView_Unloaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= new RoutedEventHandler(PrintClipView_Loaded);
-            this.Unloaded -= new RoutedEventHandler(PrintClipView_Unloaded);
-    
             Scrubber.StartValueChanged -= new RoutedEventHandler(OnScrubberStartValueChanged);
             Scrubber.EndValueChanged -= new RoutedEventHandler(OnScrubberEndValueChanged);
             ClipStartTimeCode.ValueChanged -= new EventHandler<Obratia.Soa.Application.Pipeline.ViewModel.TimeCodeChangedArgs>(OnClipStartTimeCodeValueChanged);
@@ -111,9 +108,6 @@ namespace Obratia.Soa.Application.Pipeline.View
                 clipViewModel.DisplayDialog -= OnDisplayDialog;
                 clipViewModel = null;
             }
-
-            // Disconnect the context menu
-            ClipBorder.ContextMenu = null;
         }
 
         /// <summary>
@@ -173,6 +167,8 @@ namespace Obratia.Soa.Application.Pipeline.View
             if (viewModel != null)
             {
                 clipViewModel = viewModel;
+                viewModel.DisplayDialog -= OnDisplayDialog;
+                viewModel.DisplayDialog += OnDisplayDialog;
                 viewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnViewModelPropertyChanged);
     
                 // The model stores the in and out points as fractions of the scrubber's span, and
@@ -387,6 +383,11 @@ namespace Obratia.Soa.Application.Pipeline.View
                 if (vieWModel != null)
                 {
                     vieWModel.DisplayDialog += OnDisplayDialog;
+                }
+                if (this.IsLoaded)
+                {
+                    PrintClipView_Unloaded(this, null);
+                    PrintClipView_Loaded(this, null);
                 }
             }
         }
