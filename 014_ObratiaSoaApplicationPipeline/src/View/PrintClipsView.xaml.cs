@@ -166,6 +166,12 @@ namespace Obratia.Soa.Application.Pipeline.View
             // FirstClipStart only gets its ValueChanged handler here, so until a view model is
             // set, edits to that entry go nowhere. The other three entries attach their handlers
             // in their own Update methods.
+            if (printClipsViewModel != null)
+            {
+                printClipsViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+                printClipsViewModel.RequestRefreshUI -= OnRequestRefreshUI;
+            }
+            InputBindings.Clear();
             UpdateFirstClipStartFromViewModel();
 			printClipsVMNew.PropertyChanged += OnViewModelPropertyChanged;
 			printClipsVMNew.RequestRefreshUI += OnRequestRefreshUI;
@@ -219,13 +225,16 @@ namespace Obratia.Soa.Application.Pipeline.View
         private void UpdateFirstClipStartFromViewModel()
         {
             var viewModel = DataContext as PrintClipsViewModel;
-            if (viewModel != null && viewModel.MarkInTimeCode != FirstClipStart.Value)
+            if (viewModel != null)
             {
                 // The handler is detached while the value is pushed from the view model, so this
                 // update is not sent back as a MarkInCommand and cannot loop between view and view
                 // model.
                 FirstClipStart.ValueChanged -= OnTimeCodeEntryValueChanged;
-                FirstClipStart.Value = viewModel.MarkInTimeCode;
+                if (viewModel.MarkInTimeCode != FirstClipStart.Value)
+                {
+                    FirstClipStart.Value = viewModel.MarkInTimeCode;
+                }
                 FirstClipStart.ValueChanged += OnTimeCodeEntryValueChanged;
             }
         }
