@@ -39,8 +39,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                     MessageBoxResult result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, Properties.Resources.CloseVideoWallWhileDirtyMessage, Properties.Resources.CloseVideoWallWhileDirtyCaption, MessageBoxButton.YesNo, MessageBoxImage.Warning);
                     if (result == MessageBoxResult.No)
                     {
-                        // Cancelling still falls through to Dispose below, so the view model is
-                        // disposed even though the window stays open.
+                        // Cancelling keeps the window open, so the view model is not disposed below.
                         e.Cancel = true;
                     }
                     else
@@ -51,7 +50,10 @@ namespace Obratia.Soa.Application.Pipeline.View
                     }
                 }
 
-                viewModel.Dispose();
+                if (!e.Cancel)
+                {
+                    viewModel.Dispose();
+                }
             }
             base.OnClosing(e);
         }
