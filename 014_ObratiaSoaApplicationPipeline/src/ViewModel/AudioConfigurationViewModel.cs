@@ -281,10 +281,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 this.channels.MoveCurrentToFirst();
             }
-            // Attached after the initial selection, so it does not rebuild the sample rates. That
-            // happens when the channel selection later changes.
+            // Attached after the initial selection, so the sample rates and quality for this
+            // selection are rebuilt explicitly below.
             this.channels.CurrentChanged += new EventHandler(channelsCollectionView_CurrentChanged);
             this.OnPropertyChanged(new PropertyChangedEventArgs("Channels"));
+            this.channelsCollectionView_CurrentChanged(null, null);
         }
 
         private void layout_CurrentChanged(object sender, EventArgs e)
@@ -395,6 +396,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             }
             this.sampleRates.CurrentChanged += new EventHandler(sampleRatesCollectionView_CurrentChanged);
             this.OnPropertyChanged(new PropertyChangedEventArgs("SampleRates"));
+            this.sampleRatesCollectionView_CurrentChanged(null, null);
         }
 
         private void sampleRatesCollectionView_CurrentChanged(object sender, EventArgs e)
@@ -426,6 +428,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             this.qualitySettings.CurrentChanged += new EventHandler(qualitySettingsCollectionView_CurrentChanged);
             this.OnPropertyChanged(new PropertyChangedEventArgs("QualitySettings"));
+            this.qualitySettingsCollectionView_CurrentChanged(null, null);
         }
 
         private void qualitySettingsCollectionView_CurrentChanged(object sender, EventArgs e)
