@@ -130,6 +130,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 // Setting the host rebuilds the whole URI as plain http and raises no change
                 // notification.
                 c.WebServiceUri = "http://" + value + ":" + port.ToString();
+                this.assets = null;
             }
         }
 
@@ -158,6 +159,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 }
 
                 c.WebServiceUri = "http://" + host + ":" + value;
+                this.assets = null;
             }
         }
 
@@ -183,6 +185,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 (this.Container as MxfAvidContainer).Username = value;
+                this.credentials = null;
                 this.OnPropertyChanged("Username");
             }
         }
@@ -196,6 +199,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 (this.Container as MxfAvidContainer).Password = value;
+                this.credentials = null;
                 this.OnPropertyChanged("Password");
             }
         }
@@ -291,8 +295,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             var result = new List<string>();
 
-            // The client and credentials are cached on first use, so later changes to host, port,
-            // username or password do not reach GetChildren.
+            // The client and credentials are cached on first use and rebuilt after the host, port,
+            // username or password is changed through this view model.
             if (this.assets == null)
             {
                 this.assets = new E.AssetsPortTypeClient("AssetsPort", "http://" + this.WebServiceHost + ":" + this.WebServicePort + "/services/Assets");
