@@ -106,6 +106,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             this.cachedTitle = this.ParseTitle();
             this.OnPropertyChanged("Title");
+            this.OnPropertyChanged("InformationVisibility");
+            this.OnPropertyChanged("InformationBorderThickness");
         }
     }
 }
