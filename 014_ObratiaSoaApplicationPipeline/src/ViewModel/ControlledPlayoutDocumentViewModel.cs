@@ -157,10 +157,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             if (service != null)
             {
                 var temp = service.Version.Split('.');
-                // The major and minor version parts are each checked against a bound separately,
-                // so 2.5 and 1.9 are blocked but 3.0 and 2.6 are not. A non-numeric part makes
+                // The major and minor version parts are compared in order, so any version up to
+                // 2.5 (such as 2.5 and 1.9) is blocked but 3.0 and 2.6 are not. A non-numeric part makes
                 // int.Parse throw here, outside the try block.
-                if (temp.Length >= 2 && int.Parse(temp[0]) <= 2 && int.Parse(temp[1]) <= 5)
+                if (temp.Length >= 2 && (int.Parse(temp[0]) < 2 || (int.Parse(temp[0]) == 2 && int.Parse(temp[1]) <= 5)))
                 {
                     FireDisplayDialog(new UpdateFirmwareMessageBoxInfo());
                     return;

@@ -83,10 +83,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
       {
         var versionNumbers = firmware.Version.Split('.');
 
-        // Any major up to 2 combined with a minor up to 5 is treated as outdated, e.g. "2.5" and
-        // "1.3" stop activation but "2.6" and "3.0" do not. A non-numeric part makes int.Parse
+        // Any version up to 2.5 is treated as outdated, e.g. "2.5", "1.3" and "1.9" stop
+        // activation but "2.6" and "3.0" do not. A non-numeric part makes int.Parse
         // throw here, outside the try block.
-        if (versionNumbers.Length >= 2 && int.Parse(versionNumbers[0]) <= 2 && int.Parse(versionNumbers[1]) <= 5)
+        if (versionNumbers.Length >= 2 && (int.Parse(versionNumbers[0]) < 2 || (int.Parse(versionNumbers[0]) == 2 && int.Parse(versionNumbers[1]) <= 5)))
         {
           FireDisplayDialog(new UpdateFirmwareMessageBoxInfo());
           return;
