@@ -365,9 +365,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
     private void OnCountersResponse(IAsyncResult asyncResult)
     {
       HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
+      HttpWebResponse response = null;
       try
       {
-        HttpWebResponse response = request.EndGetResponse(asyncResult) as HttpWebResponse;
+        response = request.EndGetResponse(asyncResult) as HttpWebResponse;
 
         XmlTextReader reader = new XmlTextReader(response.GetResponseStream());
         // With no resolver, the reader does not fetch external DTDs or entities referenced by the
@@ -415,6 +416,11 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
       }
       catch (Exception)
       {
+      }
+      finally
+      {
+        if (response != null)
+          response.Close();
       }
     }
 
