@@ -33,7 +33,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
     {
       // The list is taken once, at construction, and holds only interfaces that are up and have
       // IPv4 properties. Interfaces that appear or come up later are not listed.
-      this.networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up && n.GetIPProperties().GetIPv4Properties() != null).Select(n => new NetworkInterfaceViewModel(n)).ToList();
+      this.networkInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(n => n.OperationalStatus == OperationalStatus.Up && n.Supports(NetworkInterfaceComponent.IPv4) && n.GetIPProperties().GetIPv4Properties() != null).Select(n => new NetworkInterfaceViewModel(n)).ToList();
     }
     #endregion
 
