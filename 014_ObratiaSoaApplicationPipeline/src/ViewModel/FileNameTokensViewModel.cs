@@ -114,7 +114,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           if (doc != null)
           {
             // it was valid xml, so hook it on up.
-            TokensDocument td = Document.Deserialize(typeof (TokensDocument), value) as TokensDocument;
+            TokensDocument td = DocumentFromXmlString(value);
             if (td != null)
             {
               // Only a string that deserializes into a TokensDocument replaces the current
