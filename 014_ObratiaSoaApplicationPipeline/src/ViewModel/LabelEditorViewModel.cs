@@ -291,10 +291,19 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
           // The file is re-read from disk, so the label is renamed as last saved.
           var label = Document.Deserialize(typeof(Label), new FileInfo(oldLabelPath)) as Label;
           label.Name = newName;
-          // The old file is removed before the new one is written; an exception after this point
-          // leaves neither file, and the method returns false.
-          File.Delete(oldLabelPath);
-          label.Serialize(new FileInfo(LabelNameToLabelFilePath(newName)));
+          // The new file is written before the old one is removed; an exception leaves the old file
+          // in place, and the method returns false.
+          string newLabelPath = LabelNameToLabelFilePath(newName);
+          label.Serialize(new FileInfo(newLabelPath));
+          if (!string.Equals(oldLabelPath, newLabelPath, StringComparison.OrdinalIgnoreCase))
+          {
+            File.Delete(oldLabelPath);
+          }
+          else
+          {
+            // A change of case only: the write above went to the same file, so it is renamed.
+            File.Move(oldLabelPath, newLabelPath);
+          }
           result = true;
           OnPropertyChanged("LabelFiles");
           SelectedLabel = label;
@@ -309,7 +318,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
     public void Closed()
     {
-      SaveLabel(SelectedLabel, false);
+      if (SelectedLabel != null && File.Exists(LabelNameToLabelFilePath(SelectedLabel.Name)))
+      {
+        SaveLabel(SelectedLabel, false);
+      }
       mainWindowViewModel.LabelEditorViewModel = null;
     }
 
