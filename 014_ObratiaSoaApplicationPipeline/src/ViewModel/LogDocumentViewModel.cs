@@ -105,7 +105,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 if (editOKCommand == null)
                 {
-                    editOKCommand = new RelayCommand((param) => this.OnEditOK());
+                    editOKCommand = new RelayCommand((param) => this.OnEditOK(), (param) => String.IsNullOrEmpty(ValidateWorkingClipTitle()));
                 }
                 return editOKCommand;
             }
@@ -305,6 +305,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         private void OnEditOK()
         {
+            if (!String.IsNullOrEmpty(ValidateWorkingClipTitle()))
+            {
+                return;
+            }
             var existingClip = this.Model.Document.Clips.Where(c => c.Title == this.workingClip.Title).FirstOrDefault();
             bool hasUniqueTokens = (this.editClip.TokenizedTitle != null) && (this.editClip.TokenizedTitle.HasUniqueTokens);
             // A duplicate title is rejected only when it belongs to a different clip and the
