@@ -44,7 +44,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             {
                 var container = this.Container as MxfAtomContainer;
                 // Setting either style refreshes both radio flags, then the storage model.
-                container.Style = MxfAtomWriter.Open;
+                container.Style = value ? MxfAtomWriter.Open : MxfAtomWriter.Closed;
                 this.OnPropertyChanged("Open");
                 this.OnPropertyChanged("Closed");
                 this.UpdateStorageModel();
@@ -61,7 +61,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 var container = this.Container as MxfAtomContainer;
-                container.Style = MxfAtomWriter.Closed;
+                container.Style = value ? MxfAtomWriter.Closed : MxfAtomWriter.Open;
                 this.OnPropertyChanged("Open");
                 this.OnPropertyChanged("Closed");
                 this.UpdateStorageModel();
