@@ -55,7 +55,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 var container = this.Container as MxfGenericContainer;
-                container.Style = MxfGenericContainerWriter.Open;
+                if (value)
+                {
+                    container.Style = MxfGenericContainerWriter.Open;
+                }
 
                 // Choosing a style refreshes everything, so storage model and buffering follow the
                 // new style.
@@ -73,7 +76,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 var container = this.Container as MxfGenericContainer;
-                container.Style = MxfGenericContainerWriter.Closed;
+                if (value)
+                {
+                    container.Style = MxfGenericContainerWriter.Closed;
+                }
                 
                 this.PropertiesChanged();
             }
