@@ -64,7 +64,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             set
             {
                 var c = Container as MovContainer;
-                c.Style = MovWriter.Open;
+                if (value)
+                {
+                    c.Style = MovWriter.Open;
+                }
                 PropertiesChanged();
             }
         }
@@ -83,7 +86,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                 var c = Container as MovContainer;
                 // Picks the variant that matches the current buffering mode, keeping the style in
                 // line with what UpdateStorageModel would choose.
-                c.Style = FileBuffering ? MovWriter.Segmented : MovWriter.Closed;
+                if (value)
+                {
+                    c.Style = FileBuffering ? MovWriter.Segmented : MovWriter.Closed;
+                }
                 PropertiesChanged();
             }
         }
