@@ -124,13 +124,24 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
             // Copies the GDI bitmap into a WPF image so the System.Drawing bitmap can be disposed
             // right after.
-            Screenshot = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    screenshot.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+            var hBitmap = screenshot.GetHbitmap();
+            try
+            {
+                Screenshot = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap,
+                        IntPtr.Zero,
+                        Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
 
             screenshot.Dispose();
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
     }
 }
