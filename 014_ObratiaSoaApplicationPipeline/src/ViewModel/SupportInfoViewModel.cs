@@ -254,6 +254,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                         {
                             // serialize the document into the stream
                             document.Serialize(writer);
+                            writer.Flush();
                             stream.Position = 0;
 
                             var filePath = documentModel.Path;
