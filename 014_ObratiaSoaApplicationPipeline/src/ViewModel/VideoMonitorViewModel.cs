@@ -1141,6 +1141,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             // Enablement follows the specific command carried in the parameter.
             var args = parameter as PlaybackEngineAndDeckCommandArgs;
+            if (args == null)
+            {
+                return false;
+            }
             var command = args.Command;
             return documentModel.CanSendDeviceCommand(command);
         }
