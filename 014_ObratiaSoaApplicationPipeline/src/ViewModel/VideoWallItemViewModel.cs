@@ -177,7 +177,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             // Only these document properties are forwarded. Any other change leaves the tile's
             // bindings untouched.
-            if (e.PropertyName == "IsRecording")
+            if (e.PropertyName == "IsRecording" || e.PropertyName == "EngineState" || e.PropertyName == "EngineOperation")
             {
                 OnPropertyChanged("StatusText");
                 OnPropertyChanged("StatusColor");
@@ -287,6 +287,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 
         public void Dispose()
         {
+            documentModel.PropertyChanged -= documentModel_PropertyChanged;
             documentModel.ImageSourceChanged -= documentModel_ImageSourceChanged;
             GC.SuppressFinalize(this);
         }
