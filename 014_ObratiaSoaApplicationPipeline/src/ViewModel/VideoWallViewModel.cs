@@ -445,8 +445,13 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                    }
 
                    var videoWallItemViewModels = this.VideoWallItemCollectionView.SourceCollection as ObservableCollection<VideoWallItemViewModel>;
-                   // Old tiles are cleared without being disposed. They are then rebuilt for the
+                   // Old tiles are disposed and cleared. They are then rebuilt for the
                    // new model's documents.
+                   foreach (VideoWallItemViewModel oldViewModel in videoWallItemViewModels.ToList())
+                   {
+                       oldViewModel.Dispose();
+                   }
+
                    videoWallItemViewModels.Clear();
                    this.documentModel = value;
 
@@ -1148,7 +1153,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                    // because activation never asks.
                    if (this.DocumentModel.AutoActivate)
                    {
-                       this.ActivateAll = true;
+                       this.ActivateAllDocuments();
+                       this.OnPropertyChanged("ActivateAll");
                    }
                }
                catch (Exception exception)
