@@ -127,7 +127,10 @@ namespace Obratia.Soa.Calendar
 			// Stopping first ensures only one poll thread runs against the shared WebClient and
 			// state.
 			Stop();
-			Start(CalendarThread, true);
+			// The new thread waits for one that outlived Stop's join; that one leaves its loop
+			// once it is no longer the current thread.
+			Thread previous=thread;
+			Start(() => { if (previous!=null) previous.Join(); CalendarThread(); }, true);
 		}
 
 		private void Start(ThreadStart start, bool reconnect)
@@ -160,7 +163,7 @@ namespace Obratia.Soa.Calendar
 			int currentIteration=0;
 			bool errorOccurred=false;
 			bool priorErrorOccurred=false;
-			while (!terminate)
+			while (!terminate && thread==Thread.CurrentThread)
 			{
 			    bool pollIntervalElapsed = false;
 			    // Post-increment with > means the forced refresh fires on the iteration after
