@@ -21,9 +21,13 @@ namespace Obratia.Soa.Calendar
             get
             {
                 // Without a zone, conversion relies on the DateTime kind; an unspecified kind is
-                // treated as local by ToLocalTime and ToUniversalTime.
+                // treated as local by ToUniversalTime and is kept as local time here.
                 if (timeZone == null)
                 {
+                    if (dateTime.Kind == DateTimeKind.Unspecified)
+                    {
+                        return DateTime.SpecifyKind(dateTime, DateTimeKind.Local);
+                    }
                     return dateTime.ToLocalTime();
                 }
                 return UniversalTime.ToLocalTime();
