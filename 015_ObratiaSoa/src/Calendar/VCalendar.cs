@@ -196,7 +196,7 @@ namespace Obratia.Soa.Calendar
             // neither pattern matches, the result is DateTime.MinValue.
             if (!DateTime.TryParseExact(value, "yyyyMMddTHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out date))
             {
-                DateTime.TryParseExact(value, "yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out date);
+                DateTime.TryParseExact(value, "yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out date);
             }
             return date;
         }
@@ -334,7 +334,7 @@ namespace Obratia.Soa.Calendar
             DateTime dateTime = DateTime.MinValue;
             if (!DateTime.TryParseExact(value, "yyyyMMddTHHmmss", CultureInfo.InvariantCulture, styles, out dateTime))
             {
-                DateTime.TryParseExact(value, "yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out dateTime);
+                DateTime.TryParseExact(value, "yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out dateTime);
             }
             DateTimeWithTimeZone dttz = new DateTimeWithTimeZone(dateTime, timeZone);
             return dttz;
