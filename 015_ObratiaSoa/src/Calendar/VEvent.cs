@@ -315,7 +315,7 @@ namespace Obratia.Soa.Calendar
             VCalendar.WriteLine(stream, parent.DateToString(DTSTAMP, stamp));
             VCalendar.WriteLine(stream, ORGANIZER, organizer);
             VCalendar.WriteLine(stream, parent.DateToString(DTSTART, start));
-            VCalendar.WriteLine(stream, parent.DateToString(DTEND, end));
+            VCalendar.WriteLine(stream, parent.DateToString(DTEND, end == null && duration.HasValue && start != null ? End : end));
 
             VCalendar.WriteLine(stream, SUMMARY, summary);
             VCalendar.WriteLine(stream, DESCRIPTION, description);
@@ -324,6 +324,10 @@ namespace Obratia.Soa.Calendar
             VCalendar.WriteLine(stream, SEQUENCE, sequence.ToString());
             VCalendar.WriteLine(stream, STATUS, status);
             VCalendar.WriteLine(stream, TRANSP, transp);
+            if (attendee != null)
+            {
+                VCalendar.WriteLine(stream, accepted ? ATTENDEE + ";PARTSTAT=ACCEPTED" : ATTENDEE, attendee);
+            }
             
             VCalendar.WriteLine(stream, parent.DateToString(RECURRENCEID, recurrenceId));
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using Obratia.Soa.Calendar;
@@ -23,6 +24,14 @@ namespace PipelineControl.Tests.Soa
             string text = Encoding.UTF8.GetString(stream.ToArray());
             Assert.Contains("DTSTART:20240301T100000Z\r\n", text);
             Assert.Contains("DTEND:20240301T110000Z\r\n", text);
+        }
+
+        [Fact]
+        public void DurationIsKeptByACopy()
+        {
+            VEvent copy = (VEvent)Read("DTSTART:20240301T100000Z\r\nDURATION:PT45M\r\n").FirstEvent.Clone();
+
+            Assert.Equal(TimeSpan.FromMinutes(45), copy.Duration);
         }
     }
 }
