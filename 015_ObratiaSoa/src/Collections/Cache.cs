@@ -40,13 +40,16 @@ namespace Obratia.Soa.Collections
         // Add a new value to the cache.  If it already exists, replace it.
         public void Add(Key k, Value v)
         {
-            // Replaces by removing first, since StoreItem would throw on an existing key.
-            if (ContainsKey(k))
+            lock (this)
             {
-                Remove(k);
-            }
+                // Replaces by removing first, since StoreItem would throw on an existing key.
+                if (ContainsKey(k))
+                {
+                    Remove(k);
+                }
 
-            StoreItem(k, v);
+                StoreItem(k, v);
+            }
         }
         /// <summary>
         /// Removing an absent key does nothing.
@@ -65,13 +68,16 @@ namespace Obratia.Soa.Collections
         // Gets the value at the given key, or null if not in the cache
         public Value GetValue(Key k)
         {
-            if (cacheStore != null && cacheStore.ContainsKey(k))
+            lock (this)
             {
-                return cacheStore[k];
+                if (cacheStore != null && cacheStore.ContainsKey(k))
+                {
+                    return cacheStore[k];
+                }
+                // For value types this is the type's default, e.g. 0 for int. ContainsKey is needed to
+                // tell a stored default from absence.
+                return default(Value); // null
             }
-            // For value types this is the type's default, e.g. 0 for int. ContainsKey is needed to
-            // tell a stored default from absence.
-            return default(Value); // null
         }
 
 
