@@ -48,7 +48,7 @@ namespace Obratia.Soa.IO
 		/// </summary>
 		/// <param name="baseUrl">The base URL.</param>
 		/// <param name="relativeUrl">The relative URL.</param>
-		public Url( Url baseUrl, string relativeUrl ) : base( baseUrl, Url.Encode( relativeUrl ) )
+		public Url( Url baseUrl, string relativeUrl ) : base( baseUrl, Url.Encode( relativeUrl ).Replace( "%2f", Sep ) )
 		{	
 		}
 
@@ -189,7 +189,8 @@ namespace Obratia.Soa.IO
 		public static string Encode( string urlString, UriKind urlKind )
 		{
 			// Absolute URLs are passed through unchanged; only relative strings are encoded.
-			if( urlKind == UriKind.Absolute )
+			Uri absolute;
+			if( urlKind == UriKind.Absolute || ( urlKind == UriKind.RelativeOrAbsolute && Uri.TryCreate( urlString, UriKind.Absolute, out absolute ) ) )
 				return urlString;
 			else
 				return Encode( urlString );
