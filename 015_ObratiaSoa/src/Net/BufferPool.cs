@@ -34,7 +34,8 @@ namespace Obratia.Soa.Net
 
 			// Buffers are handed out round robin, so after size further requests the same slot is
 			// reused; with size 4, requests 0 and 4 share slot 0.
-			int i = index++ % size;
+			int i = index;
+			index = (index + 1) % size;
 			// A slot is reallocated whenever the requested length differs from its current buffer,
 			// so mixed lengths defeat the reuse.
 			if (buffers[i] == null || buffers[i].Length != length)
