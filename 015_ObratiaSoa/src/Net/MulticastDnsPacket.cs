@@ -297,8 +297,8 @@ namespace Obratia.Soa.Net
 
             while (byteCount > 0)
             {
-                // The top two bits set mark a compression pointer; only the second byte is used as
-                // the target, so pointers beyond offset 255 are read from the wrong place.
+                // The top two bits set mark a compression pointer; the low six bits and the second
+                // byte form the 14-bit target offset.
                 if ((byteCount & 0xC0) == 0xC0)
                 {
                     //compressed name, follow the pointer
@@ -306,7 +306,7 @@ namespace Obratia.Soa.Net
                     {
                         return -1;
                     }
-                    GetName(rawPacket[offset + 1], ref name, recursionCount + 1);
+                    GetName(((byteCount & 0x3F) << 8) + rawPacket[offset + 1], ref name, recursionCount + 1);
                     // Together with the final +1 this skips both pointer bytes, because a pointer
                     // always ends a name.
                     offset = offset + 1;

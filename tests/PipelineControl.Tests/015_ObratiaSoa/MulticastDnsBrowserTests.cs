@@ -91,6 +91,39 @@ namespace PipelineControl.Tests.Soa
         }
 
         /// <summary>
+        /// A reply longer than 256 bytes, whose A record names the host by a compression pointer to
+        /// the SRV target past offset 255.
+        /// </summary>
+        [Fact]
+        public void PointerPastOffset255GivesTheHostItsAddress()
+        {
+            const string service = "Pipeline 1._rtsp._tcp.local";
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write(new byte[] { 0, 0, 0x84, 0, 0, 0, 0, 1, 0, 0, 0, 3 });
+            Record(writer, "_rtsp._tcp.local", 12, 4500, NameBytes(service));
+            string text = "v=" + new string('1', 250);
+            List<byte> txt = new List<byte> { (byte)text.Length };
+            txt.AddRange(Encoding.ASCII.GetBytes(text));
+            Record(writer, service, 16, 120, txt.ToArray());
+            List<byte> srv = new List<byte> { 0, 0, 0, 0, 0x02, 0x2A };
+            srv.AddRange(NameBytes("pipeline-1.local"));
+            Record(writer, service, 33, 120, srv.ToArray());
+            int host = (int)stream.Length - NameBytes("pipeline-1.local").Length;
+            writer.Write(new byte[] { (byte)(0xC0 | host >> 8), (byte)host, 0, 1, 0x80, 1, 0, 0, 0, 120, 0, 4 });
+            writer.Write(IPAddress.Loopback.GetAddressBytes());
+
+            Browser browser = new Browser();
+            NetService found = null;
+            browser.ServiceAdded += (s, e) => found = e.Service;
+            browser.Receive(stream.ToArray());
+
+            Assert.Equal("pipeline-1.local", found.Host);
+            Assert.Equal(IPAddress.Loopback, found.IPAddress);
+            browser.Dispose();
+        }
+
+        /// <summary>
         /// The browser, started as the program starts it (port 5353, this machine's IPv4 addresses
         /// without loopback), finds the device stand-in answering on this machine's address: its
         /// name, the address and RTSP port it listens on, and its text record.
