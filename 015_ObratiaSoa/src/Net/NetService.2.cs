@@ -140,13 +140,12 @@ namespace Obratia.Soa.Net
 
         public override int GetHashCode() 
         {
-            return base.GetHashCode();
+            return name == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(name);
         }
 
         /// <summary>
         /// Compares by name, ignoring case under the current culture, against either a string or
-        /// another service. GetHashCode stays reference-based, so equal services can hash
-        /// differently.
+        /// another service. GetHashCode uses the same comparison, so equal services hash alike.
         /// </summary>
         public override bool Equals(object obj) 
         {
