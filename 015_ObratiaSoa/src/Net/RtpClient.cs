@@ -228,6 +228,10 @@ namespace Obratia.Soa.Net
 						while (remaining > 0)
 						{
 							n = socket.Receive(packet.Buffer, offset, remaining, SocketFlags.None);
+							if (n == 0)
+							{
+								return;		// End of stream before the whole packet arrived.
+							}
 							offset += n;
 							remaining -= n;
 						}
@@ -316,6 +320,10 @@ namespace Obratia.Soa.Net
 						while (remaining > 0)
 						{
 							n = socket.Receive(packet.Buffer, offset, remaining, SocketFlags.None);
+							if (n == 0)
+							{
+								return;		// End of stream before the whole packet arrived.
+							}
 							offset += n;
 							remaining -= n;
 						}
