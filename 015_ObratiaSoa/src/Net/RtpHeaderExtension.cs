@@ -74,8 +74,9 @@ namespace Obratia.Soa.Net
             int size = data.Length;
             int number = size % 4;
             size += 3 - number;
-            buffer[length++] = (byte)((identifier << 4) | size - 1);
+            buffer[length++] = (byte)((identifier << 4) | (data.Length - 1));
             Buffer.BlockCopy(data, 0, buffer, length, data.Length);
+            Array.Clear(buffer, length + data.Length, size - data.Length);
             length += size;
         }
 

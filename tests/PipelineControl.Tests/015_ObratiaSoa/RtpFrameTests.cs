@@ -110,7 +110,7 @@ namespace PipelineControl.Tests.Soa
             Assert.Equal(3, sent.Count);
             Assert.True(done);
             Assert.Equal("0123456789abcdefghij", Encoding.ASCII.GetString(received.Buffer, 0, received.Length));
-            Assert.Equal(new byte[] { 9, 0, 0 }, received.HeaderExtension.GetExtension(2));
+            Assert.Equal(new byte[] { 9 }, received.HeaderExtension.GetExtension(2));
         }
     }
 }
