@@ -78,6 +78,11 @@ namespace Obratia.Soa.Net
     		return stream;
 		}
 
+		public override void Close()
+		{
+			client.Close();
+		}
+
 #endregion
 
 		public string Method
