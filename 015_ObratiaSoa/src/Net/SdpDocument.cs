@@ -271,7 +271,11 @@ namespace Obratia.Soa.Net
 			SdpSection section = session;
 		  	for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
 			{
-				if (line[1] != '=')
+				if (line.Length == 0)
+				{
+					continue;
+				}
+				if (line.Length < 2 || line[1] != '=')
 				{
 					throw new FormatException();
 				}

@@ -19,5 +19,14 @@ namespace PipelineControl.Tests.Soa
             Assert.Equal("trackID=2", document.GetMediaSection(SdpMediaType.Audio).GetAttributeValue("control"));
             Assert.Null(document.GetMediaSection(SdpMediaType.Application));
         }
+
+        [Fact]
+        public void TrailingBlankLineIsRead()
+        {
+            SdpDocument document = new SdpDocument();
+            document.Read(Encoding.ASCII.GetBytes("v=0\r\nm=video 0 RTP/AVP 96\r\na=control:video\r\n\r\n"));
+
+            Assert.Equal("video", document.GetMediaSection(SdpMediaType.Video).GetAttributeValue("control"));
+        }
     }
 }
