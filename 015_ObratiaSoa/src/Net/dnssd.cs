@@ -43,6 +43,7 @@ namespace Obratia.Soa.Net
 		private IntPtr instance, socket;
 		private bool active;
 		private Thread thread;
+		private readonly object sync = new object();
 
 		[DllImport("dnssd.dll")]
 		private static extern int DNSServiceRefSockFD(IntPtr instance);
@@ -239,9 +240,12 @@ namespace Obratia.Soa.Net
                 closesocket(this.socket);
             this.socket = IntPtr.Zero;
 
-            if (this.instance != IntPtr.Zero)
-                DNSServiceRefDeallocate(this.instance);
-            this.instance = IntPtr.Zero;
+            lock (this.sync)
+            {
+                if (this.instance != IntPtr.Zero)
+                    DNSServiceRefDeallocate(this.instance);
+                this.instance = IntPtr.Zero;
+            }
 
             if (this.thread != null)
             {
@@ -295,12 +299,15 @@ namespace Obratia.Soa.Net
 						continue;
 					// Dispose may already have released the instance while select was waiting, so
 					// it is checked before any result is processed.
-					if (this.instance == IntPtr.Zero)
-						break;
+					lock (this.sync)
+					{
+						if (this.instance == IntPtr.Zero)
+							break;
                     
-					DnsServiceError error = DNSServiceProcessResult(this.instance);
-					if (error != DnsServiceError.NoError)
-						throw new DnsServiceException(error);
+						DnsServiceError error = DNSServiceProcessResult(this.instance);
+						if (error != DnsServiceError.NoError)
+							throw new DnsServiceException(error);
+					}
 				}
 				catch (Exception e)
 				{
