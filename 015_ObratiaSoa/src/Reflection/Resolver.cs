@@ -217,6 +217,7 @@ namespace Obratia.Soa.Reflection
                                         if (BindableValueCriteria.IsAssignableFrom(theObject.GetType()))
                                         {
                                             // we want to use the itemProp not the actual prop.
+                                            indexArgs[0] = i;
                                             ProcessObject(itemProp, list, theObject, indexArgs, context);
                                             indexArgs[0] = (((int)indexArgs[0]) + 1);
                                         }
