@@ -50,7 +50,7 @@ namespace Obratia.Soa.Reflection
         ///</summary>
         public Version Version 
         {
-            get { return assembly.Version; }
+            get { return assembly == null ? new Version(0, 0, 0, 0) : assembly.Version; }
         }
 
         ///<summary>
@@ -93,7 +93,13 @@ namespace Obratia.Soa.Reflection
         /// <param name="name"></param>
         protected void SetAssemblyQualifiedName(string name)
         {
-            int comma = name.IndexOf(',');
+            int comma = -1, depth = 0;
+            for (int i = 0; i < name.Length && comma < 0; i++)
+            {
+                if (name[i] == '[') depth++;
+                else if (name[i] == ']') depth--;
+                else if (name[i] == ',' && depth == 0) comma = i;
+            }
             if ( comma > 0 )
             {
                 full = name.Substring(0, comma).Trim();
@@ -148,12 +154,13 @@ namespace Obratia.Soa.Reflection
         }
 
         /// <summary>
-        /// Pass through.
+        /// Hash of the assembly qualified name.
         /// </summary>
         /// <returns></returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            string qualified = AssemblyQualifiedName;
+            return qualified == null ? 0 : qualified.GetHashCode();
         }
 
         /// <summary>
