@@ -201,7 +201,7 @@ namespace Obratia.Soa.Vocabulary
 
     public override int GetHashCode()
     {
-      return base.GetHashCode(); ;
+      return identifier.GetHashCode();
     }
 
     public override string ToString()
