@@ -78,6 +78,10 @@ namespace Obratia.Soa.Vocabulary
         {
             Operation op;
             op = GetRelevantOperation();
+            if (op == null)
+            {
+                return string.Empty;
+            }
             return op.LastError;
         }
 	}
