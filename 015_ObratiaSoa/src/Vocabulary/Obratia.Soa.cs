@@ -1403,6 +1403,9 @@ namespace Obratia.Soa.Vocabulary {
         /// value is null.
         /// </summary>
         public int CompareTo(object obj) {
+            if ((obj is Obratia.Soa.Vocabulary.Condition)) {
+                obj = ((Obratia.Soa.Vocabulary.Condition)(obj)).Value;
+            }
             return ((System.IComparable)(this.Value)).CompareTo(obj);
         }
     }
