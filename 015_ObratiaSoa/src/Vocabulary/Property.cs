@@ -238,7 +238,7 @@ namespace Obratia.Soa.Vocabulary
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return identifier.GetHashCode();
         }
 
 
