@@ -182,11 +182,11 @@ namespace Obratia.Soa.Vocabulary
         {
             get
             {
-                // True if any part is present. HasAudio and this check test the collection, not
-                // its contents, so an empty Audio list still counts as present.
+                // True if any part is present. HasAudio and this check test the contents of the
+                // collection, so an empty Audio list does not count as present.
                 bool result = false;
 
-                if (this.audios != null)
+                if (this.audios != null && this.audios.Count > 0)
                     result = true;
 
                 if (this.Meta != null)
@@ -225,7 +225,7 @@ namespace Obratia.Soa.Vocabulary
             {
                 bool result = false;
 
-                if (this.audios != null)
+                if (this.audios != null && this.audios.Count > 0)
                     result = true;
 
                 Field<bool> success = new Field<bool>(result);
