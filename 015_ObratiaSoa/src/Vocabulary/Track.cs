@@ -250,6 +250,7 @@ namespace Obratia.Soa.Vocabulary
             set
             {
                 code = value;
+                type = null;
             }
         }
 
@@ -296,6 +297,17 @@ namespace Obratia.Soa.Vocabulary
         {
             get
             {
+                if (values != null)
+                {
+                    foreach (TrackValue tv in values)
+                    {
+                        if (tv != null && tv.Track == null)
+                        {
+                            tv.Track = this;
+                        }
+                    }
+                }
+
                 return values;
             }
             set
