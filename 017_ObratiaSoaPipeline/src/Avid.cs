@@ -110,7 +110,7 @@ namespace Obratia.Soa.Pipeline
             new Profile(VideoFormat.Avdh, HorizontalResolution.S1920, VerticalResolution.i1080, 1241, 1920, 540, 2, 0, 4), // DNxHD C1920X1080-1
             new Profile(VideoFormat.AVdh, HorizontalResolution.S1920, VerticalResolution.i1080, 1242, 1920, 540, 2, 0, 4), // DNxHD C1920X1080-3
             new Profile(VideoFormat.Dn8h, HorizontalResolution.S1920, VerticalResolution.i1080, 1243, 1920, 540, 2, 0, 4), // DNxHD C1920X1080-4
-            new Profile(VideoFormat.AVdh, HorizontalResolution.A1440, VerticalResolution.i1080, 1244, 1920, 540, 2, 0, 4), // DNxHD A1440X1080-3
+            new Profile(VideoFormat.AVdh, HorizontalResolution.A1440, VerticalResolution.i1080, 1244, 1440, 540, 2, 0, 4), // DNxHD A1440X1080-3
             new Profile(VideoFormat.Avdh, HorizontalResolution.S1280, VerticalResolution.p720, 1250, 1280, 720, 1, 0, 6),  // DNxHD S1280X720-1
             new Profile(VideoFormat.Dn8h, HorizontalResolution.S1280, VerticalResolution.p720, 1251, 1280, 720, 1, 0, 6),  // DNxHD S1280X720-4
             new Profile(VideoFormat.AVdh, HorizontalResolution.S1280, VerticalResolution.p720, 1252, 1280, 720, 1, 0, 6),  // DNxHD S1280X720-3
