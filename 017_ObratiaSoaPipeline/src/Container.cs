@@ -408,7 +408,7 @@ namespace Obratia.Soa.Pipeline
           else if(token is Obratia.Soa.Vocabulary.Tokens.MarkOut)
             formatString += Container.SanitizePartialFilename(clip.End.ToString(formatSpecifierString));
           else if(token is Obratia.Soa.Vocabulary.Tokens.Date)
-            formatString += DateTime.Today.ToString(formatSpecifierString, DateTimeFormatInfo.InvariantInfo);
+            formatString += Container.SanitizePartialFilename(DateTime.Today.ToString(formatSpecifierString, DateTimeFormatInfo.InvariantInfo));
           else if(token is Obratia.Soa.Vocabulary.Tokens.Pipeline)
             formatString += Container.SanitizePartialFilename(clip.Engine.Presentation.Pipeline);
           else if(token is Obratia.Soa.Vocabulary.Tokens.Tape)
@@ -428,7 +428,7 @@ namespace Obratia.Soa.Pipeline
               formatString += Container.SanitizePartialFilename(video.Category.ToString());
           }
           else if(token is Obratia.Soa.Vocabulary.Tokens.Time)
-            formatString += DateTime.Now.ToString(formatSpecifierString, DateTimeFormatInfo.InvariantInfo);
+            formatString += Container.SanitizePartialFilename(DateTime.Now.ToString(formatSpecifierString, DateTimeFormatInfo.InvariantInfo));
         }
 
         // The counter goes up until a name that is not taken is found. Names without a counter are
