@@ -405,6 +405,7 @@ namespace Obratia.Soa.Pipeline
                             Dictionary<Clip, Dictionary<int, RtpFrame>> dictionary = listOfDictionaries[i];
 
                             Dictionary<int, RtpFrame> dcurrentClip;
+                            lock (dictionary)
                             if (dictionary.TryGetValue(this.currentClip, out dcurrentClip))
                             {
                                 int framesFromStart = time.TotalFrames - this.currentClip.Start.TotalFrames;
@@ -459,6 +460,7 @@ namespace Obratia.Soa.Pipeline
                             Dictionary<Clip, Dictionary<int, RtpFrame>> dictionary = listOfDictionaries[i];
 
                             Dictionary<int, RtpFrame> dcurrentClip;
+                            lock (dictionary)
                             if (dictionary.TryGetValue(this.currentClip, out dcurrentClip))
                             {
                                 int framesFromEnd = this.currentClip.End.TotalFrames - time.TotalFrames;
@@ -616,7 +618,7 @@ namespace Obratia.Soa.Pipeline
                 this.audioDictionary.Clear();
             }
 
-            lock (this.application)
+            lock (this.applicationDictionary)
             {
                 this.applicationDictionary.Clear();
             }
