@@ -428,13 +428,13 @@ namespace Obratia.Soa.Pipeline
 
             // Preview only paces the streams and publishes time code, so each frame is handed back
             // right after it is read.
-            video.Release();
-            audio.Release();
-            application.Release();
-
             // The engine time follows the video frame only; audio and application frames are
             // dequeued in step to keep the three queues even.
             Time = video.TimeCode;
+
+            video.Release();
+            audio.Release();
+            application.Release();
           }
 
           // A Stop(false) from StartPreview leaves the loop without a teardown, so the new
@@ -667,7 +667,7 @@ namespace Obratia.Soa.Pipeline
 
       // Only Opened and Opening clips are ended; each also gets the error as a session event.
       if (closeOpenClips)
-        foreach (Clip clip in clips)
+        foreach (Clip clip in ClipsSnapshot)
           if (clip.State == ClipState.Opened || clip.State == ClipState.Opening)
           {
             clip.EndWriting();
