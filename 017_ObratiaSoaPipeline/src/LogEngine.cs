@@ -578,6 +578,8 @@ namespace Obratia.Soa.Pipeline
 					if (eject && !manualControl)
 					{
 						SendDeviceCommand(DeviceCommand.Eject);
+						if (State == ControllerState.Failure)
+							return;
 						State = ControllerState.Eject;
 						// State timeouts allow about five seconds' worth of status updates,
 						// counted as the modulus times five.
@@ -591,6 +593,8 @@ namespace Obratia.Soa.Pipeline
 				// second that is 125 frames before the start.
 				TimeCode cue = segment.Start - preroll * segment.Start.Modulus;
 				SendDeviceCommand(DeviceCommand.CueUpWithData(cue));
+				if (State == ControllerState.Failure)
+					return;
 				State = ControllerState.Cueing;
 				timer = time.Modulus * 5;
 			}
@@ -649,6 +653,8 @@ namespace Obratia.Soa.Pipeline
 				if (status.Cued || manualControl)
 				{
 					SendDeviceCommand(DeviceCommand.Play);
+					if (State == ControllerState.Failure)
+						return;
 					State = ControllerState.Play;
 					timer = time.Modulus * 5;
 					return;
@@ -680,6 +686,8 @@ namespace Obratia.Soa.Pipeline
 				if (!segment.Contains(time, preroll + 1, postroll))
 				{
 					SendDeviceCommand(DeviceCommand.Stop);
+					if (State == ControllerState.Failure)
+						return;
 					State = ControllerState.Stop;
 					timer = time.Modulus * 5;
 					return;
@@ -1112,6 +1120,12 @@ namespace Obratia.Soa.Pipeline
 						// Frames that arrive before the controller has a status carry no tag, and
 						// nothing is written for them.
 						CaptureStatus status = videoFrame.Tag as CaptureStatus;
+						if (status == null || !status.Play)
+						{
+							videoFrame.Release();
+							audioFrame.Release();
+							applicationFrame.Release();
+						}
 						if (status != null)
 						{
 							// Done ends the receive loop, once every tape has been processed.
@@ -1151,8 +1165,8 @@ namespace Obratia.Soa.Pipeline
 										}
 									}
 								}
-								// Frames are released only on the play path here; frames taken in
-								// other states are not released by this loop.
+								// Frames are released here on the play path; frames taken in
+								// other states are released before the status is examined.
 								videoFrame.Release();
 								audioFrame.Release();
 								applicationFrame.Release();
