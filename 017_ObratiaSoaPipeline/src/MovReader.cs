@@ -413,7 +413,7 @@ namespace Obratia.Soa.Pipeline
                     while (nSamples > 0)
                     {
                         nextSample = media.GetNextDiscontiguousSample(init);
-                        count = (int) (nextSample - sample);
+                        count = (int) (nextSample - init);
                         if (count > nSamples) count = nSamples;
                         if (count == 0) break;
 
@@ -1013,7 +1013,7 @@ namespace Obratia.Soa.Pipeline
 					TimeCode end = start + (int)dur;
 
 					if ((start < end) && (time >= start) && (time < end) ||
-						(end < start) && (time >= start) || (time < end))
+						(end < start) && ((time >= start) || (time < end)))
 					{
 						frame = sampleStart + (time - start).TotalFrames; 
 						break;
