@@ -212,6 +212,10 @@ namespace Obratia.Soa.Pipeline
 
         public override void Dispose()
         {
+            foreach (Writer writer in writers)
+            {
+                writer.Dispose();
+            }
         }
 
         protected MultiContainer Container
