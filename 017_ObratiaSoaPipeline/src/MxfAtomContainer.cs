@@ -103,9 +103,8 @@ namespace Obratia.Soa.Pipeline
 
         public override bool SupportsAudioTracks(List<Presentation.AudioTrack> audioTracks)
         {
-            // Only the first track is checked, so a list whose first track is mono passes even if
-            // later tracks carry more channels. An empty list throws rather than returning false.
-            return audioTracks[0].Channels == 1;
+            // Every track must be mono; an empty list is not supported and returns false.
+            return audioTracks.Count > 0 && audioTracks.TrueForAll(t => t.Channels == 1);
         }
 
         public override RtpProfile GetVideoProfile(Presentation presentation)
