@@ -413,6 +413,7 @@ namespace Obratia.Soa.Pipeline
                         if (stream[i] != null)
                         {
                             sound[i].WriteFooterPartition(stream[i]);
+                            stream[i].SetLength(stream[i].Position);
                             sound[i].Duration = duration;
                             sound[i].Alternate.Duration = alternateDuration;
                             stream[i].Seek(0, SeekOrigin.Begin);
