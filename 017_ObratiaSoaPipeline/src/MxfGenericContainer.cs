@@ -84,10 +84,9 @@ namespace Obratia.Soa.Pipeline
 
         public override bool SupportsAudioTracks(List<Presentation.AudioTrack> audioTracks)
         {
-            // Only the first track is inspected, so an empty list throws and later tracks never
-            // affect the result. The container accepts the track layout only when that first track
-            // is mono.
-            return ((audioTracks[0].Channels == 1) ? true : false);
+            // Every track is inspected. The container accepts the track layout only when each
+            // track is mono.
+            return audioTracks.TrueForAll(delegate(Presentation.AudioTrack t) { return t.Channels == 1; });
         }
         
         /// <summary>
@@ -511,20 +510,23 @@ namespace Obratia.Soa.Pipeline
                             switch (presentation.HorizontalResolution)
                             {
                                 case (HorizontalResolution.A1440):
-                                    // Frame rates are compared with exact double equality, so only
-                                    // the stored values 29.97 and 25.0 match. Any other rate
-                                    // leaves Picture.Coding unset instead of returning null, and
-                                    // the writer is still created.
-                                    if (presentation.FrameRate == 29.97) 
+                                    // Frame rates are rounded to two decimals before comparing, so
+                                    // only 29.97 and 25.0 match. Any other rate returns null, and
+                                    // no writer is created.
+                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080I60_PICTURE_CODING;
-                                    if (presentation.FrameRate == 25.0) 
+                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080I50_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 case (HorizontalResolution.S1920):
-                                    if (presentation.FrameRate == 29.97) 
+                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080I60_PICTURE_CODING;
-                                    if (presentation.FrameRate == 25.0) 
+                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080I50_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 default:
                                     return null;
@@ -534,16 +536,20 @@ namespace Obratia.Soa.Pipeline
                             switch (presentation.HorizontalResolution)
                             {
                                 case (HorizontalResolution.A1440):
-                                    if (presentation.FrameRate == 29.97) 
+                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080P30_PICTURE_CODING;
-                                    if (presentation.FrameRate == 25.0) 
+                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080P25_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 case (HorizontalResolution.S1920):
-                                    if (presentation.FrameRate == 29.97) 
+                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080P30_PICTURE_CODING;
-                                    if (presentation.FrameRate == 25.0) 
+                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080P25_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 default:
                                     return null;
@@ -553,19 +559,22 @@ namespace Obratia.Soa.Pipeline
                             switch (presentation.HorizontalResolution)
                             {
                                 case (HorizontalResolution.A960):
-                                    // Same exact comparison as the 1080 cases: only 59.94 and 50.0
-                                    // select a coding here, and other rates fall through with no
-                                    // coding assigned.
-                                    if (presentation.FrameRate == 59.94)
+                                    // Same rounded comparison as the 1080 cases: only 59.94 and 50.0
+                                    // select a coding here, and other rates return null.
+                                    if (Math.Round(presentation.FrameRate, 2) == 59.94)
                                         container.Picture.Coding = UL.AVC_INTRA_50_720P60_PICTURE_CODING;
-                                    if (presentation.FrameRate == 50.0)
+                                    else if (Math.Round(presentation.FrameRate, 2) == 50.0)
                                         container.Picture.Coding = UL.AVC_INTRA_50_720P50_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 case (HorizontalResolution.S1280):
-                                    if (presentation.FrameRate == 59.94) 
+                                    if (Math.Round(presentation.FrameRate, 2) == 59.94) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_720P60_PICTURE_CODING;
-                                    if (presentation.FrameRate == 50.0) 
+                                    else if (Math.Round(presentation.FrameRate, 2) == 50.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_720P50_PICTURE_CODING;
+                                    else
+                                        return null;
                                     break;
                                 default:
                                     return null;
