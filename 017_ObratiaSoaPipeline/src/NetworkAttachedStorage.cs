@@ -65,7 +65,8 @@ namespace Obratia.Soa.Pipeline
             /// <summary>
             /// Close failures are swallowed so the temporary file is still removed and the target
             /// closed. The null checks in RemoveSource and here make a second call return without
-            /// repeating work.
+            /// repeating work. While the transfer thread is running, other callers only close the
+            /// stream and that thread releases the files.
             /// </summary>
             public void Dispose()
             {
@@ -75,6 +76,12 @@ namespace Obratia.Soa.Pipeline
                 }
                 catch (Exception)
                 {
+                }
+
+                Thread transferThread = storage.thread;
+                if (transferThread != null && transferThread.IsAlive && Thread.CurrentThread != transferThread)
+                {
+                    return;
                 }
 
                 RemoveSource();
@@ -517,7 +524,17 @@ namespace Obratia.Soa.Pipeline
             }
 
             // The target file exists before OnWriterOpen is raised.
-            stream.OpenTarget();
+            try
+            {
+                stream.OpenTarget();
+            }
+            catch (Exception ex)
+            {
+                stream.Writer.OnWriterError(ex);
+                stream.Writer.OnWriterClose(stream);
+                stream.RemoveSource();
+                return;
+            }
 
             stream.Writer.OnWriterOpen(stream);
             System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose,

@@ -109,5 +109,33 @@ namespace PipelineControl.Tests.Pipeline
                 Assert.Equal(ClipState.Closed, clip.State);
             }
         }
+
+        // NAS: a clip path in a missing folder fails that copy only; the next stream is copied.
+        [Fact]
+        public void NasStorageCopiesTheNextStreamAfterATargetThatCannotBeCreated()
+        {
+            using (ClipFiles files = Files(StorageModel.NAS))
+            {
+                Clip clip = NewClip(files);
+                Container container = files.Engine.Container;
+                container.TempPath = Path.Combine(files.Directory, "temp");
+                Directory.CreateDirectory(container.TempPath);
+                byte[] data = Pattern(1000);
+
+                container.Storage.Start();
+                foreach (string path in new[] { Path.Combine(files.Directory, "missing", "clip.essence"), clip.Path })
+                {
+                    WriterStream stream = container.Storage.GetWriterStream(container.GetWriter(clip, clip.Start, 1), path, FileOptions.None, StorageModel.EssenceType.All);
+                    stream.Write(data, 0, data.Length);
+                    stream.Commit(stream.Position);
+                    stream.Close();
+                }
+                container.Storage.Stop();
+
+                Assert.True(data.SequenceEqual(File.ReadAllBytes(clip.Path)));
+                Assert.Empty(Directory.GetFiles(container.TempPath));
+                Assert.Single(files.Errors);
+            }
+        }
     }
 }
