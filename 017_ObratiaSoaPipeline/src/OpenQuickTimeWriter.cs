@@ -128,6 +128,10 @@ namespace Obratia.Soa.Pipeline
 
             // Now that we have a new meta-data stream, we need to rewrite it before the data to make sure it boots the movie
             //
+            if (stream == null)
+            {
+                return;
+            }
             index = 0;
             // The ftyp atom is 20 bytes: size, type, major brand, minor version and one compatible
             // brand.
@@ -176,6 +180,7 @@ namespace Obratia.Soa.Pipeline
             index = index + free - 8;
             
             // Write a easity-find marker that we will overwrite later
+            Write (ref index, 8);
             Write (ref index, FourCharacterCode.Parse ("wide").Value);
             stream.Commit (stream.Position);
             // The mdat size is left as zero here.
