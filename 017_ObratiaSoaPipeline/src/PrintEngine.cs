@@ -346,9 +346,10 @@ namespace Obratia.Soa.Pipeline
 			{
 				State = ControllerState.Idle;
 				index = 0;
+				clips.Clear();
 
-				// Clips are appended, not replaced, so calling Start twice without Clear leaves
-				// each clip in the list twice and plays it twice.
+				// Clips are replaced on each start, so calling Start twice without Clear plays
+				// each clip once.
 				if (singleEditClip == null)
 				{
 					// transfer engine clips to device controller.
