@@ -242,6 +242,12 @@ namespace Obratia.Soa.Pipeline
             {
                 open = (bool) p.Value;
             }
+            id = PropertyIdentifierAttribute.FromType(GetType(), "Channels");
+            p = container[id];
+            if (p != null)
+            {
+                channels = (int) p.Value;
+            }
         }
     }
 }
