@@ -781,15 +781,19 @@ namespace Obratia.Soa.Pipeline
 						break;
 					}
 					// Every sound track found is stored in the current slot. A track that does not
-					// match the sample rate and format stays there and is overwritten by the next
-					// one, because index is not advanced. The track at the last slot may therefore
-					// not match.
+					// match the sample rate and format is released and the slot cleared, because
+					// index is not advanced.
 					track[index] = new Track(this, found);
 					if (track[index].TimeScale == presentation.SampleRate &&
 						track[index].Format == presentation.AudioFormat)
 					{
 						channels += track[index].Channels;
 						index++;
+					}
+					else
+					{
+						track[index].Dispose();
+						track[index] = null;
 					}
 					trackIndex++;
 				}
@@ -986,14 +990,13 @@ namespace Obratia.Soa.Pipeline
 						// run has one data layout and one contiguous offset.
 						OSStatus err = Movies.QTSampleTableGetNextAttributeChange(table, sampleStart,
 							QTSampleTableAttribute.Channels, out sampleEnd);
-						// Running out of attribute changes after at least one run has been read
-						// ends the read with what was gathered. Before any data has been read it
-						// is an error.
-						if (err == OSStatus.cmpNoMoreInterfaces && offset > 0)
+						// Running out of attribute changes means the current run lasts until the
+						// last sample of the table.
+						if (err == OSStatus.cmpNoMoreInterfaces)
 						{
-							break;
+							sampleEnd = duration + 1;
 						}
-						if (err != OSStatus.noErr)
+						else if (err != OSStatus.noErr)
 						{
 							throw new QuickTimeException("Error finding next attribute change", err);
 						}
