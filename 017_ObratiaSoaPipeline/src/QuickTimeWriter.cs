@@ -787,11 +787,12 @@ namespace Obratia.Soa.Pipeline
                 {
                     // This is the entry's base offset plus the frame's position within the entry.
                     // For example, with 30 per entry, sample 65 is at entry 2 plus 5 × size.
-                    offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)] + (sample % writer.FramesPerIndexEntry(this)) * size;
+                    offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)];
                     // A zero base means the entry was never indexed, so the frame is skipped
                     // without advancing the count.
                     if (offset == 0)
                         return; // we are skipping/ignoring this frame
+                    offset += (sample % writer.FramesPerIndexEntry(this)) * size;
                 }
                 writer.Write(ref offset, frame.Buffer);
                 sample++;
@@ -810,10 +811,10 @@ namespace Obratia.Soa.Pipeline
                     return Movies.QTSampleTableGetDataOffset(table, sample + 1);
                 }
 
-                long offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)] + (sample % writer.FramesPerIndexEntry(this)) * size;
+                long offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)];
                 if (offset == 0)
                     return long.MaxValue;
-                return offset;
+                return offset + (sample % writer.FramesPerIndexEntry(this)) * size;
             }
         }
 
@@ -1191,9 +1192,10 @@ namespace Obratia.Soa.Pipeline
                         // In index mode, a run ends at the next entry boundary. For example, 1600
                         // per entry at position 100 leaves 1500 samples.
                         end = sample + sampleSize - index2;
-                        jumpOffset = track.IndexOffsets[(sample - 1) / sampleSize] + ((sample - 1) % sampleSize) * size;
+                        jumpOffset = track.IndexOffsets[(sample - 1) / sampleSize];
                         if (jumpOffset == 0)
                             return; // we are skipping/ignoring this frame
+                        jumpOffset += ((sample - 1) % sampleSize) * channels * size;
                     }
 
                     // The piece is capped at whatever remains in the buffer.
@@ -1229,9 +1231,10 @@ namespace Obratia.Soa.Pipeline
 					else
 					{
 						long samples = writer.Clip.Engine.Presentation.FramesToSamples(writer.FramesPerIndexEntry(this));
-						offset = tracks[t].indexOffsets[sample / samples] + (sample % samples) * size;
+						offset = tracks[t].indexOffsets[sample / samples];
 						if (offset == 0)
 							continue;
+						offset += (sample % samples) * channels * size;
 					}
                     if (offset < min)
                         min = offset;
@@ -1410,9 +1413,10 @@ namespace Obratia.Soa.Pipeline
                 }
                 else
                 {
-                    offset = indexOffsets[this.sample / writer.FramesPerIndexEntry(this)] + (this.sample % writer.FramesPerIndexEntry(this)) * 2;
+                    offset = indexOffsets[this.sample / writer.FramesPerIndexEntry(this)];
                     if (offset == 0)
                         return; // we are skipping/ignoring this frame
+                    offset += (this.sample % writer.FramesPerIndexEntry(this)) * 2;
                 }
 
                 byte[] buffer = frame.CaptionData;
@@ -1436,10 +1440,10 @@ namespace Obratia.Soa.Pipeline
                 }
 
                 // Offsets advance two bytes per frame from the base of the entry.
-                long offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)] + (sample % writer.FramesPerIndexEntry(this)) * 2;
+                long offset = indexOffsets[sample / writer.FramesPerIndexEntry(this)];
                 if (offset == 0)
                     return long.MaxValue;
-                return offset;
+                return offset + (sample % writer.FramesPerIndexEntry(this)) * 2;
             }
         }
     }
