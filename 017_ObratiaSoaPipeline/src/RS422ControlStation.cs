@@ -136,8 +136,11 @@ namespace Obratia.Soa.Pipeline
                         break;
 
                     case 0x30: // PRE ROLL 
-                        TimeCode pre = this.inDataPreset - this.preRollTimePreset;
-                        this.Jump(null, pre.ToTimeCodeTime(), true);
+                        if (this.inDataPreset != null && this.preRollTimePreset != null)
+                        {
+                            TimeCode pre = this.inDataPreset - this.preRollTimePreset;
+                            this.Jump(null, pre.ToTimeCodeTime(), true);
+                        }
                         break;
 
                     case 0x31: // SET IN DATA
