@@ -224,6 +224,7 @@ namespace Obratia.Soa.Pipeline
                 this.time = time;
                 frame = GetFrameForTimeCode(this.time);
                 BeginMedia(time);
+                fileStream.Seek((long)frame * Clip.Engine.Presentation.FrameSize, SeekOrigin.Begin);
             }
 
             Presentation presentation = Clip.Engine.Presentation;
