@@ -66,8 +66,8 @@ namespace Obratia.Soa.Pipeline
                 this.video.BeginIndex(this.timecode.TrackIdentifier);
                 this.audio.BeginIndex(this.timecode.TrackIdentifier);
 
-                this.audio.IndexFrames(ref videoOffset, this.duration);
-                this.video.IndexFrames(ref audioOffset, this.duration);
+                this.video.IndexFrames(ref videoOffset, this.duration);
+                this.audio.IndexFrames(ref audioOffset, this.duration);
 
                 this.video.EndIndex(ref videoOffset);
                 this.audio.EndIndex(ref audioOffset);
