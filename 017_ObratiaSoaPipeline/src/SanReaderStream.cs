@@ -70,7 +70,7 @@ namespace Obratia.Soa.Pipeline
         {
             if (stream != null)
             {
-                stream.Close();
+                Close();
             }
             GC.SuppressFinalize(this);
         }
@@ -232,8 +232,14 @@ namespace Obratia.Soa.Pipeline
 
                 // Moves to the start of the bytes to load and reads them into their ring slots.
                 // offset and the file are then put back at the new window end, which is the old
-                // end minus test.
+                // end minus test, or the ring size when the window would start before the file.
                 this.offset -= this.buffer.Length + test;
+
+                if (this.offset < 0)
+                {
+                    test += this.offset;
+                    this.offset = 0;
+                }
 
                 stream.Seek(this.offset, SeekOrigin.Begin);
 
