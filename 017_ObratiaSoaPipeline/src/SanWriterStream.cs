@@ -192,7 +192,7 @@ namespace Obratia.Soa.Pipeline
             // Data must land in the uncommitted window, which runs from offset up to one ring
             // length ahead, exclusive. A write before offset or past the window throws, since it
             // would otherwise land on bytes already on disk or not yet committed.
-            if (position < this.offset || position + count >= this.offset + this.buffer.Buffer.Length)
+            if (position < this.offset || position + count > this.offset + this.buffer.Buffer.Length)
             {
                 throw new ArgumentOutOfRangeException();
             }
