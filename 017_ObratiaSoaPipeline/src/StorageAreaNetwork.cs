@@ -58,7 +58,7 @@ namespace Obratia.Soa.Pipeline
             {
                 if (stream != null)
                 {
-                    stream.Close();
+                    Close();
                 }
                 GC.SuppressFinalize(this);
             }
@@ -115,15 +115,22 @@ namespace Obratia.Soa.Pipeline
                 // MiB, so 1 MiB fills the tail and 0.5 MiB lands at index 0.
                 int j = (int)(offset % buffer.Length);
                 int k = buffer.Length - j;
-                if (length < k)
+                int total = 0;
+                while (total < length)
                 {
-                    stream.Read(buffer.Buffer, j, length);
+                    int n = stream.Read(buffer.Buffer, j, (length - total < k) ? length - total : k);
+                    if (n <= 0)
+                    {
+                        break;
+                    }
+                    total += n;
+                    j = (j + n) % buffer.Length;
+                    k = buffer.Length - j;
                 }
-                else
-                {
-                    stream.Read(buffer.Buffer, j, k);
-                    stream.Read(buffer.Buffer, 0, length - k);
-                }
+
+                // Bytes not yet in the file are not read, so the window end is pulled back by the
+                // shortfall before the caller moves offset forward.
+                offset -= length - total;
 
                 OnReaderProgress(position);
             }
@@ -195,6 +202,12 @@ namespace Obratia.Soa.Pipeline
                     throw new ArgumentOutOfRangeException();
                 }
 
+                // A cached read returns at most one ring's worth of bytes.
+                if (count > this.buffer.Length)
+                {
+                    count = this.buffer.Length;
+                }
+
                 long temp;
                 long length2;
 
@@ -207,6 +220,12 @@ namespace Obratia.Soa.Pipeline
 
                     temp = (temp >> 20) + 1;
                     temp <<= 20;
+
+                    // The new window never starts before the start of the file.
+                    if (temp > this.offset - this.buffer.Length)
+                    {
+                        temp = this.offset - this.buffer.Length;
+                    }
 
                     // Moving offset to the new window's start makes ReadIntoBuffer use matching
                     // ring indices. Only the first temp bytes of the new window are read, because
@@ -227,13 +246,19 @@ namespace Obratia.Soa.Pipeline
                     this.offset += this.buffer.Length;
                     stream.Seek(this.offset, SeekOrigin.Begin);
                 }
-                else if ((position + count) > this.offset)
+                if ((position + count) > this.offset)
                 {
                     // Bytes needed past the window end, rounded up the same way.
                     temp = position + count - this.offset;
 
                     temp = (temp >> 20) + 1;
                     temp <<= 20;
+
+                    // The new window must still start at or before the read position.
+                    if (this.offset + temp - this.buffer.Length > position)
+                    {
+                        temp = position + this.buffer.Length - this.offset;
+                    }
 
                     // For a jump larger than the ring, bytes that would be overwritten anyway are
                     // skipped, and only the last buffer.Length bytes are read. With a 2 MiB ring
@@ -362,7 +387,7 @@ namespace Obratia.Soa.Pipeline
             {
                 if (stream != null)
                 {
-                    stream.Close();
+                    Close();
                     stream = null;
                 }
                 GC.SuppressFinalize(this);

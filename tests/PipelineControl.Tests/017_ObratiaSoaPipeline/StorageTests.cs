@@ -84,6 +84,33 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
 
+        // SAN: after a read past the ring (8 MiB here), a read at the file start moves the window
+        // back to it; a read longer than the ring gives only bytes of the positions asked for.
+        [Fact]
+        public void SanReaderStreamRewindsToTheFileStartAndReadsAtMostItsCache()
+        {
+            using (ClipFiles files = Files(StorageModel.SAN))
+            {
+                Clip clip = NewClip(files);
+                byte[] data = Pattern(12 * MiB);
+                File.WriteAllBytes(clip.Path, data);
+                ReaderStream stream = files.Engine.Container.Storage.GetReaderStream(Reader.CreateReaderFromClip(clip), clip.Path);
+
+                byte[] read = new byte[9 * MiB];
+                stream.Seek(10 * MiB, SeekOrigin.Begin);
+                Assert.Equal(1000, stream.Read(read, 0, 1000));
+                stream.Seek(0, SeekOrigin.Begin);
+                Assert.Equal(1000, stream.Read(read, 0, 1000));
+                Assert.True(data.Take(1000).SequenceEqual(read.Take(1000)));
+
+                stream.Seek(0, SeekOrigin.Begin);
+                int length = stream.Read(read, 0, read.Length);
+                Assert.True(length > 0);
+                Assert.True(data.Take(length).SequenceEqual(read.Take(length)));
+                stream.Close();
+            }
+        }
+
         // NAS: written to a temporary file that the storage's thread copies to the clip path;
         // Stop waits for the copy, and the temporary file is removed.
         [Fact]
