@@ -213,14 +213,14 @@ namespace Obratia.Soa.Pipeline
 					return new ImxVideoProfile(frameSize, presentation.TimeScale, presentation.FrameDuration,
 					                           ImxVideoFrame.Style.Variable);
 				// xd5b and xd5c get a long-GOP profile here, but SupportsVideo does not list them.
+				case VideoFormat.xdvb:
 				case VideoFormat.xd5b:
 				case VideoFormat.xd5c:
 					return new Mpeg2LongGopVideoProfile(frameSize, presentation.TimeScale, presentation.FrameDuration,
 					                           Mpeg2LongGopVideoFrame.Style.Variable);
 			}
 
-			// Formats with no case here, including xdvb, get no profile even though SupportsVideo
-			// accepts xdvb.
+			// Formats with no case here get no profile.
 			return null;
 		}
 
