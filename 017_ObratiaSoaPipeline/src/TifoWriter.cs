@@ -207,8 +207,8 @@ namespace Obratia.Soa.Pipeline
 						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.DvcProPal:
-						// DVCPRO PAL is stored with the DvPal format, unlike the other DV cases.
-						format = Media.VideoFormat.DvPal;
+						// DVCPRO PAL is stored with its own DVCPRO format.
+						format = Media.VideoFormat.DvcProPal;
 						order = Tifo.VideoTrack.FieldOrder.LowerFieldFirst;
 						break;
 					case Media.VideoFormat.Mpeg2:
