@@ -46,7 +46,7 @@ namespace Obratia.Soa.Pipeline
 			writer.Duration	= 0;
 			writer.WriteHeader(stream);
 
-			OnWriterOpen();
+			OnWriterOpen(null);
 		}
 
 		public override void BeginMedia(TimeCode time)
@@ -62,7 +62,7 @@ namespace Obratia.Soa.Pipeline
 
 			writer.WriteContentPackage(stream, video.Buffer, audio.Buffer);
 
-			OnWriterProgress(stream.Position);
+			OnWriterProgress(null, stream.Position);
 
 			// Counts the content packages written, one per frame, for the final header.
 			duration++;
@@ -83,7 +83,7 @@ namespace Obratia.Soa.Pipeline
 			writer.WriteHeader(stream);
 
 			Close();
-			OnWriterClose();
+			OnWriterClose(null);
 		}
     }
 }
