@@ -14,7 +14,7 @@ namespace Obratia.Soa.Media
 		/// wrong byte order yields it, which is how the byte order gets chosen.
 		/// </summary>
 		public const uint Signature  = 0x61746f6d;
-		public const uint erutangiS  = 0x6d6f7461;
+		public const uint ReversedSignature  = 0x6d6f7461;
 		
 		private AtomType type;
 		protected ByteOrder order;
@@ -284,7 +284,7 @@ namespace Obratia.Soa.Media
 			{
 				order = ByteOrder.LittleEndian;
 			}
-			if (signature == Atom.erutangiS)
+			if (signature == Atom.ReversedSignature)
 			{
 				order = ByteOrder.BigEndian;
 			}
@@ -303,7 +303,7 @@ namespace Obratia.Soa.Media
 			using (BinaryWriter writer = new BinaryWriter(stream, order))
 			{
 				writer.Write(Atom.Signature);
-				if (signature != Atom.Signature && signature != Atom.erutangiS)
+				if (signature != Atom.Signature && signature != Atom.ReversedSignature)
 				{
 					throw new ArgumentException();
 				}
@@ -334,7 +334,7 @@ namespace Obratia.Soa.Media
 			{
 				order = ByteOrder.LittleEndian;
 			}
-			if (signature == Atom.erutangiS)
+			if (signature == Atom.ReversedSignature)
 			{
 				order = ByteOrder.BigEndian;
 			}
