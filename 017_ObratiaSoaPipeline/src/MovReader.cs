@@ -812,7 +812,7 @@ namespace Obratia.Soa.Pipeline
 					
 					atom.Sort();
 					parser.Atoms.Add(atom);
-					bytes = parser.Write(0x61746F6D); // 'atom'
+					bytes = parser.Write(Atom.Signature); // 'atom'
 
 					frame.Length = bytes.Length;
 					bytes.CopyTo(frame.Buffer, 0);

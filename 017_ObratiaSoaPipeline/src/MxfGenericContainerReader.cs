@@ -685,7 +685,7 @@ namespace Obratia.Soa.Pipeline
                    parser.Atoms.Add(vanc);
 
                    // 'atom'
-                   byte[] youngBlood2 = parser.Write(0x61746F6Du);
+                   byte[] youngBlood2 = parser.Write(Atom.Signature);
                    if (frame.Buffer == null || youngBlood2.Length > frame.Buffer.Length)
                    {
                        Console.WriteLine("Data sample too large at #" + sample.ToString());
