@@ -662,8 +662,8 @@ namespace Obratia.Soa.Pipeline
                            return;
                        }
 
-                       byte[] youngBlood = br.ReadBytes(packetLength);
-                       if (youngBlood.Length < spaceLength)
+                       byte[] payload = br.ReadBytes(packetLength);
+                       if (payload.Length < spaceLength)
                        {
                            Console.WriteLine("Truncated data packet at #" + sample.ToString());
                            return;
@@ -673,7 +673,7 @@ namespace Obratia.Soa.Pipeline
                        packet[0] = 0;
                        packet[1] = 0xff;
                        packet[2] = 0xff;
-                       Array.Copy(youngBlood, 0, packet, 3, (int)spaceLength);
+                       Array.Copy(payload, 0, packet, 3, (int)spaceLength);
 
                        vanc.Add(packet, type, lineNumber);
                    }
@@ -685,16 +685,16 @@ namespace Obratia.Soa.Pipeline
                    parser.Atoms.Add(vanc);
 
                    // 'atom'
-                   byte[] youngBlood2 = parser.Write(Atom.Signature);
-                   if (frame.Buffer == null || youngBlood2.Length > frame.Buffer.Length)
+                   byte[] atoms = parser.Write(Atom.Signature);
+                   if (frame.Buffer == null || atoms.Length > frame.Buffer.Length)
                    {
                        Console.WriteLine("Data sample too large at #" + sample.ToString());
                        return;
                    }
 
-                   frame.Length = youngBlood2.Length;
+                   frame.Length = atoms.Length;
 
-                   youngBlood2.CopyTo(frame.Buffer, 0);
+                   atoms.CopyTo(frame.Buffer, 0);
                }
            }
 
