@@ -21,7 +21,7 @@ namespace Obratia.Soa.Pipeline
 
     private byte mbz;
     private byte precision;
-    private byte[] quantizatization;
+    private byte[] quantization;
 
     public JpegPayload()
     {
@@ -91,7 +91,7 @@ namespace Obratia.Soa.Pipeline
     {
       get
       {
-        return quantizatization;
+        return quantization;
       }
     }
 
@@ -137,7 +137,7 @@ namespace Obratia.Soa.Pipeline
         precision = reader.ReadByte();
 
         int count = reader.ReadUInt16();
-        quantizatization = reader.ReadBytes(count);
+        quantization = reader.ReadBytes(count);
       }
 
       // Runs last so the base sees the stream positioned after all payload headers.
