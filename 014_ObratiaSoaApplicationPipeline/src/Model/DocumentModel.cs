@@ -185,7 +185,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		/// <summary>
 		/// The default labels are edited in place; the document now differs from its file.
 		/// </summary>
-		public void SaveDefaultMetadatadataLabels()
+		public void SaveDefaultMetadataLabels()
 		{
 			IsDirty = true;
 		}

@@ -39,7 +39,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 
             if (viewModel != null)
             {
-                viewModel.DocumentModel.SaveDefaultMetadatadataLabels();
+                viewModel.DocumentModel.SaveDefaultMetadataLabels();
             }
         }
 
