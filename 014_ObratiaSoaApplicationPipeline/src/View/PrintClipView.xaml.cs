@@ -374,15 +374,15 @@ namespace Obratia.Soa.Application.Pipeline.View
             base.OnPropertyChanged(e);
             if (e.Property.Name == FrameworkElement.DataContextProperty.Name)
             {
-                ClipViewModel vieWModel = e.OldValue as ClipViewModel;
-                if (vieWModel != null)
+                ClipViewModel viewModel = e.OldValue as ClipViewModel;
+                if (viewModel != null)
                 {
-                    vieWModel.DisplayDialog -= OnDisplayDialog;
+                    viewModel.DisplayDialog -= OnDisplayDialog;
                 }
-                vieWModel = e.NewValue as ClipViewModel;
-                if (vieWModel != null)
+                viewModel = e.NewValue as ClipViewModel;
+                if (viewModel != null)
                 {
-                    vieWModel.DisplayDialog += OnDisplayDialog;
+                    viewModel.DisplayDialog += OnDisplayDialog;
                 }
                 if (this.IsLoaded)
                 {
