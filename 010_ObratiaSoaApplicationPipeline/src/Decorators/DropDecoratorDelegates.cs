@@ -9,7 +9,7 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
     /// cast it themselves.
     /// </summary>
     [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1045:DoNotPassTypesByReference", MessageId = "1#", Justification = "Needs to be passed in by reference in order to change it.")]
-    public delegate object ConvertDataObjectaHandler(IDataObject dataToConvert, Type conversionType);
+    public delegate object ConvertDataObjectHandler(IDataObject dataToConvert, Type conversionType);
 
     /// <summary>
     /// a Type Call back for the Check Drop delegate.

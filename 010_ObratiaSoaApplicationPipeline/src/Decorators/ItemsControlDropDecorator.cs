@@ -63,7 +63,7 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 
 		public CanDropDataHandler CanDropDataDelegate { get; set; }
 
-		public ConvertDataObjectaHandler ConvertDataObjectDelegate { get; set; }
+		public ConvertDataObjectHandler ConvertDataObjectDelegate { get; set; }
 
 		public bool AutomaticDropEnabled { get; set; }
 

@@ -72,7 +72,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             // Both delegates ask the current view model; with no view model nothing can be dropped
             // and conversion yields null.
             DropDecorator.CanDropDataDelegate = new CanDropDataHandler(OnCanAcceptDropData);
-            DropDecorator.ConvertDataObjectDelegate = new ConvertDataObjectaHandler(OnConvertDropData);
+            DropDecorator.ConvertDataObjectDelegate = new ConvertDataObjectHandler(OnConvertDropData);
 
             DropDecorator.DropRequested += new DropRequestedEventHandler(OnDropDecoratorDropRequested);
             DropDecorator.DropObjectNotSupported += new RoutedEventHandler(OnDropDecoratorDropObjectNotSupported);
