@@ -48,7 +48,7 @@ namespace Obratia.Soa.Pipeline
         /// <param name="time">The timecode of the item.</param>
 		public override void WriteIndex(TimeCode time)
 		{
-			duration -= (int)(time - start.TotalFrames).TotalFrames;
+			duration -= (time - start.TotalFrames).TotalFrames;
 			start = time;
 
 			estimatedBytesWritten = 0;

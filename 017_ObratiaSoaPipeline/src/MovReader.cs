@@ -1150,7 +1150,7 @@ namespace Obratia.Soa.Pipeline
 				tmp = bytes[1]; bytes[1] = bytes[2]; bytes[2] = tmp;
 			}
 
-			return (int) BitConverter.ToInt32(bytes, 0);
+			return BitConverter.ToInt32(bytes, 0);
 		}
 
 		protected void Read(long offset, byte[] buffer)

@@ -172,7 +172,7 @@ namespace Obratia.Soa.Pipeline
 
             if (reader.Header.FooterPartition != 0)
             {
-                stream.Seek((long)reader.Header.FooterPartition, SeekOrigin.Begin);
+                stream.Seek(reader.Header.FooterPartition, SeekOrigin.Begin);
                 reader.ReadFooterPartition(stream);
             }
 

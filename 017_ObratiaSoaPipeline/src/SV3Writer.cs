@@ -294,7 +294,7 @@ namespace Obratia.Soa.Pipeline
             // Frames between the old start and time are taken off the duration: start 100,
             // duration 500 and time 130 give 470. BeginMedia later resets duration to count
             // written frames.
-            duration -= (int)(time - start.TotalFrames).TotalFrames;
+            duration -= (time - start.TotalFrames).TotalFrames;
             start = time;
 
             video.WriteIndex(time);

@@ -62,7 +62,7 @@ namespace PipelineDevice
         /// <summary>Frames of a wall-clock time of day.</summary>
         public long FromTime(TimeSpan time)
         {
-            return (long)(time.Ticks * Clock / (Duration * TimeSpan.TicksPerSecond));
+            return time.Ticks * Clock / (Duration * TimeSpan.TicksPerSecond);
         }
 
         /// <summary>

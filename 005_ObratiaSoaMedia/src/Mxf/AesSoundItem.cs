@@ -51,7 +51,7 @@ namespace Obratia.Soa.Media.Mxf
 				// Samples per frame at 48 kHz rounded up: at 30000/1001, 48000*1001/30000 gives
 				// 1601 with a remainder, so 1602.
 				long frameSize = EditRate.Denominator * 48000 / EditRate.Numerator;
-				int remainder = (int) (EditRate.Denominator * 48000 % EditRate.Numerator);
+				int remainder = EditRate.Denominator * 48000 % EditRate.Numerator;
 
 				if (remainder > 0)
 				{

@@ -74,7 +74,7 @@ namespace Obratia.Soa.Media.Mxf
                 // evenly: 30000/1001 gives 1601 rem 599, so 1602; 25/1 gives exactly 1920.
                 length = (EditRate.Denominator * 48000) / EditRate.Numerator;
 
-                remainder = (int)((EditRate.Denominator * 48000) % EditRate.Numerator);
+                remainder = (EditRate.Denominator * 48000) % EditRate.Numerator;
                 if (remainder > 0)
                 {
                     length++;

@@ -104,7 +104,7 @@ namespace Obratia.Soa.Media.Mxf
 
                 length = (EditRate.Denominator * 48000) / EditRate.Numerator;
 
-                remainder = (int)((EditRate.Denominator * 48000) % EditRate.Numerator);
+                remainder = (EditRate.Denominator * 48000) % EditRate.Numerator;
                 if (remainder > 0)
                 {
                     length++;

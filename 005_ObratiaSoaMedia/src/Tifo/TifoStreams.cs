@@ -113,7 +113,7 @@ namespace Obratia.Soa.Media.Tifo
             byte[] bytes = Encoding.UTF8.GetBytes(name);
             // The prefix is the UTF-8 byte count, not the character count, so non-ASCII names
             // still read back correctly.
-            writer.Write((int)bytes.Length);            
+            writer.Write(bytes.Length);            
             writer.Write(bytes);
             writer.Write(length);
             writer.Write(buffer, 0, length);
@@ -860,8 +860,8 @@ namespace Obratia.Soa.Media.Tifo
             }
 
             writer.WriteFour(Tifo.Signature);
-            writer.Write((int)nbytes);
-            writer.Write((uint) version);
+            writer.Write(nbytes);
+            writer.Write(version);
             writer.Write((byte) (tracks.Count));
             foreach (Track track in tracks)
             {
@@ -870,7 +870,7 @@ namespace Obratia.Soa.Media.Tifo
 
             if (version >= Tifo.Version3)
             {
-                writer.Write((int)parameters.Count);
+                writer.Write(parameters.Count);
                 foreach (Parameter parameter in parameters)
                 {
                     parameter.Write(writer);

@@ -37,7 +37,7 @@ namespace Obratia.Soa.Application.Controls
         textBox.SetValue(TextBox.AllowDropProperty, true);
         textBox.SetValue(TextBox.MaxLinesProperty, 1);
         // Zero means no length limit for a TextBox.
-        textBox.SetValue(TextBox.MaxLengthProperty, (System.Int32)0);
+        textBox.SetValue(TextBox.MaxLengthProperty, 0);
         textBox.SetValue(TextBox.IsTabStopProperty, false);
         // TokenTextBox's constructor sets AcceptsReturn to false, but this template value takes
         // precedence over that local value.

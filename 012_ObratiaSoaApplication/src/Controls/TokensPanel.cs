@@ -33,7 +33,7 @@ namespace Obratia.Soa.Application.Controls
     }
     public static readonly DependencyProperty BaseLineWidthProperty =
     DependencyProperty.Register("BaseLineWidth", typeof(double), typeof(TokensPanel),
-    new FrameworkPropertyMetadata((double)20.0, FrameworkPropertyMetadataOptions.AffectsArrange));
+    new FrameworkPropertyMetadata(20.0, FrameworkPropertyMetadataOptions.AffectsArrange));
     #endregion
 
     #region Overrides

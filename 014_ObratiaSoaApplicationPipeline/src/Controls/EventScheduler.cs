@@ -1368,7 +1368,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 // nearest multiple of MinDuration. With a 300 s grid and a start at 460 s,
                 // 460+150=610, and 610/300*300 gives 600. A MinDuration under one second gives a
                 // zero divisor and throws.
-                int minStartSeconds = (int)((int)ItemToAdjust.Start.TotalSeconds + (minDurationSeconds >> 1));
+                int minStartSeconds = (int)ItemToAdjust.Start.TotalSeconds + (minDurationSeconds >> 1);
                 int startSeconds = (minStartSeconds / minDurationSeconds) * minDurationSeconds;
                 TimeSpan startTime = new TimeSpan(0, 0, startSeconds);
 
@@ -1461,7 +1461,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             public override void SnapToGrid()
             {
                 int minDurationSeconds = (int)MinDuration.TotalSeconds;
-                int minStartSeconds = (int)((int)ItemToAdjust.Start.TotalSeconds + (minDurationSeconds >> 1));
+                int minStartSeconds = (int)ItemToAdjust.Start.TotalSeconds + (minDurationSeconds >> 1);
                 // Rounds the start to the nearest MinDuration multiple in the same way as the
                 // moving adjuster. The resize then moves the top edge by the difference.
                 int startSeconds = (minStartSeconds / minDurationSeconds) * minDurationSeconds;
@@ -1543,7 +1543,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 // Rounds the end, not the start, to the nearest grid multiple. The difference from
                 // the start is then passed as the new duration, because this adjuster treats its
                 // offset as a duration.
-                int minStartSeconds = (int)((int)ItemToAdjust.End.TotalSeconds + (minDurationSeconds >> 1));
+                int minStartSeconds = (int)ItemToAdjust.End.TotalSeconds + (minDurationSeconds >> 1);
                 int startSeconds = (minStartSeconds / minDurationSeconds) * minDurationSeconds;
                 TimeSpan startTime = new TimeSpan(0, 0, startSeconds);
 

@@ -735,8 +735,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 double totalHeight = TotalDecorationHeight;
                 // If TimeRangeStart equals TimeRangeEnd, totalFrames is zero and the percentage
                 // becomes infinite or NaN.
-                int totalFrames = (int)(TimeRangeEnd - TimeRangeStart).TotalFrames;
-                int thisFrames = (int)timeCode.TotalFrames - (int)TimeRangeStart.TotalFrames;
+                int totalFrames = (TimeRangeEnd - TimeRangeStart).TotalFrames;
+                int thisFrames = timeCode.TotalFrames - TimeRangeStart.TotalFrames;
                 double percentage = (double)thisFrames / (double)totalFrames;
                 double y = totalHeight * percentage - Scroller.VerticalOffset;
                 double x = FilmStripWidth - Scroller.HorizontalOffset;
@@ -937,7 +937,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 typeof(double),
                 typeof(MarkInPanel),
                 new FrameworkPropertyMetadata(
-                    (double)400.0,
+                    400.0,
                     FrameworkPropertyMetadataOptions.AffectsMeasure |
                     FrameworkPropertyMetadataOptions.AffectsArrange |
                     FrameworkPropertyMetadataOptions.AffectsRender,

@@ -170,9 +170,9 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                     sizeCoefficient = "GB";
                 }
 
-                if (diskSpaceRequired >= ((long)1099511627776))
+                if (diskSpaceRequired >= 1099511627776)
                 {
-                    displaySize = (double)diskSpaceRequired / ((long)1099511627776);
+                    displaySize = (double)diskSpaceRequired / 1099511627776;
                     sizeCoefficient = "TB";
                 }
 
