@@ -82,8 +82,8 @@ namespace Obratia.Soa.Application.Pipeline.Decorators
 				if (collectionToModify != null)
 				{
 					var generator = itemsControl.ItemContainerGenerator;
-					UIElement uiElementToMove = toMove as UIElement;
-					UIElement uiElementToMoveNextTo = nextTo as UIElement;
+					UIElement uiElementToMove = toMove;
+					UIElement uiElementToMoveNextTo = nextTo;
 
 					object moveItem = generator.ItemFromContainer(uiElementToMove);
 					object nextTo2 = generator.ItemFromContainer(uiElementToMoveNextTo);

@@ -198,9 +198,9 @@ namespace Obratia.Soa.Application.Pipeline.Model
             };
             // Extensions is added after a dot, so a non-null empty value leaves the path ending in
             // a bare dot.
-            if ((Document as DocumentBase).Container.Extensions != null)
+            if (Document.Container.Extensions != null)
             {
-                clip.Path += "." + (Document as DocumentBase).Container.Extensions;
+                clip.Path += "." + Document.Container.Extensions;
             }
 
             // The engine is cleared first so that each session records exactly one clip.

@@ -140,56 +140,56 @@ namespace Obratia.Soa.Application.Pipeline.View
                         // out-of-range text becomes 0. For example, "70000" with Int16 gives 0.
                         // The current culture is used for parsing.
                         Int16.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.Int32:
                     {
                         Int32 converted = 0;
                         Int32.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.Int64:
                     {
                         long converted = 0;
                         Int64.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt16:
                     {
                         ushort converted = 0;
                         UInt16.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt32:
                     {
                         uint converted = 0;
                         UInt32.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt64:
                     {
                         ulong converted = 0;
                         UInt64.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.Double:
                     {
                         double converted = 0;
                         double.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
                 case TypeCode.Decimal:
                     {
                         decimal converted = 0;
                         decimal.TryParse(numberAsString, out converted);
-                        returnValue = converted as Object;
+                        returnValue = converted;
                     }
                     break;
             }

@@ -33,7 +33,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                 if (parameter != null)
                 {
                     //select template based on type code
-                    switch ((TypeCode) parameter.TypeCode)
+                    switch (parameter.TypeCode)
                     {
                         case TypeCode.String:
                             // A String with a non-null Options list uses the options editor, even

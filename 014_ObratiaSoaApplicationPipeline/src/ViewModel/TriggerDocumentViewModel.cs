@@ -747,7 +747,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                                !(this.Model.EngineState == EngineState.Idle));
 
             TriggerEngine captureEngine = this.Model.CaptureEngine as TriggerEngine;
-            TriggerDocument triggerDocument = this.Model.Document as TriggerDocument;
+            TriggerDocument triggerDocument = this.Model.Document;
 
             captureEngine.Triggers.Clear();
 
@@ -826,7 +826,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             get
             {
-                TriggerDocument triggerDocument = this.Model.Document as TriggerDocument;
+                TriggerDocument triggerDocument = this.Model.Document;
                 TimeCode manSegDurationTimeCode = new TimeCode(this.Model.Document.Video.FrameRate, this.Model.IsDropFrameSuggested) { TotalFrames = (int)triggerDocument.ManualSegmentDuration };
 
                 return manSegDurationTimeCode;
@@ -865,12 +865,12 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             get
             {
-                var document = this.Model.Document.TriggerPrivate as TriggerDocumentPrivate;                
+                var document = this.Model.Document.TriggerPrivate;                
                 return document.Segments;
             }
             set
             {
-                var document = this.Model.Document.TriggerPrivate as TriggerDocumentPrivate;
+                var document = this.Model.Document.TriggerPrivate;
                 if (document.Segments != value)
                 {
                     double newVal = value;
@@ -895,7 +895,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             get
             {
-                TriggerDocument triggerDocument = this.Model.Document as TriggerDocument;
+                TriggerDocument triggerDocument = this.Model.Document;
                 TimeCode manDurationTimeCode = new TimeCode(this.Model.Document.Video.FrameRate, this.Model.IsDropFrameSuggested) { TotalFrames = (int)triggerDocument.ManualDuration };
 
                 return manDurationTimeCode;
@@ -927,7 +927,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
         {
             get
             {
-                TriggerDocument triggerDocument = this.Model.Document as TriggerDocument;
+                TriggerDocument triggerDocument = this.Model.Document;
                 TimeCode manDurationTimeCode = new TimeCode(this.Model.Document.Video.FrameRate, this.Model.IsDropFrameSuggested) { TotalFrames = (int)triggerDocument.BreakMaxDuration };
 
                 return manDurationTimeCode;
