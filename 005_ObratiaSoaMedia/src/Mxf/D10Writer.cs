@@ -121,17 +121,17 @@ namespace Obratia.Soa.Media.Mxf
                 long val = 0;
 
                 if (pictureCoding == UL.D10_30_525_PICTURE_CODING)
-                    val = 125125;
+                    val = D10_30_525;
                 if (pictureCoding == UL.D10_40_525_PICTURE_CODING)
-                    val = 166833;
+                    val = D10_40_525;
                 if (pictureCoding == UL.D10_50_525_PICTURE_CODING)
-                    val = 208541;
+                    val = D10_50_525;
                 if (pictureCoding == UL.D10_30_625_PICTURE_CODING)
-                    val = 150000;
+                    val = D10_30_625;
                 if (pictureCoding == UL.D10_40_625_PICTURE_CODING)
-                    val = 200000;
+                    val = D10_40_625;
                 if (pictureCoding == UL.D10_50_625_PICTURE_CODING)
-                    val = 250000;
+                    val = D10_50_625;
 
                 val = 20 + val; 
 
