@@ -285,7 +285,7 @@ namespace Obratia.Soa.Pipeline
             GenericContainerWriter container = new GenericContainerWriter();
             // This 512-byte grid is the default for every SDTI-based layout below. Only branches
             // that reset it to zero opt out.
-            container.KeyAlignmentGrid = 512;
+            container.KeyAlignmentGrid = KLV.KAG;
             Presentation presentation = clip.Engine.Presentation;
 
             switch (presentation.VideoFormat)

@@ -32,7 +32,7 @@ namespace Obratia.Soa.Media.Mxf
         {
             majorVersion = 1;
             minorVersion = 2;
-            alignmentGrid = 512;
+            alignmentGrid = KAG;
             thisPartition = 0;
             previousPartition = 0;
             footerPartition = 0;
