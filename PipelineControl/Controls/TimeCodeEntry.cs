@@ -6,7 +6,7 @@ using Obratia.Soa.Media;
 namespace Obratia.Soa.Application.Pipeline.Controls
 {
     /// <summary>
-    /// The views' timecode field: 012's TimeEntryControl showing hours, minutes, seconds and
+    /// The views' timecode field: the controls library's TimeEntryControl showing hours, minutes, seconds and
     /// frames, read and written as Value and reported through ValueChanged.
     /// </summary>
     public class TimeCodeEntry : TimeEntryControl

@@ -745,7 +745,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 		}
 
 		/// <summary>
-		/// Frames waiting to be delivered to the Pipeline (017's engines give none yet: 0).
+		/// Frames waiting to be delivered to the Pipeline (the pipeline's engines give none yet: 0).
 		/// </summary>
 		public long PipelineFrameQueue
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Pipeline capture/playout device, written from the client code (017 DeviceCommand,
+// Stand-in for the Pipeline capture/playout device, written from the client code (Obratia.Soa.Pipeline DeviceCommand,
 // DeviceMessage, DeviceStatus, LogEngine/PrintEngine controllers): not a rebuilt device. This file is
 // the VTR on the device's RS-422 port: a tape whose time code moves as the deck plays, cues, stops and
 // ejects, driven by Sony 9-pin commands and reported as a 9-pin status message; an auto edit (or

@@ -1,6 +1,6 @@
-// Stand-in for the Pipeline capture/playout device, written from the client code (017 Client, Engine,
-// PlayoutEngine; 015 RtspWebRequest/Response, SdpDocument, RtpClient, RtpFrame, NetService; 014's
-// command.cgi callers; 015 MulticastDnsNetServiceBrowser, MulticastDNSPacket): not a rebuilt device. This
+// Stand-in for the Pipeline capture/playout device, written from the client code (Obratia.Soa.Pipeline Client, Engine,
+// PlayoutEngine; Obratia.Soa RtspWebRequest/Response, SdpDocument, RtpClient, RtpFrame, NetService; the program's
+// command.cgi callers; Obratia.Soa MulticastDnsNetServiceBrowser, MulticastDNSPacket): not a rebuilt device. This
 // file is the device's servers: RTSP on TCP (DESCRIBE, SETUP, PLAY, RECORD, GET_PARAMETER, TEARDOWN) and
 // HTTP command.cgi, on the same handler, and its multicast DNS answers.
 using System;
@@ -122,7 +122,7 @@ namespace PipelineDevice
         }
 
         /// <summary>
-        /// The TXT record that the static-list discovery reads (keys 014's PipelineService reads: f
+        /// The TXT record that the static-list discovery reads (keys the program's PipelineService reads: f
         /// format, r rate, s state, v version, u uptime last).
         /// </summary>
         private string TextRecord()

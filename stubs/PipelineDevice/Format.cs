@@ -1,5 +1,5 @@
-// Stand-in for the Pipeline capture/playout device, written from the client code (017 Client, Engine,
-// PlayoutEngine, profiles; 015 RtpClient, RtpFrame, SdpDocument): not a rebuilt device. This file holds
+// Stand-in for the Pipeline capture/playout device, written from the client code (Obratia.Soa.Pipeline Client, Engine,
+// PlayoutEngine, profiles; Obratia.Soa RtpClient, RtpFrame, SdpDocument): not a rebuilt device. This file holds
 // the format the stand-in streams and its time code arithmetic.
 using System;
 

@@ -1,5 +1,5 @@
-// Stand-in for the Pipeline capture/playout device, written from the client code (015 RtpClient,
-// RtpFrame, RtpPacket, RtpHeaderExtension; 017 profiles, JpegVideoFrame, PlayoutEngine): not a rebuilt
+// Stand-in for the Pipeline capture/playout device, written from the client code (Obratia.Soa RtpClient,
+// RtpFrame, RtpPacket, RtpHeaderExtension; Obratia.Soa.Pipeline profiles, JpegVideoFrame, PlayoutEngine): not a rebuilt
 // device. This file is one media stream of a session: RTP over its own TCP connection, each packet after
 // a 2-byte length; frames out for PLAY, control frames out and frames in for RECORD (the pull model).
 using System;

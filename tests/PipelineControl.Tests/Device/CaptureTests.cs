@@ -165,7 +165,7 @@ namespace PipelineControl.Tests.Engines
                     Assert.Equal(UL.MXF_OPERATIONAL_PATTERN_ATOM_MULTIPLE_ESSENCE, reader.Header.OperationalPattern);
                     Assert.Equal(144000u, reader.GetDataLength());
                     Assert.Equal(25.0, reader.GetFrameRate());
-                    // The start is kept only as the file package clip's start position, which 005's
+                    // The start is kept only as the file package clip's start position, which Obratia.Soa.Media's
                     // reader does not give back.
                     Assert.InRange(reader.GetTrackSequence(reader.GetMaterialPackageTrack()).GetDuration(), Frames - 5, Frames);
                 }
