@@ -26,14 +26,8 @@ namespace Obratia.Soa.Media.Mxf
             if (value < 0 || (stream.CanSeek && value > stream.Length - stream.Position))
                 throw new InvalidDataException();
             this.value = new byte[value];
-            int offset = 0;
-            while (offset < this.value.Length)
-            {
-                int read = stream.Read(this.value, offset, this.value.Length - offset);
-                if (read <= 0)
-                    throw new EndOfStreamException();
-                offset += read;
-            }
+            if (ReadFully(stream, this.value, this.value.Length) < this.value.Length)
+                throw new EndOfStreamException();
         }
 
         public override void Write(Stream stream)

@@ -75,16 +75,6 @@ namespace Obratia.Soa.Media.Mxf
 			return size;
 		}
 
-		private static void ReadFully(Stream stream, byte[] buffer, int size)
-		{
-			int offset = 0;
-			int read;
-			while (offset < size && (read = stream.Read(buffer, offset, size - offset)) > 0)
-			{
-				offset += read;
-			}
-		}
-
 		public override void Write(Stream stream)
 		{
 			Key.Write(stream);

@@ -171,6 +171,20 @@ namespace Obratia.Soa.Media.Mxf
 		}
 
 		/// <summary>
+		/// Reads until size bytes are in the buffer or the stream ends, and returns the count read.
+		/// </summary>
+		internal static int ReadFully(Stream stream, byte[] buffer, int size)
+		{
+			int offset = 0;
+			int read;
+			while (offset < size && (read = stream.Read(buffer, offset, size - offset)) > 0)
+			{
+				offset += read;
+			}
+			return offset;
+		}
+
+		/// <summary>
 		/// Any key not matched below becomes a Dark unit, so unknown units are kept rather than
 		/// rejected. Only the five listed partition keys map to Partition.
 		/// </summary>
@@ -348,15 +362,9 @@ namespace Obratia.Soa.Media.Mxf
 				throw new EndOfStreamException();
 			}
 			byte[] value = new byte[length];
-			int offset = 0;
-			while (offset < value.Length)
+			if (KLV.ReadFully(stream, value, value.Length) < value.Length)
 			{
-				int read = stream.Read(value, offset, value.Length - offset);
-				if (read <= 0)
-				{
-					throw new EndOfStreamException();
-				}
-				offset += read;
+				throw new EndOfStreamException();
 			}
 			// The key has already been consumed by the caller. ReadValue parses big-endian from a
 			// private copy, so it cannot read past this unit's value.

@@ -45,10 +45,7 @@ namespace Obratia.Soa.Media.Mxf
         public void Read(Stream stream)
         {
             byte[] bytes = new byte[16];
-            int offset = 0;
-            int read;
-            while (offset < 16 && (read = stream.Read(bytes, offset, 16 - offset)) > 0)
-                offset += read;
+            KLV.ReadFully(stream, bytes, 16);
             this = new UL(bytes);
         }
 
