@@ -504,6 +504,7 @@ namespace Obratia.Soa.Pipeline
                     container.System = new SystemScheme1Item(container);
                     container.Picture = new AvcPictureItem(container);
                     container.Sound = new BwfSoundItem(container);
+                    double frameRate = Math.Round(presentation.FrameRate, 2);
                     switch (presentation.VerticalResolution)
                     {
                         case (VerticalResolution.i1080):
@@ -513,17 +514,17 @@ namespace Obratia.Soa.Pipeline
                                     // Frame rates are rounded to two decimals before comparing, so
                                     // only 29.97 and 25.0 match. Any other rate returns null, and
                                     // no writer is created.
-                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
+                                    if (frameRate == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080I60_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
+                                    else if (frameRate == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080I50_PICTURE_CODING;
                                     else
                                         return null;
                                     break;
                                 case (HorizontalResolution.S1920):
-                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
+                                    if (frameRate == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080I60_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
+                                    else if (frameRate == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080I50_PICTURE_CODING;
                                     else
                                         return null;
@@ -536,17 +537,17 @@ namespace Obratia.Soa.Pipeline
                             switch (presentation.HorizontalResolution)
                             {
                                 case (HorizontalResolution.A1440):
-                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
+                                    if (frameRate == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080P30_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
+                                    else if (frameRate == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_50_1080P25_PICTURE_CODING;
                                     else
                                         return null;
                                     break;
                                 case (HorizontalResolution.S1920):
-                                    if (Math.Round(presentation.FrameRate, 2) == 29.97) 
+                                    if (frameRate == 29.97) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080P30_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 25.0) 
+                                    else if (frameRate == 25.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_1080P25_PICTURE_CODING;
                                     else
                                         return null;
@@ -561,17 +562,17 @@ namespace Obratia.Soa.Pipeline
                                 case (HorizontalResolution.A960):
                                     // Same rounded comparison as the 1080 cases: only 59.94 and 50.0
                                     // select a coding here, and other rates return null.
-                                    if (Math.Round(presentation.FrameRate, 2) == 59.94)
+                                    if (frameRate == 59.94)
                                         container.Picture.Coding = UL.AVC_INTRA_50_720P60_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 50.0)
+                                    else if (frameRate == 50.0)
                                         container.Picture.Coding = UL.AVC_INTRA_50_720P50_PICTURE_CODING;
                                     else
                                         return null;
                                     break;
                                 case (HorizontalResolution.S1280):
-                                    if (Math.Round(presentation.FrameRate, 2) == 59.94) 
+                                    if (frameRate == 59.94) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_720P60_PICTURE_CODING;
-                                    else if (Math.Round(presentation.FrameRate, 2) == 50.0) 
+                                    else if (frameRate == 50.0) 
                                         container.Picture.Coding = UL.AVC_INTRA_100_720P50_PICTURE_CODING;
                                     else
                                         return null;
