@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.ComponentModel.Composition;
-using System.Runtime.InteropServices;
 using Obratia.Soa.Application.Pipeline.Contracts;
 using Obratia.Soa.Application.Pipeline.Properties;
 using Obratia.Soa.Application.Pipeline.Vocabulary;
@@ -61,7 +60,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                     }
                     finally
                     {
-                        DeleteObject(hBitmap);
+                        Obratia.Soa.Interop.Gdi32.DeleteObject(hBitmap);
                     }
                 }
 			}
@@ -82,10 +81,6 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
 
 
 		#region Methods
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         public void Dispose()
         {
         }

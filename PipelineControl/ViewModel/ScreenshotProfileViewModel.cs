@@ -135,13 +135,10 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             }
             finally
             {
-                DeleteObject(hBitmap);
+                Obratia.Soa.Interop.Gdi32.DeleteObject(hBitmap);
             }
 
             screenshot.Dispose();
         }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
     }
 }
