@@ -540,20 +540,17 @@ namespace Obratia.Soa.Application.Controls
                        // SourceCollection is the bound source or, with no ItemsSource, the
                        // ItemCollection; its Token items are taken either way.
                        IEnumerable<Token> source = Items.SourceCollection.OfType<Token>();
-                       if (source != null)
+                       // The document receives a copy, so serializing does not enumerate the
+                       // live collection.
+                       var tokens = new ObservableCollection<Token>(source);
+                       document.Tokens = tokens;
+                       string tokenString = string.Empty;
+                       try
                        {
-                           // The document receives a copy, so serializing does not enumerate the
-                           // live collection.
-                           var tokens = new ObservableCollection<Token>(source);
-                           document.Tokens = tokens;
-                           string tokenString = string.Empty;
-                           try
-                           {
-                               tokenString = document.Serialize();
-                               TokenString = tokenString;
-                           }
-                           catch (Exception) { }
+                           tokenString = document.Serialize();
+                           TokenString = tokenString;
                        }
+                       catch (Exception) { }
                    })), DispatcherPriority.Background);
         }
 
