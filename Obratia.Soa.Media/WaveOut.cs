@@ -294,13 +294,13 @@ namespace Obratia.Soa.Media {
 			SetVolume(this.device, volume);
 		}
 
-		public ushort GetVolume() {
+		public uint GetVolume() {
 			if(this.device == IntPtr.Zero) {
 				return 0;
 			}
 			uint ret = 0;
 			GetVolume(this.device, out ret);
-			return (ushort)ret;
+			return ret;
       }
 	}
 }
