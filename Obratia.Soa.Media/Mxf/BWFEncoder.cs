@@ -61,8 +61,8 @@ namespace Obratia.Soa.Media.Mxf
 			// not read.
 			int count = reader.Samples / channels;
 			
-			// MXF BWF Frame Wrapping Option only supports Int16 little...
-			AudioWriter writer = AudioWriter.GetWriter(AudioFormat.Int16Little, count);
+			// Little-endian, with the same sample width as the input format.
+			AudioWriter writer = AudioWriter.GetWriter((format == AudioFormat.Int24Little || format == AudioFormat.Int24Big) ? AudioFormat.Int24Little : AudioFormat.Int16Little, count);
 
 			if (writer == null)
 			{
