@@ -122,8 +122,8 @@ namespace Obratia.Soa.Media.QuickTime
 
             // Time code
             int index = 1; //only one
-            // Index 1 selects the first timecode track. If there is none, timecode keeps its
-            // previous value.
+            // Index 1 selects the first timecode track. If there is none, timecode stays zero, as
+            // Close left it.
             IntPtr track = Movies.GetMovieIndTrackType(movie, index, OSType.tmcd, MovieTrackFlags.MediaType);
             if(track == IntPtr.Zero)
             {
