@@ -577,6 +577,7 @@ namespace Obratia.Soa.Pipeline
                     pictureWriter = new AvcPictureAtomWriter(
                         sourcePackageIdentifier, materialPackageIdentifier
                     );
+                    double frameRate = Math.Round(presentation.FrameRate, 2);
 
                     switch (presentation.VerticalResolution)
                     {
@@ -589,17 +590,20 @@ namespace Obratia.Soa.Pipeline
                             switch (horizontal)
                             {
                                 case HorizontalResolution.A1440:
-                                    // Frame rates are compared with exact double equality, so only
-                                    // a rate stored as exactly 29.97 or 25 picks a coding. Any
-                                    // other rate leaves Coding unset without returning null, and
-                                    // the writer is still built.
-                                    if (presentation.FrameRate == 29.97)
+                                    // Frame rates are rounded to two decimals before comparing, so
+                                    // only 29.97 and 25 pick a coding. Any other rate returns null,
+                                    // and no writer is built.
+                                    if (frameRate == 29.97)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_1080I60_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 25)
+                                    else if (frameRate == 25)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_1080I50_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
@@ -607,13 +611,17 @@ namespace Obratia.Soa.Pipeline
                                 // coding and a 1440-wide raster the 50 coding; the width, not the
                                 // format name, decides the class.
                                 case HorizontalResolution.S1920:
-                                    if (presentation.FrameRate == 29.97)
+                                    if (frameRate == 29.97)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_1080I60_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 25)
+                                    else if (frameRate == 25)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_1080I50_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
@@ -632,24 +640,32 @@ namespace Obratia.Soa.Pipeline
                             switch (horizontal)
                             {
                                 case HorizontalResolution.A1440:
-                                    if (presentation.FrameRate == 29.97)
+                                    if (frameRate == 29.97)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_1080P30_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 25)
+                                    else if (frameRate == 25)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_1080P25_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
                                 case HorizontalResolution.S1920:
-                                    if (presentation.FrameRate == 29.97)
+                                    if (frameRate == 29.97)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_1080P30_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 25)
+                                    else if (frameRate == 25)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_1080P25_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
@@ -666,24 +682,32 @@ namespace Obratia.Soa.Pipeline
                                 case HorizontalResolution.A960:
                                     // For 720p the rates tested are 59.94 and 50, not the 29.97
                                     // and 25 used for 1080.
-                                    if (presentation.FrameRate == 59.94)
+                                    if (frameRate == 59.94)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_720P60_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 50)
+                                    else if (frameRate == 50)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_50_720P50_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
                                 case HorizontalResolution.S1280:
-                                    if (presentation.FrameRate == 59.94)
+                                    if (frameRate == 59.94)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_720P60_PICTURE_CODING;
                                     }
-                                    if (presentation.FrameRate == 50)
+                                    else if (frameRate == 50)
                                     {
                                         pictureWriter.Coding = UL.AVC_INTRA_100_720P50_PICTURE_CODING;
+                                    }
+                                    else
+                                    {
+                                        return null;
                                     }
                                     break;
 
