@@ -182,7 +182,7 @@ namespace Obratia.Soa.Pipeline
         /// </summary>
         public override bool SupportsAudioTracks(List<Presentation.AudioTrack> audioTracks)
         {
-            return audioTracks[0].Channels == 1;
+            return audioTracks.Count > 0 && audioTracks.TrueForAll(t => t.Channels == 1);
         }
 
 
