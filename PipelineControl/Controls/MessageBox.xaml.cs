@@ -114,10 +114,10 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             // This hides Window.ShowDialog with new, so a caller holding the box as a Window gets
             // the bool? version instead. If the box closes without a button click, for example
             // with Alt+F4, the result is OK for an OK box, Cancel where a Cancel button is shown,
-            // and None for YesNo.
+            // and No for YesNo.
             this.result = this.button == MessageBoxButton.OK
                 ? MessageBoxResult.OK
-                : (this.button == MessageBoxButton.YesNo ? MessageBoxResult.None : MessageBoxResult.Cancel);
+                : (this.button == MessageBoxButton.YesNo ? MessageBoxResult.No : MessageBoxResult.Cancel);
             base.ShowDialog();
             return this.result;
         }
