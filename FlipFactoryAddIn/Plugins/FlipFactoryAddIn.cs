@@ -173,6 +173,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                 reader.XmlResolver = null;
 
                 XDocument doc = XDocument.Load(reader);
+                response.Close();
                 var xe = doc.Descendants("factory");
                 var selected = from x in xe
                                where x.Attribute("name").Value.ToString() == factoryName
