@@ -731,7 +731,7 @@ namespace Obratia.Soa.Pipeline
 
                         byte cdp_frame_rate_code = 0;
                         int byte_pair_count = 20;
-                        bool higher = (double) stream.reader.Clip.Engine.Presentation.FrameRate < stream.reader.Clip.Engine.Presentation.Modulus;
+                        bool higher = stream.reader.Clip.Engine.Presentation.FrameRate < stream.reader.Clip.Engine.Presentation.Modulus;
 
                         switch (stream.reader.Clip.Engine.Presentation.Modulus)
                         {

@@ -386,7 +386,7 @@ namespace Obratia.Soa.Pipeline
 			{
 				PcmAudioFrame audio = frame as PcmAudioFrame;
 				// The samples of the frame time that follows the last one written.
-				long rate = (long) presentation.FrameDuration * presentation.SampleRate;
+				long rate = presentation.FrameDuration * presentation.SampleRate;
 				long frameIndex = (sample * presentation.TimeScale + rate - 1) / rate;
 				int count = (int) (presentation.FramesToSamples((int) frameIndex + 1) - sample);
 				int frameChannels = audio == null ? 0 : audio.Channels;

@@ -173,7 +173,7 @@ namespace Obratia.Soa.Pipeline
                 this.video.Sample = duration;
                 // Audio samples are computed as frames × sample rate × frame duration / time
                 // scale. For example, 10 frames at 48000 Hz with 1001/30000 gives 16016.
-                this.audio.Sample = (long)duration * this.Clip.Engine.Presentation.SampleRate * time.FrameDuration / (long)time.TimeScale;
+                this.audio.Sample = (long)duration * this.Clip.Engine.Presentation.SampleRate * time.FrameDuration / time.TimeScale;
                 if (this.caption != null)
                 {
                     this.caption.Sample = duration;

@@ -469,11 +469,11 @@ namespace Obratia.Soa.Application.Controls
             {
                 // Shifts the box by half the difference in width. For example, an element 200 wide
                 // and a box 120 wide add 40.
-                location.X += ((double)element.ActualWidth - (double)finalSize.Width) / 2;
+                location.X += (element.ActualWidth - finalSize.Width) / 2;
             }
             if (this.centerVertically)
             {
-                location.Y += ((double)element.ActualHeight - (double)finalSize.Height) / 2;
+                location.Y += (element.ActualHeight - finalSize.Height) / 2;
             }
 
             Rect finalPosition = new Rect(location, finalSize);

@@ -109,7 +109,7 @@ namespace Obratia.Soa.Media.Mxf
 			// rate, truncating. For example, 25 frames at 25/1 with an edit rate of 48000/1 gives
 			// 25*48000*1/(25*1) = 48000.
 			var position = ((((long)StartingTimeCode.TotalFrames * EditRate.Numerator) *
-					Alternate.EditRate.Denominator) / (long)
+					Alternate.EditRate.Denominator) /
 				(Alternate.EditRate.Numerator * (long)EditRate.Denominator));
 
 			var clip = AddSourceClipTrack(header, source, (uint)(tn + channel), t2,

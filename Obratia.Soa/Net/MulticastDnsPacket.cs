@@ -323,9 +323,9 @@ namespace Obratia.Soa.Net
                         return -1;
                     }
 
-                    name += Encoding.ASCII.GetString(rawPacket, (int)(offset + 1), byteCount);
+                    name += Encoding.ASCII.GetString(rawPacket, offset + 1, byteCount);
                     offset = offset + byteCount + 1;
-                    byteCount = (int)rawPacket[(int)offset];
+                    byteCount = (int)rawPacket[offset];
                     if (byteCount > 0)
                     {
                         name += ".";

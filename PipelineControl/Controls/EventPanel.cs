@@ -94,7 +94,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 // A day divided by the interval's value gives the number of gridline slots. This
                 // assumes the enum values are seconds, because TotalTime is in seconds. Example:
                 // 3600 gives 86400 / 3600 = 24 partitions.
-                int numPartitions = (int)((double)TotalTime / (int)result);
+                int numPartitions = (int)(TotalTime / (int)result);
                 // While the extent is still zero before the first measure, the height is 0 and the
                 // desired interval falls through to the search below.
                 double partitionHeight = extent.Height / numPartitions;
@@ -106,7 +106,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 {
                     foreach (TimeInterval interval in Enum.GetValues(typeof(TimeInterval)))
                     {
-                        numPartitions = (int)((double)TotalTime / (int)interval);
+                        numPartitions = (int)(TotalTime / (int)interval);
                         partitionHeight = extent.Height / numPartitions;
 
                         if (partitionHeight > TimeTextHeight)
@@ -674,7 +674,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         /// </summary>
         private void DrawTimeIntervals(DrawingContext dc)
         {
-            int numPartitions = (int)((double)TotalTime / (int)this.ActualTimeInterval);
+            int numPartitions = (int)(TotalTime / (int)this.ActualTimeInterval);
             int firstInterval = 1;
             int lastInterval = numPartitions;
             DetermineVisibleIntervalIndexRange(out firstInterval, out lastInterval);
@@ -710,7 +710,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
         /// </summary>
         private void DetermineVisibleIntervalIndexRange(out int firstInterval, out int lastInterval)
         {
-            int numPartitions = (int)((double)TotalTime / (int)this.ActualTimeInterval);
+            int numPartitions = (int)(TotalTime / (int)this.ActualTimeInterval);
             double partitionHeight = extent.Height / numPartitions;
 
             // The slots are 1-based. The first one is the slot just below the top of the viewport,
@@ -799,7 +799,7 @@ namespace Obratia.Soa.Application.Pipeline.Controls
             private bool IsWithinViewport()
             {
                 bool isWithinViewport = true;
-                int numPartitions = (int)((double)adornedPanel.TotalTime / (int)adornedPanel.ActualTimeInterval);
+                int numPartitions = (int)(adornedPanel.TotalTime / (int)adornedPanel.ActualTimeInterval);
                 double partitionHeight = adornedPanel.extent.Height / numPartitions;
 
                 int firstInterval = (int)Math.Floor(adornedPanel.VerticalOffset / partitionHeight) + 1;
@@ -809,8 +809,8 @@ namespace Obratia.Soa.Application.Pipeline.Controls
                 int currentIndex;
                 int lastWriteIndex;
 
-                currentIndex = (int)((double)adornedPanel.CurrentFrameTime.TotalSeconds / (int)adornedPanel.ActualTimeInterval) + 1;
-                lastWriteIndex = (int)((double)adornedPanel.LastFrameWriteTime.TotalSeconds / (int)adornedPanel.ActualTimeInterval) + 1;
+                currentIndex = (int)(adornedPanel.CurrentFrameTime.TotalSeconds / (int)adornedPanel.ActualTimeInterval) + 1;
+                lastWriteIndex = (int)(adornedPanel.LastFrameWriteTime.TotalSeconds / (int)adornedPanel.ActualTimeInterval) + 1;
 
                 // The adorner is hidden only when the current time and the last write time both
                 // lie above the visible slots or both lie below them. The index arithmetic matches

@@ -167,7 +167,7 @@ namespace Obratia.Soa.Application.Pipeline.View
 
             // Higher slider values give a smaller scale, e.g. value 180 gives 1 and value 0 gives
             // 181.
-            Scheduler.TimeScale = (double)((180.0 - e.NewValue) + 1);
+            Scheduler.TimeScale = (180.0 - e.NewValue) + 1;
             Scheduler.DesiredTimeInterval = interval;
             // Keeps the selected clip visible after the scale changes.
             Scheduler.ScrollIntoView(Scheduler.SelectedItem);

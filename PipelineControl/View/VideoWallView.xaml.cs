@@ -219,7 +219,7 @@ namespace Obratia.Soa.Application.Pipeline.View
         /// <param name="e">event Args</param>
         private void OnRequestDiscardUnsavedChanges(object sender, YesNoArgs e)
         {
-            MessageBoxResult result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, Properties.Resources.DiscardUnsavedVideoWallChangesMessage, Properties.Resources.DiscardUnsavedVideoWallChangesCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
+            MessageBoxResult result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag, Properties.Resources.DiscardUnsavedVideoWallChangesMessage, Properties.Resources.DiscardUnsavedVideoWallChangesCaption, MessageBoxButton.YesNo, MessageBoxImage.Question);
             e.Yes = result == MessageBoxResult.Yes;
         }
 
@@ -274,7 +274,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             message.AppendLine(Properties.Resources.OpenVideoWallFailedBaseMessage);
             message.AppendLine(e.Error.Message);
 
-            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, message.ToString(), Properties.Resources.OpenVideoWallFailedCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag, message.ToString(), Properties.Resources.OpenVideoWallFailedCaption, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace Obratia.Soa.Application.Pipeline.View
         /// <param name="e">event args</param>
         private void OnAddVideoWallItemFailed(object sender, Obratia.Soa.Pipeline.ErrorEventArgs e)
         {
-            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, e.Error.Message, Properties.Resources.AddVideoWallItemFailedCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag, e.Error.Message, Properties.Resources.AddVideoWallItemFailedCaption, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace Obratia.Soa.Application.Pipeline.View
         /// <param name="e">event args</param>
         private void OnDocumentsMustBeSaved(object sender, System.EventArgs e)
         {
-            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, Properties.Resources.VideoWallDocumentsMustBeSavedMessage, Properties.Resources.VideoWallDocumentsMustBeSavedCaption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag, Properties.Resources.VideoWallDocumentsMustBeSavedMessage, Properties.Resources.VideoWallDocumentsMustBeSavedCaption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace Obratia.Soa.Application.Pipeline.View
             var requestInfo = info as RequestDeactivationArg;
             if (requestInfo != null)
             {
-                var result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag as Window, Properties.Resources.ClipCapturingMessage, Properties.Resources.ClipCapturingCaption, MessageBoxButton.YesNo, MessageBoxImage.Error);
+                var result = Obratia.Soa.Application.Pipeline.Controls.MessageBox.Show(Tag, Properties.Resources.ClipCapturingMessage, Properties.Resources.ClipCapturingCaption, MessageBoxButton.YesNo, MessageBoxImage.Error);
                 // The switch is set to its indeterminate state whatever the user answers.
                 AllActivated.IsChecked = null;
                 // Yes forces deactivation even though clips are still capturing.

@@ -2057,7 +2057,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
 										// we add the previous clip that we cached to the array
 										clipsToImport.Add(clip);
 									}
-								    double frameRate = ((Soa.Pipeline.Presentation)CurrentDocumentViewModel.Model.Presentation).FrameRate;
+								    double frameRate = CurrentDocumentViewModel.Model.Presentation.FrameRate;
 
 								    // here we try to figure out the time code format
 								    bool isDropFrame = line.Substring(28, 11).Contains(';');
@@ -3158,7 +3158,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
                     }
 
 
-                    property.Headers.Add("Pipeline", ((Soa.Pipeline.Presentation)document.Model.Presentation).Host);
+                    property.Headers.Add("Pipeline", document.Model.Presentation.Host);
 
                     if (document.ErrorToDisplay != null)
                     {
