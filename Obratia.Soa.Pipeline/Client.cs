@@ -94,7 +94,7 @@ namespace Obratia.Soa.Pipeline
             // Uri.Port is -1 when the URI has no port and its scheme has no known default. The
             // protocol's standard port 554 is used then.
             if (port < 0)
-                port = 554;
+                port = RtspWebRequest.DefaultPort;
 
             client = new TcpClient();
 

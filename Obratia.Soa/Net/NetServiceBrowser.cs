@@ -395,7 +395,7 @@ namespace Obratia.Soa.Net
                             MulticastDnsNetService service = services.Find((NetService s) => s.Name == serviceName) as MulticastDnsNetService;
                             if (service == null)
                             {                                
-                                MulticastDnsNetService newBrowserServiceExists = new MulticastDnsNetService(this, serviceName, this.Type, this.Domain, ipAddress, 554, ipAddress.ToString(), -1);
+                                MulticastDnsNetService newBrowserServiceExists = new MulticastDnsNetService(this, serviceName, this.Type, this.Domain, ipAddress, RtspWebRequest.DefaultPort, ipAddress.ToString(), -1);
                                 newBrowserServiceExists.UpdateTextRecord(this.GetBytesFromTxtRecordString(textRecord));
 
                                 lock (services)

@@ -331,7 +331,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 			Vocabulary.Service service = document.Service;
 			return new Presentation
 			{
-				Host = service == null ? null : (service.Port == 0 || service.Port == 554 ? service.Address : service.Address + ":" + service.Port),
+				Host = service == null ? null : (service.Port == 0 || service.Port == RtspWebRequest.DefaultPort ? service.Address : service.Address + ":" + service.Port),
 				Pipeline = service == null ? null : service.Name,
 				TimeBase = document.TimeBase,
 				VideoFormat = document.Video.Format,
