@@ -58,15 +58,15 @@ namespace Obratia.Soa.Pipeline
                 Advapi32.TokenPriviledges privilege = default(Advapi32.TokenPriviledges);
                 Process process = Process.GetCurrentProcess();
                 IntPtr tokenHandle = IntPtr.Zero;
-                if (!Advapi32.OpenProcessToken(process.Handle, 40, ref tokenHandle))
+                if (!Advapi32.OpenProcessToken(process.Handle, Advapi32.TOKEN_ADJUST_PRIVILEGES | Advapi32.TOKEN_QUERY, ref tokenHandle))
                 {
                     Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
                 }
                 // A single privilege entry; its LUID is filled in by the lookup below.
                 privilege.Count = 1;
                 privilege.Luid = 0;
-                privilege.Attribute = 2;
-                if (!Advapi32.LookupPrivilegeValue(null, "SeManageVolumePrivilege", ref privilege.Luid))
+                privilege.Attribute = Advapi32.SE_PRIVILEGE_ENABLED;
+                if (!Advapi32.LookupPrivilegeValue(null, Advapi32.SE_MANAGE_VOLUME_NAME, ref privilege.Luid))
                 {
                     Marshal.ThrowExceptionForHR(Marshal.GetHRForLastWin32Error());
                 }
