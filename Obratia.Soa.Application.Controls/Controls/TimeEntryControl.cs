@@ -664,7 +664,7 @@ namespace Obratia.Soa.Application.Controls
                 // The items are boxed doubles. This lets the picker's handler cast SelectedItem to
                 // double and lets UpdateTimeFields select an entry by its value.
                 double[] comboFramerateEntries = {1, 3, 5, 10, 15, 20,
-                    23.976, 24, 25, 29.97, Consts.DefaultFrameRate, 50,
+                    23.976, 24, Consts.PalFrameRate, Consts.NTSCFrameRate, Consts.DefaultFrameRate, 50,
                     59.94, 60};
 
                 FrameRateCombobox.ItemsSource = comboFramerateEntries;
