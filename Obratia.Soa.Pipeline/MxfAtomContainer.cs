@@ -357,10 +357,10 @@ namespace Obratia.Soa.Pipeline
                         sourcePackageIdentifier, materialPackageIdentifier
                     );
                     pictureWriter.Coding = UL.D10_30_525_PICTURE_CODING;
-                    // Each IMX variant gets a fixed frame size computed from its own number with
+                    // Each IMX variant gets a fixed frame size computed from its own size with
                     // the aligned style and 4096; the first argument is 0 in every case.
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 125125, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q30i60, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;
@@ -371,7 +371,7 @@ namespace Obratia.Soa.Pipeline
                     );
                     pictureWriter.Coding = UL.D10_30_625_PICTURE_CODING;
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 150000, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q30i50, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;
@@ -382,7 +382,7 @@ namespace Obratia.Soa.Pipeline
                     );
                     pictureWriter.Coding = UL.D10_40_525_PICTURE_CODING;
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 166833, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q40i60, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;
@@ -393,7 +393,7 @@ namespace Obratia.Soa.Pipeline
                     );
                     pictureWriter.Coding = UL.D10_40_625_PICTURE_CODING;
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 200000, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q40i50, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;
@@ -404,7 +404,7 @@ namespace Obratia.Soa.Pipeline
                     );
                     pictureWriter.Coding = UL.D10_50_525_PICTURE_CODING;
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 208541, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q50i60, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;
@@ -415,7 +415,7 @@ namespace Obratia.Soa.Pipeline
                     );
                     pictureWriter.Coding = UL.D10_50_625_PICTURE_CODING;
                     pictureWriter.FrameSize = ImxVideoFrame.GetFrameSize(
-                        0, 250000, ImxVideoFrame.Style.Aligned,
+                        0, ImxVideoFrame.Q50i50, ImxVideoFrame.Style.Aligned,
                         4096
                     );
                     break;

@@ -231,46 +231,46 @@ namespace Obratia.Soa.Pipeline
             return (Width + 47) / 48 * 128 * Height;
           case VideoFormat.DvNtsc:
           case VideoFormat.DvcProNtsc:
-            return 120000;
+            return DvcVideoFrame.Q25i60;
           case VideoFormat.DvPal:
           case VideoFormat.DvcProPal:
-            return 144000;
+            return DvcVideoFrame.Q25i50;
           case VideoFormat.DvcPro50Ntsc:
-            return 240000;
+            return DvcVideoFrame.Q50i60;
           case VideoFormat.DvcPro50Pal:
-            return 288000;
+            return DvcVideoFrame.Q50i50;
           case VideoFormat.DvcProHd1080i60:
           case VideoFormat.DvcProHd1080p30:
-            return 480000;
+            return DvcVideoFrame.Q100i60;
           case VideoFormat.DvcProHd1080i50:
           case VideoFormat.DvcProHd1080p25:
-            return 576000;
+            return DvcVideoFrame.Q100i50;
           case VideoFormat.DvcProHd720p60:
-            return 240000;
+            return DvcVideoFrame.Q100p60;
           case VideoFormat.DvcProHd720p50:
-            return 288000;
+            return DvcVideoFrame.Q100p50;
           case VideoFormat.Imx30Ntsc:
-            return 125125;
+            return ImxVideoFrame.Q30i60;
           case VideoFormat.Imx30Pal:
-            return 150000;
+            return ImxVideoFrame.Q30i50;
           case VideoFormat.Imx40Ntsc:
-            return 166833;
+            return ImxVideoFrame.Q40i60;
           case VideoFormat.Imx40Pal:
-            return 200000;
+            return ImxVideoFrame.Q40i50;
           case VideoFormat.Imx50Ntsc:
-            return 208541;
+            return ImxVideoFrame.Q50i60;
           case VideoFormat.Imx50Pal:
-            return 250000;
+            return ImxVideoFrame.Q50i50;
           case VideoFormat.ImxD10_50_Aligned:
           case VideoFormat.ImxD10_50_Fixed:
-            return ntsc ? 208541 : 250000;
+            return ntsc ? ImxVideoFrame.Q50i60 : ImxVideoFrame.Q50i50;
           case VideoFormat.Dnx10:
           case VideoFormat.Dnx8H:
-            return Height == 1080 ? 917504 : Height == 720 ? 458752 : 0;
+            return Height == 1080 ? DnxVideoFrame.HQ1080 : Height == 720 ? DnxVideoFrame.HQ720 : 0;
           case VideoFormat.Dnx8S:
-            return Height == 1080 ? 606208 : Height == 720 ? 303104 : 0;
+            return Height == 1080 ? DnxVideoFrame.SQ1080 : Height == 720 ? DnxVideoFrame.SQ720 : 0;
           case VideoFormat.Dnx8L:
-            return Height == 1080 ? 188416 : 0;
+            return Height == 1080 ? DnxVideoFrame.LQ1080 : 0;
           case VideoFormat.AppleProRes422Hq:
             return GetProResFrameSize(ProResVideoFrame.HQ720x486, ProResVideoFrame.HQ720x576, ProResVideoFrame.HQ960x720, ProResVideoFrame.HQ1280x720, ProResVideoFrame.HQ1440x1080, ProResVideoFrame.HQ1920x1080);
           case VideoFormat.AppleProRes422:
