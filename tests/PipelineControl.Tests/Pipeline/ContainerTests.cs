@@ -122,6 +122,20 @@ namespace PipelineControl.Tests.Pipeline
                 }
             }
         }
+
+        // The MXF containers take only mono tracks, whichever track is not; the one-file-per-
+        // essence containers answer an empty track list (the audio panel's two-per-track layout
+        // of one channel) with no instead of throwing.
+        [Fact]
+        public void MxfContainersTakeOnlyMonoTracks()
+        {
+            var monoThenStereo = new List<Presentation.AudioTrack> { new Presentation.AudioTrack(AudioFormat.Int16Little, 1), new Presentation.AudioTrack(AudioFormat.Int16Little, 2) };
+            Assert.False(new MxfGenericContainer().SupportsAudioTracks(monoThenStereo));
+            Assert.False(new MxfAtomContainer().SupportsAudioTracks(monoThenStereo));
+            Assert.False(new MxfAvidContainer().SupportsAudioTracks(monoThenStereo));
+            Assert.False(new MxfAtomContainer().SupportsAudioTracks(new List<Presentation.AudioTrack>()));
+            Assert.False(new MxfAvidContainer().SupportsAudioTracks(new List<Presentation.AudioTrack>()));
+        }
     
         // Tifo on SAN storage (DV 25 NTSC stored under the Avid DV code), read back in order.
         [Fact]
