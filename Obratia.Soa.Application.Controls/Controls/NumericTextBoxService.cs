@@ -143,8 +143,8 @@ namespace Obratia.Soa.Application.Controls
             TextBox textBox = sender as TextBox;
             bool validationFailed = false;
 
-            // Empty text, and a lone "." in Decimal mode, are let through so the user can clear
-            // the box or start typing a fraction.
+            // Empty text, a lone "-", and a lone "." in Decimal mode, are let through so the user
+            // can clear the box or start typing a negative number or a fraction.
             if (ShouldIgnoreText(textBox))
             {
                 return;
@@ -187,7 +187,7 @@ namespace Obratia.Soa.Application.Controls
             bool ignore = false;
             NumberType numType = GetNumberTypeProperty(textBox);
 
-            if (string.IsNullOrEmpty(textBox.Text))
+            if (string.IsNullOrEmpty(textBox.Text) || textBox.Text == "-")
             {
                 ignore = true;
             }
