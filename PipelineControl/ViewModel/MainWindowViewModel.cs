@@ -629,7 +629,7 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             printClipDocument.Document.PrintType = Vocabulary.PrintDocument.PrintTypes.Iframe;
             TimeCode newMarkInTimecode = currentClip.Start.Value.Clone();
 
-            TimeCode newMarkOutTimeCode = newMarkInTimecode;
+            TimeCode newMarkOutTimeCode = newMarkInTimecode.Clone();
             TimeCodeTime desiredDuration = new TimeCodeTime();
             desiredDuration.Hours = 0;
             desiredDuration.Minutes = 0;
