@@ -42,8 +42,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                 try
                 {
                     var mailAddressCollection = new MailAddressCollection();
-                    // Addresses are split on commas only. A single bad entry, or null text, drops
-                    // the whole list.
+                    // Addresses are split on commas only. A single bad entry fails the whole list.
                     var emailAddresses = (value as string).Split(',');
 
                     foreach (var addressString in emailAddresses)
@@ -55,9 +54,9 @@ namespace Obratia.Soa.Application.Pipeline.View
                 }
                 catch (Exception)
                 {
-                    // Any parse failure yields an empty collection, so the previous addresses are
-                    // replaced and not kept.
-                    return new MailAddressCollection();
+                    // An empty box clears the addresses; any other parse failure is a conversion
+                    // error, so the previous addresses are kept and the box shows the error.
+                    return string.IsNullOrWhiteSpace(value as string) ? (object)new MailAddressCollection() : DependencyProperty.UnsetValue;
                 }
             }
         }
