@@ -743,7 +743,7 @@ namespace Obratia.Soa.Pipeline
 
             // The RTP port and the next port up are offered for RTP and RTCP. With port 5000 this
             // gives client_port=5000-5001.
-            request.AddRequestHeader("Transport", "{0};unicast;mode=\"{1}\";client_port={2}-{3};extmap=urn:ietf:params:rtf-hdrext:smpte-tc",  transport, mode, port, port + 1);
+            request.AddRequestHeader("Transport", "{0};unicast;mode=\"{1}\";client_port={2}-{3};extmap=urn:ietf:params:rtp-hdrext:smpte-tc",  transport, mode, port, port + 1);
 
             this.SendRequest(request);
 

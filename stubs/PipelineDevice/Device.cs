@@ -39,6 +39,8 @@ namespace PipelineDevice
         public volatile bool Silent;
         /// <summary>The last test generator code set through command.cgi?generator=.</summary>
         public string Generator;
+        /// <summary>The Transport header of the last SETUP.</summary>
+        public string Transport;
         public int RtspPort, HttpPort;
 
         private readonly List<ReceivedFrame> received = new List<ReceivedFrame>();
@@ -373,6 +375,7 @@ namespace PipelineDevice
                         Reply(headers, "404 Not Found", "", null, null);
                         break;
                     }
+                    device.Transport = transport;
                     if (media[index] != null)
                         media[index].Close();
                     media[index] = new Media(device, index, ((IPEndPoint)control.Client.LocalEndPoint).Address, transport.Contains("mode=\"RECORD\""));

@@ -88,6 +88,7 @@ namespace PipelineControl.Tests.Engines
             using (Pipeline pipeline = new Pipeline())
             {
                 Clip clip = Capture(pipeline, new MxfGenericContainer());
+                Assert.Contains(";extmap=urn:ietf:params:rtp-hdrext:smpte-tc", pipeline.Device.Transport);
                 using (FileStream file = File.OpenRead(clip.Path))
                 {
                     OperationalPattern1AReader reader = new OperationalPattern1AReader();
