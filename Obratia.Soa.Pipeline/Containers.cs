@@ -97,6 +97,7 @@ namespace Obratia.Soa.Pipeline
 		{
 			// Blocks until the buffer worker has drained every queued stream.
 			buffer.Stop();
+			base.Stop();
 		}
 		
 		/// <summary>

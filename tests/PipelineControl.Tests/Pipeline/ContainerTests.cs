@@ -214,5 +214,26 @@ namespace PipelineControl.Tests.Pipeline
                 reader.EndMedia();
             }
         }
+
+        class BufferedTestContainer : BufferedContainer
+        {
+            public override string Name { get { return "buffered"; } }
+            public override string Extension { get { return "bin"; } }
+            public override bool SupportsVideo(VideoFormat format, HorizontalResolution horizontal, VerticalResolution vertical, double rate) { return true; }
+            public override RtpProfile GetVideoProfile(Presentation presentation) { return null; }
+        }
+
+        // A buffered container's Stop also stops the storage its Start started (NAS: the copy
+        // thread).
+        [Fact]
+        public void BufferedContainerStopStopsItsStorage()
+        {
+            BufferedTestContainer container = new BufferedTestContainer { StorageModel = StorageModel.NAS, Path = Path.GetTempPath() };
+            container.Start();
+            container.Stop();
+            bool active = container.Storage.IsActive;
+            container.Storage.Stop();
+            Assert.False(active);
+        }
     }
 }
