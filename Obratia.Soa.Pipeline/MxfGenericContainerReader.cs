@@ -147,9 +147,9 @@ namespace Obratia.Soa.Pipeline
                 throw new InvalidOperationException();
 
             if (startingTimeCode == null)
-                return this.time.TotalFrames;
+                return time.TotalFrames;
 
-            return this.time.TotalFrames - startingTimeCode.TotalFrames;
+            return time.TotalFrames - startingTimeCode.TotalFrames;
         }
 
         /// <summary>

@@ -68,7 +68,8 @@ namespace PipelineControl.Tests.Pipeline
         }
 
         // MXF OP-1a (SMPTE 379M generic container, DV 25 PAL with AES3 sound) on SAN storage,
-        // open (header written once) and closed (footer, then the header rewritten).
+        // open (header written once) and closed (footer, then the header rewritten). The reader
+        // gives the frame of the time code asked for, not of its own position.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -89,6 +90,12 @@ namespace PipelineControl.Tests.Pipeline
                 Assert.Empty(files.Errors);
                 Assert.Equal(new[] { 5, 6, 7 }, read[0]);
                 Assert.Equal(new[] { 5, 6, 7 }, read[1]);
+
+                Reader reader = container.GetReader(clip);
+                reader.ReadIndex();
+                reader.BeginMedia(start + 5);
+                Assert.Equal(12, reader.GetFrameForTimeCode(start + 12));
+                reader.EndMedia();
             }
         }
     
