@@ -135,17 +135,18 @@ namespace Obratia.Soa.Pipeline
 		public override void ReadMedia(TimeCode time, RtpVideoFrame video, RtpAudioFrame audio, RtpApplicationFrame application)
 		{
 			int trackIndex = 0;
-			// One pass of the loop below ends only after a video frame has been seen and one frame
-			// per audio track has been read.
+			// The loop below ends once one frame per audio track has been read (the writer puts a
+			// frame's video before its audio) or, with no audio tracks, once a video frame has.
 			int trackCount = audioTracks.Count();
 
 			audio.Length = 0;
 			audio.Samples = 0;
 
 			int channelPosition = 0;
+			bool videoRead = false;
 
 			// this loop will keep reading interleaved frames from file until end of clip or until a full word (video and audio) is read
-			while (video.Buffer == null || trackIndex < trackCount)
+			while (trackIndex < trackCount || (trackCount == 0 && !videoRead))
 			{
 				Frame frame = null;
 
@@ -232,6 +233,7 @@ namespace Obratia.Soa.Pipeline
 
 						// track current channel
 						channelPosition = 0;
+						videoRead = true;
 						break;
 				}
 			}

@@ -144,7 +144,8 @@ namespace PipelineControl.Tests.Pipeline
             Assert.False(new MxfAvidContainer().SupportsAudioTracks(new List<Presentation.AudioTrack>()));
         }
     
-        // Tifo on SAN storage (DV 25 NTSC stored under the Avid DV code), read back in order.
+        // Tifo on SAN storage (DV 25 NTSC stored under the Avid DV code), read back in order,
+        // with and without audio tracks.
         [Fact]
         public void TifoClipReadsBackFramesInOrder()
         {
@@ -164,6 +165,12 @@ namespace PipelineControl.Tests.Pipeline
                 int[][] read = files.Read(reader, start, 3);
                 Assert.Equal(new[] { 0, 1, 2 }, read[0]);
                 Assert.Equal(new[] { 0, 1, 2 }, read[1]);
+
+                presentation.AudioTracks = new List<Presentation.AudioTrack>();
+                reader = Reader.CreateReaderFromClip(files.Write("silent", start, 12));
+                reader.ReadIndex();
+                reader.BeginMedia(start);
+                Assert.Equal(new[] { 0, 1, 2 }, files.Read(reader, start, 3)[0]);
             }
         }
 
