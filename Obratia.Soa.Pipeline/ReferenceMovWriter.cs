@@ -61,7 +61,7 @@ namespace Obratia.Soa.Pipeline
                 this.video.AlignmentSize = 1;
                 this.audio.AlignmentSize = 1;
                 long videoOffset = mxfWriter.VideoBaseOffset;
-                long audioOffset = mxfWriter.VideoBaseOffset;
+                long audioOffset = mxfWriter.AudioBaseOffsets[0];
 
                 this.video.BeginIndex(this.timecode.TrackIdentifier);
                 this.audio.BeginIndex(this.timecode.TrackIdentifier);

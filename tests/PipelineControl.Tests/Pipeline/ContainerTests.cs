@@ -130,6 +130,38 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
 
+        // A reference movie over an Avid OP-Atom clip of two mono tracks: its video samples start
+        // at the video file's essence and its first sound track's at the first channel file's.
+        [Fact]
+        public void ReferenceMovieStartsAtTheMxfAtomEssence()
+        {
+            MxfAtomContainer container = new MxfAtomContainer();
+            Presentation presentation = ClipFiles.Presentation(VideoFormat.IEC_DV25_625_50, HorizontalResolution.C720, VerticalResolution.i576, 25);
+            presentation.AudioTracks = new List<Presentation.AudioTrack> { new Presentation.AudioTrack(AudioFormat.Twos, 1), new Presentation.AudioTrack(AudioFormat.Twos, 1) };
+            using (ClipFiles files = new ClipFiles(container, presentation))
+            {
+                TimeCode start = TimeCode.Parse("10:00:00:00@25");
+                Clip clip = new Clip(files.Engine, start, 5) { Name = "clip", Path = Path.Combine(files.Directory, "clip.mxf") };
+                MxfAtomWriter mxf = (MxfAtomWriter)container.GetWriter(clip, start, 5);
+                mxf.WriteIndex(start);
+                clip.Path = Path.Combine(files.Directory, "clip.mov");
+                ReferenceMovWriter mov = (ReferenceMovWriter)new MovContainer { Style = MovWriter.Reference, Path = files.Directory }.GetWriter(clip, start, 5);
+                mov.ReferenceWriter = mxf;
+                mov.WriteIndex(start);
+                mov.BeginMedia(start);
+                mov.EndMedia();
+                mxf.BeginMedia(start);
+                mxf.EndMedia();
+
+                Obratia.Soa.Media.Mp4.Movie movie;
+                using (FileStream stream = File.OpenRead(clip.Path))
+                    movie = new Obratia.Soa.Media.Mp4.Reader().ReadMovie(stream);
+                var tracks = Enumerable.Range(0, movie.TrackCount).Select(i => movie.GetTrack(i).Media);
+                Assert.Equal(mxf.VideoBaseOffset, tracks.First(m => m.MediaType == Obratia.Soa.Media.Mp4.Media.VideoMediaType).GetSampleOffset(0));
+                Assert.Equal(mxf.AudioBaseOffsets[0], tracks.First(m => m.MediaType == Obratia.Soa.Media.Mp4.Media.SoundMediaType).GetSampleOffset(0));
+            }
+        }
+
         // The MXF containers take only mono tracks, whichever track is not; the one-file-per-
         // essence containers answer an empty track list (the audio panel's two-per-track layout
         // of one channel) with no instead of throwing.
