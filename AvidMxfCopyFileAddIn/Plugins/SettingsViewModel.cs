@@ -218,11 +218,14 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
             }
             if (param == null)
             {
-                // If the identifier is missing from the settings, the default entry is copied into
-                // the settings, so later reads find it there. SingleOrDefault throws if the
-                // defaults hold duplicates of the identifier. If there is no default, null is
-                // added, and the callers that dereference the result throw.
+                // If the identifier is missing from the settings, a copy of the default entry is
+                // added to the settings, so later reads find it there and edits leave the default
+                // alone. SingleOrDefault throws if the defaults hold duplicates of the identifier.
+                // If there is no default, null is added, and the callers that dereference the
+                // result throw.
                 param = DefaultParameters.Parameters.SingleOrDefault(parameter => parameter.Identifier == paramID);
+                if (param != null)
+                    param = new Parameter(param.Name, param.Identifier, param.ValueType) { Value = param.Value };
                 settings.Parameters.Add(param);
             }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Obratia.Soa.Application.Pipeline.Plugins;
+using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Xunit;
 
 namespace PipelineControl.Tests.Plugins
@@ -61,6 +62,19 @@ namespace PipelineControl.Tests.Plugins
             var error = Assert.Throws<ArgumentException>(() => new AvidMxfCopyFileAction(Path.Combine(source, "none.mxf"), Path.Combine(target, "none")));
 
             Assert.StartsWith("Directory to copy to does not exist!", error.Message);
+        }
+
+        [Fact]
+        public void EditingASettingTheNodeLackedLeavesTheDefaults()
+        {
+            var edited = new SettingsViewModel(new Publish());
+            string folder = edited.MxfCopyFilePath;
+            edited.MxfCopyFilePath = target;
+            edited.AppendDateAndTime = true;
+
+            var other = new SettingsViewModel(new Publish());
+            Assert.Equal(folder, other.MxfCopyFilePath);
+            Assert.False(other.AppendDateAndTime);
         }
     }
 }
