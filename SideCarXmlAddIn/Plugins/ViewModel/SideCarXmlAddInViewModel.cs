@@ -87,9 +87,9 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
 
         #region Common for all Plugins
         /// <summary>
-        /// Finds a parameter by id. If the settings lack it, the matching default is appended to
-        /// them, so later lookups find it there. Any exception during the search counts as not
-        /// found.
+        /// Finds a parameter by id. If the settings lack it, a copy of the matching default is
+        /// appended to them, so later lookups find it there and edits leave the default alone.
+        /// Any exception during the search counts as not found.
         /// </summary>
         private Parameter GetSettingsParameter( Guid paramID )
         {
@@ -100,6 +100,8 @@ namespace Obratia.Soa.Application.Pipeline.Plugins.ViewModel
             {
                 ReadOnlyCollection<Parameter> parameters = DefaultParameters.Parameters;
                 param = parameters.SingleOrDefault( ( parameter ) => parameter.Identifier == paramID );
+                if( param != null )
+                    param = new Parameter( param.Name, param.Identifier, param.ValueType ) { Value = param.Value };
                 settings.Parameters.Add( param );
             }
             return param;

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Obratia.Soa.Application.Pipeline.Plugins;
+using Obratia.Soa.Application.Pipeline.Plugins.ViewModel;
+using Obratia.Soa.Application.Pipeline.Vocabulary;
 using Xunit;
 using Label = Obratia.Soa.Vocabulary.Label;
 
@@ -28,6 +30,14 @@ namespace PipelineControl.Tests.Plugins
             XDocument xml = XDocument.Parse(text.ToString());
             Assert.Equal(core + "Labels", xml.Root.Name);
             Assert.Equal(new[] { "Slate", "Rights" }, xml.Root.Elements(core + "Label").Select(label => (string)label.Attribute("name")));
+        }
+
+        [Fact]
+        public void EditingASettingTheNodeLackedLeavesTheDefaults()
+        {
+            new SideCarXmlAddInViewModel(new Publish()).DestinationFilePath = "out";
+
+            Assert.Equal("", new SideCarXmlAddInViewModel(new Publish()).DestinationFilePath);
         }
     }
 }
