@@ -355,7 +355,7 @@ namespace Obratia.Soa.Vocabulary
                 TimeScale = ((Track)reference).TimeScale;
                 TypeCode = ((Track)reference).TypeCode;
                 View = ((Track)reference).View;
-                Values = ((Track)reference).Values;
+                Values = ((Track)reference).Values.ConvertAll(v => new TrackValue { Start = v.Start, Duration = v.Duration, ValueString = v.ValueString });
                 return;
             }
 

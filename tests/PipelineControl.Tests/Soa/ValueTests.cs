@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Mail;
 using Obratia.Soa.Media;
 using Obratia.Soa.Vocabulary;
@@ -33,6 +34,25 @@ namespace PipelineControl.Tests.Soa
             Assert.Equal(code, written.TypeCode);
             Assert.IsType(value.GetType(), read.Value);
             Assert.Equal(written.ValueString, again.ValueString);
+        }
+
+        [Fact]
+        public void ClonedTrackHoldsCopiesOfTheValues()
+        {
+            Track source = new Track(typeof(int));
+            Track.TrackValue value = source.AddValue();
+            value.SetValue(5);
+            value.Start = 10;
+
+            Track clone = new Track();
+            clone.CloneChildren(source);
+            clone.Values[0].SetValue(6);
+            clone.AddValue();
+
+            Assert.Same(source, value.Track);
+            Assert.Equal(new object[] { 5 }, source.Values.Select(v => v.GetValue()));
+            Assert.Equal(new object[] { 6, null }, clone.Values.Select(v => v.GetValue()));
+            Assert.Equal(10, clone.Values[0].Start);
         }
     }
 }
