@@ -244,14 +244,14 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                 // failure be caught here so it doesn't crash.  This includes having to check the (if parameter != null)
             }
 
-            // A parameter absent from the settings is taken from DefaultParameters and added to
+            // A parameter absent from the settings is copied from DefaultParameters and added to
             // this settings object, so later reads and writes find and change that same instance
             // rather than the default each time.
             if (result == null)
             {
-                // 1) Take it from the defaults
+                // 1) Take a copy of it from the defaults
                 var defaultParam = DefaultParameters.Parameters.SingleOrDefault(parameter => parameter.Identifier == paramID);
-                result = defaultParam;
+                result = defaultParam == null ? null : new Parameter(defaultParam.Name, defaultParam.Identifier, defaultParam.ValueType) { Value = defaultParam.Value };
 
                 // 2) Add the param to this settings object so it doesn't have to look for it in default.
                 this.settings.Parameters.Add(result);

@@ -5,6 +5,8 @@ using System.IO;
 using Xunit;
 using FileAlreadyExistsAction = FileCopyAddIn::Obratia.Soa.Application.Pipeline.Plugins.FileAlreadyExistsAction;
 using FileCopier = FileCopyAddIn::Obratia.Soa.Application.Pipeline.Plugins.FileCopier;
+using SettingsViewModel = FileCopyAddIn::Obratia.Soa.Application.Pipeline.Plugins.SettingsViewModel;
+using Publish = Obratia.Soa.Application.Pipeline.Vocabulary.Publish;
 
 namespace PipelineControl.Tests.Plugins
 {
@@ -47,6 +49,19 @@ namespace PipelineControl.Tests.Plugins
             string path = FileCopier.Copy(clip, Path.Combine(folder, "out"), FileAlreadyExistsAction.DontCopyTheFile, true);
 
             Assert.Matches(@"^clip_\d{4}-\d{2}-\d{2} \d{1,2}-\d{2}-\d{2}\.mov$", Path.GetFileName(path));
+        }
+
+        [Fact]
+        public void EditingASettingTheNodeLackedLeavesTheDefaults()
+        {
+            var edited = new SettingsViewModel(new Publish());
+            string copyFolder = edited.CopyFilePath;
+            edited.CopyFilePath = folder;
+            edited.AppendDateAndTime = true;
+
+            var other = new SettingsViewModel(new Publish());
+            Assert.Equal(copyFolder, other.CopyFilePath);
+            Assert.False(other.AppendDateAndTime);
         }
     }
 }
