@@ -78,12 +78,12 @@ namespace Obratia.Soa.Media.Mxf
                 // Count and element number are set to the labels' own bytes (0x01, 0x00), so any count
                 // and number match.
                 uleElementKey[14] = 0x01;
+                uleElementKey[16] = 0x00;
                 if (uleElementKey == UL.MXF_GC_BWF_FRAME_SOUND_ELEMENT ||
                     uleElementKey == UL.MXF_GC_8CHANNEL_AES3_SOUND_ELEMENT ||
                     uleElementKey == UL.MXF_GC_AES_FRAME_SOUND_ELEMENT)
                     this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
 
-                uleElementKey[16] = 0x00;
                 if (uleElementKey == UL.MXF_GC_ANC_FRAME_ELEMENT)
                     this.IndexTable.AddDeltaEntry((uint)(nextElementOffset - genericContainerOffset));
             } while (stream.Position <= genericContainerOffset + this.IndexTable.GetEditUnitByteCount());

@@ -83,6 +83,12 @@ namespace PipelineControl.Tests.Media
             Assert.Equal(PartitionKind.Footer, reader.Footer.Kind);
             Assert.Equal(footer, reader.Footer.ThisPartition);
             Assert.Equal(reader.GetDataOffset(stream, Frames, 0), footer);
+
+            // Without delta entries they are built from the first edit unit: data, picture, then every sound channel.
+            ((System.Collections.Generic.List<DeltaEntry>)((IndexTable)reader.Header.IndexTable[UL.MXF_INDEX_TABLE_SEGMENT]).GetDeltaEntryArrayItem().Value).Clear();
+            channels = reader.GetSoundDeltaEntryIndex(stream);
+            Assert.Equal(2, channels);
+            Assert.Equal(7 * 2 + 1, BitConverter.ToInt16(reader.GetEssenceElement(stream, 0, channels + 1).Value, 7 * 2));
         }
 
         [Fact]
