@@ -194,6 +194,7 @@ namespace Obratia.Soa.Media.QuickTime
             ComponentResult cres= QuickTimeComponents.MovieImportSetProgressProc(importer, progress, 0);
             if(cres != ComponentResult.NoError)
             {
+                Components.CloseComponent(importer);
                 throw new QuickTimeException("Error assigning progress function", cres);
             }
 
@@ -208,8 +209,12 @@ namespace Obratia.Soa.Media.QuickTime
                 out usedTrack, 0, out usedTime, flags, out flags);
             if(cres != ComponentResult.NoError)
             {
+                Components.CloseComponent(importer);
                 throw new QuickTimeException("Unable to import movie", cres);
             }
+
+            // The importer is needed only for the import; the movie keeps the track it made.
+            Components.CloseComponent(importer);
 
             OpenController();            
         }
