@@ -1038,9 +1038,9 @@ namespace Obratia.Soa.Media.Mxf
 			/// <param name="reader">byte reader of MXF file stream; set to beginning of metadata for LocalTagEntry</param>
 			public void Read(BinaryReader reader)
 			{
-                // BinaryReader reads this value little-endian as a signed 16-bit integer. The cast
-                // to ushort keeps the bit pattern, so tags from 0x8000 upward come back unchanged
-                // rather than as negative numbers.
+                // Group.Read hands in a big-endian reader, so this reads the tag in file (big-endian)
+                // order as a signed 16-bit integer. The cast to ushort keeps the bit pattern, so tags
+                // from 0x8000 upward come back unchanged rather than as negative numbers.
                 tag = (ushort)reader.ReadInt16();
 				// A new UL is created before reading, so the label read here does not reuse the
 				// instance that was there before.
@@ -1054,8 +1054,9 @@ namespace Obratia.Soa.Media.Mxf
 			/// <param name="writer">writer of MXF file stream; set to beginning of metadata for LocalTagEntry</param>
 			public void Write(BinaryWriter writer)
 			{
-                // This cast to Int16 mirrors the cast in Read. The bit pattern is written
-                // unchanged, so any ushort tag round-trips, including values of 0x8000 and above.
+                // This cast to Int16 mirrors the cast in Read. Group.Write hands in a big-endian
+                // writer, so the tag is written most significant byte first, as MXF requires, and
+                // any ushort tag round-trips, including values of 0x8000 and above.
                 writer.Write((Int16)tag);
 				// The label is written after the tag. This order must match both Read and the
 				// field order below, because Marshal.SizeOf of this struct is used as the entry
