@@ -119,8 +119,8 @@ namespace Obratia.Soa.Media.Avid
         }
         
         /// <summary>
-        /// The finalizer only forwards to Dispose, and Dispose only suppresses finalization. No
-        /// native call is made from either one.
+        /// The finalizer only forwards to Dispose. Dispose closes a session that CloseFile never
+        /// closed (a write failed), so the native session and its file are released.
         /// </summary>
         ~MediaToolkit()
         {
@@ -129,6 +129,11 @@ namespace Obratia.Soa.Media.Avid
 
         public void Dispose()
         {
+            if(IntPtr.Zero != this.session.instance && !this.closed)
+            {
+                this.closed = true;
+                CloseAmtFile(ref this.session);
+            }
             GC.SuppressFinalize(this);
         }
 
@@ -409,6 +414,7 @@ namespace Obratia.Soa.Media.Avid
                 throw new InvalidOperationException("Call CreateFile() to begin a session.");
             }
             
+            this.closed = true;
             Result result = CloseAmtFile(ref this.session);
             if(Result.SUCCESS != result)
             {
@@ -855,6 +861,7 @@ namespace Obratia.Soa.Media.Avid
 		}
 
         private Session session;
+        private bool closed;
         private MediaAttributes attributes;
         private string path;
         
