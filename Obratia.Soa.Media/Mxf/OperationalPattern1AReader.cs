@@ -195,7 +195,7 @@ namespace Obratia.Soa.Media.Mxf
 
             long offset = 0;
             int slice = 0;
-            if (deltaEntry.Count > 0)
+            if (deltaEntry != null && deltaEntry.Count > 0)
             {
                 DeltaEntry item = deltaEntry[deltaEntryIndex];
                 offset = item.Delta;

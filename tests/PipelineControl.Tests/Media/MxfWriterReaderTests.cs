@@ -89,6 +89,24 @@ namespace PipelineControl.Tests.Media
             channels = reader.GetSoundDeltaEntryIndex(stream);
             Assert.Equal(2, channels);
             Assert.Equal(7 * 2 + 1, BitConverter.ToInt16(reader.GetEssenceElement(stream, 0, channels + 1).Value, 7 * 2));
+
+            // An index table segment with no delta entry array (its tag turned into a dark one):
+            // offsets count from the start of the edit unit.
+            byte[] file = stream.ToArray();
+            byte[] key = new byte[16];
+            UL.MXF_INDEX_TABLE_SEGMENT.Write(new MemoryStream(key));
+            int at = Enumerable.Range(0, file.Length - 16).First(i => file.Skip(i).Take(16).SequenceEqual(key)) + 16;
+            MemoryStream segment = new MemoryStream(file, at, file.Length - at);
+            KLV.ReadLength(segment);
+            at += (int)segment.Position;
+            while (file[at] != 0x3F || file[at + 1] != 0x09)
+                at += 4 + (file[at + 2] << 8 | file[at + 3]);
+            file[at + 1] = 0xFF;
+            stream = new MemoryStream(file);
+            reader = new OperationalPattern1AReader();
+            reader.ReadHeaderPartition(stream);
+            Assert.Null(((IndexTable)reader.Header.IndexTable[UL.MXF_INDEX_TABLE_SEGMENT]).GetDeltaEntryArrayItem());
+            Assert.Equal(footer, reader.GetDataOffset(stream, Frames, 0));
         }
 
         [Fact]
