@@ -300,7 +300,8 @@ namespace Obratia.Soa.Media.QuickTime
             if(port != IntPtr.Zero)
             {
                 EventRecord macEvent = new EventRecord();
-                QTML.NativeEventToMacEvent(ref message, ref macEvent);
+                Msg nativeEvent = new Msg { Window = window, Message = message, WParam = wParam, LParam = lParam };
+                QTML.NativeEventToMacEvent(ref nativeEvent, ref macEvent);
 
                 if(controller != IntPtr.Zero)
                 {

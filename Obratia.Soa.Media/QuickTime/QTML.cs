@@ -38,7 +38,7 @@ namespace Obratia.Soa.Media.QuickTime
         public static extern IntPtr CreatePortAssociation(IntPtr window, IntPtr storage, int flags);
 
         [DllImport("QTMLClient.dll", EntryPoint = "NativeEventToMacEvent")]
-        public static extern void NativeEventToMacEvent(ref int mesage, ref EventRecord record);
+        public static extern void NativeEventToMacEvent(ref Msg message, ref EventRecord record);
 
         [DllImport("QTMLClient.dll", EntryPoint = "DestroyPortAssociation")]
         public static extern void DestroyPortAssociation(IntPtr port);

@@ -333,6 +333,21 @@ namespace Obratia.Soa.Media.QuickTime
 		public ushort Modifiers;
 	}
 
+	/// <summary>
+	/// The Windows MSG structure (natural packing) that NativeEventToMacEvent reads.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct Msg
+	{
+		public IntPtr Window;
+		public int Message;
+		public IntPtr WParam;
+		public IntPtr LParam;
+		public int Time;
+		public int X;
+		public int Y;
+	}
+
 	[StructLayout(LayoutKind.Sequential, Pack = 2)]
 	public struct SampleReference64Record
 	{
