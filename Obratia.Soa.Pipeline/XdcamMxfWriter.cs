@@ -55,7 +55,7 @@ namespace Obratia.Soa.Pipeline
 				return;
 		}
 
-		public override void WriteFrame(TimeCode time, RtpVideoFrame video, RtpAudioFrame audio, RtpApplicationFrame application)
+		public override void WriteMedia(TimeCode time, RtpVideoFrame video, RtpAudioFrame audio, RtpApplicationFrame application)
 		{
 			if (stream == null)
 				return;
