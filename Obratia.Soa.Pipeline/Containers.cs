@@ -720,9 +720,9 @@ namespace Obratia.Soa.Pipeline
 				
 					if (circularStreamBytes != null)
 					{ 
-						// Only a gap of more than one full ring between the write position and the
-						// commit mark is rejected.
-						if (this.sourcePosition - this.committed > 
+						// A write reaching more than one full ring past the bytes copied so far is
+						// rejected, since it would overwrite bytes the worker has not copied yet.
+						if (this.sourcePosition + count - this.targetPosition > 
 							this.circularStreamBytes)
 							throw new System.IO.IOException(
 								"Circular disk buffer overflow");

@@ -261,6 +261,44 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
 
+        static Writer BufferWriter(ClipFiles files, string path)
+        {
+            Clip clip = new Clip(files.Engine, TimeCode.Parse("10:00:00:00@25"), 1) { Path = path };
+            return files.Engine.Container.GetWriter(clip, clip.Start, 1);
+        }
+
+        // The disk buffer of a buffered container, its ring 2 MiB (CircularStreamSize 21): while
+        // the copy lags (behind a first stream still open), a write over bytes not yet copied is
+        // refused; the bytes it holds are copied once the copy gets there.
+        [Fact]
+        public void CircularDiskBufferRefusesToOverwriteBytesNotYetCopied()
+        {
+            using (ClipFiles files = new ClipFiles(new EssenceContainer(), Raw240))
+            {
+                Obratia.Soa.Pipeline.Buffer buffer = new Obratia.Soa.Pipeline.Buffer { Path = files.Directory, CircularStreamSize = 21 };
+                buffer.Start();
+                WriterStream first = buffer.GetWriterStream(BufferWriter(files, Path.Combine(files.Directory, "first.bin")));
+                WriterStream second = buffer.GetWriterStream(BufferWriter(files, Path.Combine(files.Directory, "second.bin")));
+                byte[][] data = { Enumerable.Repeat((byte)1, 1 << 20).ToArray(), Enumerable.Repeat((byte)2, 1 << 20).ToArray() };
+                try
+                {
+                    foreach (byte[] megabyte in data)
+                    {
+                        second.Write(megabyte, 0, megabyte.Length);
+                        second.Commit(second.Length);
+                    }
+                    Assert.Throws<IOException>(() => second.Write(new byte[1 << 20], 0, 1 << 20));
+                }
+                finally
+                {
+                    first.Close();
+                    second.Close();
+                    buffer.Stop();
+                }
+                Assert.Equal(data[0].Concat(data[1]), File.ReadAllBytes(Path.Combine(files.Directory, "second.bin")));
+            }
+        }
+
         class BufferedTestContainer : BufferedContainer
         {
             public override string Name { get { return "buffered"; } }
