@@ -414,7 +414,19 @@ namespace Obratia.Soa.Pipeline
 			if (stream == null) 
 				throw new NullReferenceException("Current stream is null");
 				
-			stream.OpenTarget();
+			try
+			{
+				stream.OpenTarget();
+			}
+			
+			catch (Exception e)
+			{
+				stream.Writer.OnWriterError(e);
+				stream.Writer.OnWriterClose(stream);
+				stream.Dispose();
+				return;
+			}
+			
 			stream.Writer.OnWriterOpen(stream);
 				
 			Trace.WriteLineIf(Namespace.TraceVerbose, 

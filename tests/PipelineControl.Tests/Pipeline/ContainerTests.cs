@@ -299,6 +299,34 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
 
+        // The disk buffer's copy goes on after a clip path in a missing folder: that stream's
+        // error is reported, its temporary file removed, and the next stream copied.
+        [Fact]
+        public void DiskBufferCopiesTheNextStreamAfterATargetThatCannotBeCreated()
+        {
+            using (ClipFiles files = new ClipFiles(new EssenceContainer(), Raw240))
+            {
+                string temp = Path.Combine(files.Directory, "temp");
+                Directory.CreateDirectory(temp);
+                Obratia.Soa.Pipeline.Buffer buffer = new Obratia.Soa.Pipeline.Buffer { Path = temp };
+                buffer.Start();
+                WriterStream first = buffer.GetWriterStream(BufferWriter(files, Path.Combine(files.Directory, "first.bin")));
+                byte[] data = { 1, 2, 3 };
+                foreach (string path in new[] { Path.Combine(files.Directory, "missing", "clip.bin"), Path.Combine(files.Directory, "clip.bin") })
+                {
+                    WriterStream stream = buffer.GetWriterStream(BufferWriter(files, path));
+                    stream.Write(data, 0, data.Length);
+                    stream.Close();
+                }
+                first.Close();
+                buffer.Stop();
+
+                Assert.Equal(data, File.ReadAllBytes(Path.Combine(files.Directory, "clip.bin")));
+                Assert.Empty(Directory.GetFiles(temp));
+                Assert.Single(files.Errors);
+            }
+        }
+
         class BufferedTestContainer : BufferedContainer
         {
             public override string Name { get { return "buffered"; } }
