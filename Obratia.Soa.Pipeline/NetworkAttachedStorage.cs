@@ -545,7 +545,8 @@ namespace Obratia.Soa.Pipeline
                 byte[] buffer = new byte[2 * 1024 * 1024];
 
                 // While writing continues, data is copied only in full 2 MiB chunks. Once the
-                // stream is closed, whatever remains is drained.
+                // stream is closed, whatever remains is drained, up to the end of the temporary
+                // file.
                 while (!stream.WaitForDelay(buffer.Length))
                 {
                     stream.Transfer(buffer);
@@ -553,7 +554,10 @@ namespace Obratia.Soa.Pipeline
 
                 while (stream.Delay != 0)
                 {
-                    stream.Transfer(buffer);
+                    if (stream.Transfer(buffer) == 0)
+                    {
+                        break;
+                    }
                 }
 
                 System.Diagnostics.Trace.WriteLineIf(Namespace.TraceVerbose,

@@ -137,6 +137,31 @@ namespace PipelineControl.Tests.Pipeline
             }
         }
 
+        // NAS: when the temporary file ends before the bytes counted as committed (here a seek
+        // past the ring with nothing written after it), the copy ends at the file's end and Stop
+        // returns.
+        [Fact]
+        public void NasStorageStopsWhenTheTemporaryFileEndsBeforeTheCommittedBytes()
+        {
+            using (ClipFiles files = Files(StorageModel.NAS))
+            {
+                Clip clip = NewClip(files);
+                Container container = files.Engine.Container;
+                byte[] data = Pattern(1000);
+
+                container.Storage.Start();
+                WriterStream stream = container.Storage.GetWriterStream(container.GetWriter(clip, clip.Start, 1), clip.Path, FileOptions.None, StorageModel.EssenceType.All);
+                stream.Write(data, 0, data.Length);
+                stream.Seek(64 * MiB, SeekOrigin.Begin);
+                stream.Close();
+                System.Threading.Thread stop = new System.Threading.Thread(container.Storage.Stop);
+                stop.Start();
+
+                Assert.True(stop.Join(10000));
+                Assert.True(data.SequenceEqual(File.ReadAllBytes(clip.Path)));
+            }
+        }
+
         // NAS: a clip path in a missing folder fails that copy only; the next stream is copied.
         [Fact]
         public void NasStorageCopiesTheNextStreamAfterATargetThatCannotBeCreated()
