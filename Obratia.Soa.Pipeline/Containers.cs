@@ -778,16 +778,23 @@ namespace Obratia.Soa.Pipeline
 			public override void Close() 
 			{
 				// Everything written is committed before closed is set, so the worker's final
-				// drain sees all the data.
-				this.Flush();	
-				
-				if (source != null)
-					Commit(sourceLength);
-				
-				lock (this)
+				// drain sees all the data. closed is set even when the flush throws, so the
+				// worker still drains and ends.
+				try
 				{
-					this.closed = true;
-					Monitor.PulseAll(this);
+					this.Flush();	
+					
+					if (source != null)
+						Commit(sourceLength);
+				}
+				
+				finally
+				{
+					lock (this)
+					{
+						this.closed = true;
+						Monitor.PulseAll(this);
+					}
 				}
 			}
 			
