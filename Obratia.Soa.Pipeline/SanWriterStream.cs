@@ -67,11 +67,11 @@ namespace Obratia.Soa.Pipeline
         /// </summary>
         public void Dispose()
         {
-            // Dispose closes the file without writing data still held in the ring or releasing the
-            // buffer; only Close does both.
+            // Dispose closes the stream as Close does, writing data still held in the ring and
+            // releasing the buffer; after Close there is nothing left to do.
             if (stream != null)
             {
-                stream.Close();
+                Close();
             }
             GC.SuppressFinalize(this);
         }
@@ -299,6 +299,7 @@ namespace Obratia.Soa.Pipeline
                         offset += true_length;
                     }
                     stream.Close();
+                    stream = null;
                 }
                 
                 // The buffer is released once and then cleared, so a second Close skips the
