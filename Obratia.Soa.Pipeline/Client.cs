@@ -399,7 +399,8 @@ namespace Obratia.Soa.Pipeline
         
         /// <summary>
         /// Sends the command bytes in a GET_PARAMETER body and wraps the reply body. The lock
-        /// serialises device commands with each other and with the async path.
+        /// serialises device commands with each other, with the async path and with the other
+        /// requests.
         /// </summary>
         public DeviceMessage SendDeviceCommand(DeviceCommand command)
         {
@@ -725,33 +726,40 @@ namespace Obratia.Soa.Pipeline
 
         protected void Describe()
         {
-            // Everything after this depends on the SDP document it fetches. It throws a
-            // WebException on any status other than OK.
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.DESCRIBE, uri, client);
+            lock (this)
+            {
+                // Everything after this depends on the SDP document it fetches. It throws a
+                // WebException on any status other than OK.
+                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.DESCRIBE, uri, client);
 
-            request.AddRequestHeader("Accept", "application/sdp");
+                request.AddRequestHeader("Accept", "application/sdp");
 
-            this.SendRequest(request);
+                this.SendRequest(request);
 
-            RtspWebResponse     response = this.ReceiveResponse(request);
-            document = response.GetSdpDocument();
+                RtspWebResponse     response = this.ReceiveResponse(request);
+                document = response.GetSdpDocument();
+            }
         }
 
         protected IPEndPoint Setup(Uri uri, String transport, String mode, int port)
         {
             RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.SETUP, uri, client);
+            RtspWebResponse     response;
 
             // The RTP port and the next port up are offered for RTP and RTCP. With port 5000 this
             // gives client_port=5000-5001.
             request.AddRequestHeader("Transport", "{0};unicast;mode=\"{1}\";client_port={2}-{3};extmap=urn:ietf:params:rtp-hdrext:smpte-tc",  transport, mode, port, port + 1);
 
-            this.SendRequest(request);
+            lock (this)
+            {
+                this.SendRequest(request);
 
-            RtspWebResponse     response = this.ReceiveResponse(request);
-            // The first SETUP sets the session. Later SETUPs reuse it through SendRequest, so
-            // every stream joins the same session.
-            if (null == session)
-                session = response.GetResponseHeader("Session");
+                response = this.ReceiveResponse(request);
+                // The first SETUP sets the session. Later SETUPs reuse it through SendRequest, so
+                // every stream joins the same session.
+                if (null == session)
+                    session = response.GetResponseHeader("Session");
+            }
 
             WebHeader           header   = response.GetWebHeader("Transport");
             if (null == header)
@@ -775,24 +783,30 @@ namespace Obratia.Soa.Pipeline
 
         protected void Play(String range)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.PLAY, uri, client);
+            lock (this)
+            {
+                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.PLAY, uri, client);
  
-            request.AddRequestHeader("Range", range);
+                request.AddRequestHeader("Range", range);
 
-            this.SendRequest(request);
+                this.SendRequest(request);
 
-            this.ReceiveResponse(request);             
+                this.ReceiveResponse(request);             
+            }
         }
 
         protected void Record(String range)
         {
-            RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.RECORD, uri, client);
+            lock (this)
+            {
+                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.RECORD, uri, client);
  
-            request.AddRequestHeader("Range", range);
+                request.AddRequestHeader("Range", range);
 
-            this.SendRequest(request);
+                this.SendRequest(request);
 
-            this.ReceiveResponse(request);             
+                this.ReceiveResponse(request);             
+            }
         }
 
         /// <summary>
@@ -845,11 +859,14 @@ namespace Obratia.Soa.Pipeline
         {
             try
             {
-                RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.TEARDOWN, uri, client);
+                lock (this)
+                {
+                    RtspWebRequest      request = new RtspWebRequest(RtspRequestMethod.TEARDOWN, uri, client);
 
-                this.SendRequest(request);
+                    this.SendRequest(request);
 
-                this.ReceiveResponse(request);
+                    this.ReceiveResponse(request);
+                }
             }
             catch (Exception ex)
             {
@@ -860,7 +877,8 @@ namespace Obratia.Soa.Pipeline
         /// <summary>
         /// The name is misleading: this only adds the Session and CSeq headers, and the request is
         /// actually sent by GetResponse or GetRequestStream. CSeq starts at 0 and goes up once per
-        /// request.
+        /// request. Callers hold the client lock from here until the reply is read, so requests
+        /// from the device command thread and from the caller's thread do not interleave.
         /// </summary>
         private void SendRequest(RtspWebRequest request)
         {
