@@ -88,21 +88,32 @@ namespace Obratia.Soa.Application.Pipeline.Model
 					this.missingSections.Remove(s);
 				}
 
-				foreach (var s in removeList.ToList())
+				//	Missing sections starting within the current contiguous section and ending after it now start at its end
+				foreach (var s in this.missingSections.Where(m =>	oldContiguousSection.Offset <= m.Offset
+																&&	oldContiguousSection.Offset + oldContiguousSection.Length < m.Offset + m.Length
+																&&	oldContiguousSection.Offset + oldContiguousSection.Length > m.Offset).ToList())
 				{
-					s.ModifyOffset(this.contiguousSection.Offset);
+					var trimmed = s;
+					trimmed.ModifyOffset(this.contiguousSection.Offset + this.contiguousSection.Length);
+					this.missingSections.Remove(s);
+					this.missingSections.Add(trimmed);
 				}
 
-				foreach (var s in removeList.ToList())
+				//	Missing sections starting before the current contiguous section and ending within it now end at its start
+				foreach (var s in this.missingSections.Where(m =>	oldContiguousSection.Offset > m.Offset
+																&&	oldContiguousSection.Offset < m.Offset + m.Length
+																&&	oldContiguousSection.Offset + oldContiguousSection.Length >= m.Offset + m.Length).ToList())
 				{
 					this.missingSections.Remove(s);
-					this.missingSections.Add(new TransmissionSection(offset: s.Offset, length: this.contiguousSection.Offset + this.contiguousSection.Length - s.Offset));
+					this.missingSections.Add(new TransmissionSection(offset: s.Offset, length: this.contiguousSection.Offset - s.Offset));
 				}
 
-				foreach (var s in removeList.ToList())
+				//	Missing sections spanning the current contiguous section are split into the parts before and after it
+				foreach (var s in this.missingSections.Where(m =>	oldContiguousSection.Offset > m.Offset
+																&&	oldContiguousSection.Offset + oldContiguousSection.Length < m.Offset + m.Length).ToList())
 				{
 					this.missingSections.Remove(s);
-					this.missingSections.Add(new TransmissionSection(offset: s.Offset, length: this.contiguousSection.Offset + this.contiguousSection.Length - s.Offset));
+					this.missingSections.Add(new TransmissionSection(offset: s.Offset, length: this.contiguousSection.Offset - s.Offset));
 					this.missingSections.Add(new TransmissionSection(offset: this.contiguousSection.Offset + this.contiguousSection.Length, length: s.Offset + s.Length - (this.contiguousSection.Offset + this.contiguousSection.Length)));
 				}
 
@@ -151,7 +162,7 @@ namespace Obratia.Soa.Application.Pipeline.Model
 
 		public	void	ModifyOffset(long offset)
 		{
-			var	offsetDelta = this.offset - offset;
+			var	offsetDelta = offset - this.offset;
 
 			this.offset += offsetDelta;
 			this.length -= offsetDelta;
