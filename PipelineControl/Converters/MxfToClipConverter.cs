@@ -420,8 +420,9 @@ namespace Obratia.Soa.Application.Pipeline.Converters
 
 			if (startTimeCode == null)
 			{
-				// Uses the video frame rate, so this needs a picture track to have set video.
-				startTimeCode = new TimeCode(video.FrameRate, false) { TotalFrames = 0 };
+				// Uses the video frame rate; with no video, the material package's edit rate.
+				Rational editRate = video != null ? new Rational() : reader.GetMaterialPackageTracks().First().GetEditRate();
+				startTimeCode = new TimeCode(video != null ? video.FrameRate : Math.Round((double)editRate.Numerator / editRate.Denominator, 3), false) { TotalFrames = 0 };
 			}
 
 		}
