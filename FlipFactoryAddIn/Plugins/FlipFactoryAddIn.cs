@@ -199,6 +199,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                 reader.XmlResolver = null;
 
                 XDocument doc = XDocument.Load(reader);
+                response.Close();
                 // Keeps the first label for each uuid. Labels without a uuid never compare equal,
                 // so all of them pass here, but the uuid match in ConvertMDMLToLabels drops them.
                 labelsFromCapability = doc.Descendants("label").Distinct(new LabelComparer());
