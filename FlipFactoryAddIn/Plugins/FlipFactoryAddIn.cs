@@ -401,6 +401,7 @@ namespace Obratia.Soa.Application.Pipeline.Plugins
                 content.XmlResolver = null;
                 // The reply must be XML, or Load throws.
                 content.Load(response.GetResponseStream());
+                response.Close();
             }
             #endregion
         }
