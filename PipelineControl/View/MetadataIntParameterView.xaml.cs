@@ -42,7 +42,7 @@ namespace Obratia.Soa.Application.Pipeline.View
                     NumericTextBoxService.SetNumberTypeProperty(Value, numberType);
 
                     // PropertyChanged writes on every keystroke. Text that does not parse is
-                    // stored as 0 of the target type, so typing "1a" sets the value to 0.
+                    // not stored, so typing "1a" keeps the value; an empty box stores 0.
                     var binding = new Binding("Value")
                     {
                         Mode = BindingMode.TwoWay,
@@ -126,74 +126,75 @@ namespace Obratia.Soa.Application.Pipeline.View
     {
         /// <summary>
         /// Returns a number boxed as the exact CLR type for the type code, so the Parameter keeps
-        /// its numeric type. Returns null for any other code, for example Single.
+        /// its numeric type. Returns null for any other code, for example Single. Text that does
+        /// not parse gives DependencyProperty.UnsetValue, so the stored value is kept; an empty
+        /// box gives 0.
         /// </summary>
         private static Object StringToBoxedNumber(TypeCode numberType, string numberAsString)
         {
             Object returnValue = null;
+            bool parsed = true;
             switch (numberType)
             {
                 case TypeCode.Int16:
                     {
                         short converted = 0;
-                        // TryParse leaves 0 when parsing fails, so empty, malformed or
-                        // out-of-range text becomes 0. For example, "70000" with Int16 gives 0.
                         // The current culture is used for parsing.
-                        Int16.TryParse(numberAsString, out converted);
+                        parsed = Int16.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.Int32:
                     {
                         Int32 converted = 0;
-                        Int32.TryParse(numberAsString, out converted);
+                        parsed = Int32.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.Int64:
                     {
                         long converted = 0;
-                        Int64.TryParse(numberAsString, out converted);
+                        parsed = Int64.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt16:
                     {
                         ushort converted = 0;
-                        UInt16.TryParse(numberAsString, out converted);
+                        parsed = UInt16.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt32:
                     {
                         uint converted = 0;
-                        UInt32.TryParse(numberAsString, out converted);
+                        parsed = UInt32.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.UInt64:
                     {
                         ulong converted = 0;
-                        UInt64.TryParse(numberAsString, out converted);
+                        parsed = UInt64.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.Double:
                     {
                         double converted = 0;
-                        double.TryParse(numberAsString, out converted);
+                        parsed = double.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
                 case TypeCode.Decimal:
                     {
                         decimal converted = 0;
-                        decimal.TryParse(numberAsString, out converted);
+                        parsed = decimal.TryParse(numberAsString, out converted);
                         returnValue = converted;
                     }
                     break;
             }
-            return returnValue;
+            return parsed || string.IsNullOrWhiteSpace(numberAsString) ? returnValue : DependencyProperty.UnsetValue;
         }
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
