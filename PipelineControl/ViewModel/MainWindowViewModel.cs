@@ -2975,6 +2975,12 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             }
             catch (Exception)
             {
+                // A host that failed to open is faulted; it is dropped so a later start makes a new one.
+                if (host != null)
+                {
+                    host.Abort();
+                    host = null;
+                }
                 Trace.WriteLineIf(Soa.Namespace.TraceVerbose, "Could not start web service", "WebServiceTrigger.StartService");
             }
         }
