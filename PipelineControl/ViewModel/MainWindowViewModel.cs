@@ -1517,6 +1517,8 @@ namespace Obratia.Soa.Application.Pipeline.ViewModel
             this.OnPropertyChanged(new PropertyChangedEventArgs("NewClipCommand"));
             this.OnPropertyChanged(new PropertyChangedEventArgs("EditClipCommand"));
             this.OnPropertyChanged(new PropertyChangedEventArgs("DeleteClipCommand"));
+            this.OnPropertyChanged(new PropertyChangedEventArgs("ShowClipCommand"));
+            this.OnPropertyChanged(new PropertyChangedEventArgs("RecaptureClipCommand"));
             this.OnPropertyChanged(new PropertyChangedEventArgs("PlayClipCommand"));
             this.OnPropertyChanged(new PropertyChangedEventArgs("PauseClipCommand"));
             this.OnPropertyChanged(new PropertyChangedEventArgs("StopClipCommand"));
