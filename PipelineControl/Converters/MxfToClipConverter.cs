@@ -421,8 +421,17 @@ namespace Obratia.Soa.Application.Pipeline.Converters
 			if (startTimeCode == null)
 			{
 				// Uses the video frame rate; with no video, the material package's edit rate.
-				Rational editRate = video != null ? new Rational() : reader.GetMaterialPackageTracks().First().GetEditRate();
-				startTimeCode = new TimeCode(video != null ? video.FrameRate : Math.Round((double)editRate.Numerator / editRate.Denominator, 3), false) { TotalFrames = 0 };
+				double frameRate;
+				if (video != null)
+				{
+					frameRate = video.FrameRate;
+				}
+				else
+				{
+					Rational editRate = reader.GetMaterialPackageTracks().First().GetEditRate();
+					frameRate = Math.Round((double)editRate.Numerator / editRate.Denominator, 3);
+				}
+				startTimeCode = new TimeCode(frameRate, false) { TotalFrames = 0 };
 			}
 
 		}
